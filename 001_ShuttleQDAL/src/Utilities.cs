@@ -1,0 +1,88 @@
+using System.Collections;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace ShuttleQDAL
+{
+  public class Utilities
+  {
+    /// <summary>
+    /// The key is the same name the EF context uses; if it is missing, the indexer returns null and
+    /// ToString throws, so the null check in GetSqlConnection never catches that case.
+    /// </summary>
+    public string GetConnectionString()
+    {
+      return ConfigurationManager.ConnectionStrings["ShuttleMobileEntities"].ToString();
+    }
+
+    public SqlConnection GetSqlConnection()
+    {
+      string strConnectionString = GetConnectionString();
+      if (strConnectionString == null) return null;
+      SqlConnection objSqlConnection = new SqlConnection(strConnectionString);
+      return objSqlConnection;
+    }
+
+    /// <summary>
+    /// Executes a Stored Procedure and returns a Dataset filled with the results.
+    /// </summary>
+    /// <param name="commandText">Stored Procedure to be Executed</param>
+    /// <returns>Dataset filled with results from the Stored Procedure</returns>
+    public DataSet ExecuteDataSet(string commandText, Hashtable htParameters)
+    {
+      DataSet dataSet = new DataSet();
+      SqlDataAdapter adapter = new SqlDataAdapter();
+      SqlConnection connection = GetSqlConnection();
+      if (connection == null)
+      {
+        return null;
+      }
+      SqlCommand command = new SqlCommand
+      {
+        Connection = connection,
+        CommandType = CommandType.StoredProcedure,
+        CommandText = commandText
+      };
+      foreach (DictionaryEntry param in htParameters)
+      {
+        // A null value is not turned into DBNull here, so a null argument is sent as a parameter
+        // with no value.
+        command.Parameters.AddWithValue(param.Key.ToString(), param.Value);
+      }
+      adapter.SelectCommand = command;
+      // Fill opens and closes the connection itself when it is not already open.
+      adapter.Fill(dataSet);
+      return dataSet;
+    }
+
+    ///<summary>
+    /// Executes a table-direct command and returns a Dataset filled with the results.
+    /// </summary>
+    /// <param name="commandText">Table to be read</param>
+    /// <returns>Dataset filled with results from the command</returns>
+    public DataSet ExecuteTableDataSet(string commandText, Hashtable htParameters)
+    {
+      DataSet dataSet = new DataSet();
+      SqlDataAdapter adapter = new SqlDataAdapter();
+      SqlConnection connection = GetSqlConnection();
+      if (connection == null)
+      {
+        return null;
+      }
+      SqlCommand command = new SqlCommand
+      {
+        Connection = connection,
+        CommandType = CommandType.TableDirect,
+        CommandText = commandText
+      };
+      foreach (DictionaryEntry param in htParameters)
+      {
+        command.Parameters.AddWithValue(param.Key.ToString(), param.Value);
+      }
+      adapter.SelectCommand = command;
+      adapter.Fill(dataSet);
+      return dataSet;
+    }
+  }
+}

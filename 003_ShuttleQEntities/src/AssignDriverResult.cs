@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace ShuttleQEntities
+{
+    /// <summary>
+    /// Result holding only a code and a description.
+    /// </summary>
+    [DataContract]
+    public class AssignDriverResult
+    {
+        [DataMember]
+        public string ResposeCode { get; set; }
+        [DataMember]
+        public string Description { get; set; }
+       
+
+    }
+}

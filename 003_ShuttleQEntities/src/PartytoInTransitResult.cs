@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace ShuttleQEntities
+{
+    /// <summary>
+    /// Result holding only a code and a description.
+    /// </summary>
+    public class PartytoInTransitResult
+    {
+        [DataMember]
+        public string ResposeCode { get; set; }
+        [DataMember]
+        public string Description { get; set; }
+     
+
+    }
+}

@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace ShuttleQEntities
+{
+    /// <summary>
+    /// Result holding only a code and a description.
+    /// </summary>
+    public class UndoCancelledResult
+    {
+        [DataMember]
+        public string ResposeCode { get; set; }
+        [DataMember]
+        public string Description { get; set; }
+    }
+}
