@@ -12,7 +12,7 @@ namespace DalsaNo
         /// when rows are found and when none are. Any exception is logged and the method still
         /// returns exres with whatever fields were set before the failure, possibly none.
         /// </summary>
-        public LorveNexEntities.PartiesResult GetAllPickUpsBetweenDates(int id, string userId, string FromDate, string ToDate, string DeviceType, string setting, string Key)
+        public ShuttleQEntities.PartiesResult GetAllPickUpsBetweenDates(int id, string userId, string FromDate, string ToDate, string DeviceType, string setting, string Key)
         {
             string methodname = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string request = ToString();
@@ -34,11 +34,11 @@ namespace DalsaNo
             System.Data.DataSet dsuserRuledetails = new System.Data.DataSet();
             System.Data.DataSet dsMessages = new System.Data.DataSet();
 
-            System.Collections.Generic.List<LorveNexEntities.PartysCounts> _partysCounts = new System.Collections.Generic.List<LorveNexEntities.PartysCounts>();
+            System.Collections.Generic.List<ShuttleQEntities.PartysCounts> _partysCounts = new System.Collections.Generic.List<ShuttleQEntities.PartysCounts>();
 
             int totalRows = 0;
 
-            LorveNexEntities.PartiesResult exres = new LorveNexEntities.PartiesResult();
+            ShuttleQEntities.PartiesResult exres = new ShuttleQEntities.PartiesResult();
 
             try
             {
@@ -209,16 +209,16 @@ namespace DalsaNo
                                     // fixes the order of the LocFromTo groups in the result.
                                     if (respcode1 == ((int)Enums.ResposeCodes.Success).ToString())
                                     {
-                                        System.Collections.Generic.List<LorveNexEntities.Parties> _loc = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                        LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress();
-                                        System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                        System.Collections.Generic.List<ShuttleQEntities.Parties> _loc = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                        ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress();
+                                        System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                         // _loc grows by one party per row across all groups.
                                         foreach (System.Linq.IOrderedEnumerable<System.Data.DataRow> p in _partiesLoc)
                                         {
                                             foreach (System.Data.DataRow row in System.Linq.Enumerable.AsEnumerable(p))
                                             {
-                                                LorveNexEntities.Parties _data = new LorveNexEntities.Parties();
-                                                System.Collections.Generic.List<LorveNexEntities.IconList> _lstIconlist = new System.Collections.Generic.List<LorveNexEntities.IconList>();
+                                                ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
+                                                System.Collections.Generic.List<ShuttleQEntities.IconList> _lstIconlist = new System.Collections.Generic.List<ShuttleQEntities.IconList>();
 
                                                 // Booking_Date is kept as text and later parsed with
                                                 // Convert.ToDateTime for the flight URLs. That parse
@@ -362,7 +362,7 @@ namespace DalsaNo
                                                 {
                                                     foreach (System.Data.DataRow dr in ds1.Tables[0].Rows)
                                                     {
-                                                        LorveNexEntities.IconList _datalist = new LorveNexEntities.IconList();
+                                                        ShuttleQEntities.IconList _datalist = new ShuttleQEntities.IconList();
                                                         _datalist.IconList_PK = System.Convert.ToInt32(dr["IconList_PK"].ToString());
                                                         _datalist.IconName = dr["Name"].ToString();
                                                         _datalist.Image = IconPath + dr["Image"].ToString();
@@ -382,15 +382,15 @@ namespace DalsaNo
                                                 // every row. Only the pass after the last row holds
                                                 // complete groups, and that pass is what leaves
                                                 // _partyaddress.LocFromTo final.
-                                                System.Collections.Generic.List<LorveNexEntities.Parties> _locList = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                                System.Collections.Generic.List<LorveNexEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<LorveNexEntities.LocationFrom>();
+                                                System.Collections.Generic.List<ShuttleQEntities.Parties> _locList = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                                System.Collections.Generic.List<ShuttleQEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<ShuttleQEntities.LocationFrom>();
 
 
                                                 string cols = string.Empty;
                                                 foreach (var i in _dts)
                                                 {
 
-                                                    LorveNexEntities.LocationFrom _datalocation = new LorveNexEntities.LocationFrom();
+                                                    ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
                                                     _datalocation.LocFromTo = i.Name;
                                                     // Parties are matched to a group by exact DriverName
                                                     // text.
@@ -416,7 +416,7 @@ namespace DalsaNo
 
                                         foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                            ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                             _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                             _datamessage.Message = dr["Message"].ToString();
                                             _datamessage.Code = dr["Code"].ToString();
@@ -434,7 +434,7 @@ namespace DalsaNo
                                         System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                         foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                            ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                             // Each value is formatted as "count(size)". For
                                             // example, 3 drop-offs carrying 7 passengers give
                                             // "3(7)".
@@ -459,13 +459,13 @@ namespace DalsaNo
                                     exres.ResposeCode = "117";
                                     exres.Description = "No records found";
 
-                                    LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                    System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                    ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                    System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                     dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                     foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                        ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                         _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                         _datamessage.Message = dr["Message"].ToString();
                                         _datamessage.Code = dr["Code"].ToString();
@@ -483,7 +483,7 @@ namespace DalsaNo
                                     System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                     foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                        ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                         _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                                 + dr["mydropoffsize"].ToString() + ")";
                                         _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -505,13 +505,13 @@ namespace DalsaNo
                                 exres.ResposeCode = "117";
                                 exres.Description = "No records found";
 
-                                LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                 dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                 foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                    ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                     _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                     _datamessage.Message = dr["Message"].ToString();
                                     _datamessage.Code = dr["Code"].ToString();
@@ -529,7 +529,7 @@ namespace DalsaNo
                                 System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                 foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                    ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                     _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                             + dr["mydropoffsize"].ToString() + ")";
                                     _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -549,13 +549,13 @@ namespace DalsaNo
                             exres.ResposeCode = "117";
                             exres.Description = "No records found";
 
-                            LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                            System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                            ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                            System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                             dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                             foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                 _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                 _datamessage.Message = dr["Message"].ToString();
                                 _datamessage.Code = dr["Code"].ToString();
@@ -573,7 +573,7 @@ namespace DalsaNo
                             System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                             foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                 _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                         + dr["mydropoffsize"].ToString() + ")";
                                 _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -669,15 +669,15 @@ namespace DalsaNo
                                                 select new { Name = dataRow.Field<string>("ReserveTime") }).OrderBy(jj => jj.Name).Distinct().ToList();
                                     if (respcode1 == ((int)Enums.ResposeCodes.Success).ToString())
                                     {
-                                        System.Collections.Generic.List<LorveNexEntities.Parties> _loc = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                        LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress();
-                                        System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                        System.Collections.Generic.List<ShuttleQEntities.Parties> _loc = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                        ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress();
+                                        System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                         foreach (System.Linq.IOrderedEnumerable<System.Data.DataRow> p in _partiesLoc)
                                         {
                                             foreach (System.Data.DataRow row in System.Linq.Enumerable.AsEnumerable(p))
                                             {
-                                                LorveNexEntities.Parties _data = new LorveNexEntities.Parties();
-                                                System.Collections.Generic.List<LorveNexEntities.IconList> _lstIconlist = new System.Collections.Generic.List<LorveNexEntities.IconList>();
+                                                ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
+                                                System.Collections.Generic.List<ShuttleQEntities.IconList> _lstIconlist = new System.Collections.Generic.List<ShuttleQEntities.IconList>();
 
                                                 _data.Booking_Date = row["Booking_Date"].ToString();
                                                 _data.FirstName = row["FirstName"].ToString();
@@ -789,7 +789,7 @@ namespace DalsaNo
                                                 {
                                                     foreach (System.Data.DataRow dr in ds1.Tables[0].Rows)
                                                     {
-                                                        LorveNexEntities.IconList _datalist = new LorveNexEntities.IconList();
+                                                        ShuttleQEntities.IconList _datalist = new ShuttleQEntities.IconList();
                                                         _datalist.IconList_PK = System.Convert.ToInt32(dr["IconList_PK"].ToString());
                                                         _datalist.IconName = dr["Name"].ToString();
                                                         _datalist.Image = IconPath + dr["Image"].ToString();
@@ -802,15 +802,15 @@ namespace DalsaNo
                                                 _data.PartySMS = System.Convert.ToBoolean(row["PartySMS"]);
                                                 _loc.Add(_data);
 
-                                                System.Collections.Generic.List<LorveNexEntities.Parties> _locList = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                                System.Collections.Generic.List<LorveNexEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<LorveNexEntities.LocationFrom>();
+                                                System.Collections.Generic.List<ShuttleQEntities.Parties> _locList = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                                System.Collections.Generic.List<ShuttleQEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<ShuttleQEntities.LocationFrom>();
 
 
                                                 string cols = string.Empty;
                                                 foreach (var i in _dts)
                                                 {
 
-                                                    LorveNexEntities.LocationFrom _datalocation = new LorveNexEntities.LocationFrom();
+                                                    ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
                                                     _datalocation.LocFromTo = i.Name;
                                                     // Parties are matched to a group by exact
                                                     // ReserveTime text.
@@ -831,7 +831,7 @@ namespace DalsaNo
 
                                         foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                            ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                             _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                             _datamessage.Message = dr["Message"].ToString();
                                             _datamessage.Code = dr["Code"].ToString();
@@ -848,7 +848,7 @@ namespace DalsaNo
                                         System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                         foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                            ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                             _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                             _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                             _partycount.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
@@ -865,13 +865,13 @@ namespace DalsaNo
                                     exres.ResposeCode = "117";
                                     exres.Description = "No records found";
 
-                                    LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                    System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                    ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                    System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                     dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                     foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                        ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                         _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                         _datamessage.Message = dr["Message"].ToString();
                                         _datamessage.Code = dr["Code"].ToString();
@@ -889,7 +889,7 @@ namespace DalsaNo
                                     System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                     foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                        ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                         _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                                 + dr["mydropoffsize"].ToString() + ")";
                                         _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -907,13 +907,13 @@ namespace DalsaNo
                                 exres.ResposeCode = "117";
                                 exres.Description = "No records found";
 
-                                LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                 dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                 foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                    ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                     _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                     _datamessage.Message = dr["Message"].ToString();
                                     _datamessage.Code = dr["Code"].ToString();
@@ -931,7 +931,7 @@ namespace DalsaNo
                                 System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                 foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                    ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                     _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                             + dr["mydropoffsize"].ToString() + ")";
                                     _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -948,13 +948,13 @@ namespace DalsaNo
                             exres.ResposeCode = "117";
                             exres.Description = "No records found";
 
-                            LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                            System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                            ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                            System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                             dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                             foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                 _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                 _datamessage.Message = dr["Message"].ToString();
                                 _datamessage.Code = dr["Code"].ToString();
@@ -972,7 +972,7 @@ namespace DalsaNo
                             System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                             foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                 _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                         + dr["mydropoffsize"].ToString() + ")";
                                 _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -1066,15 +1066,15 @@ namespace DalsaNo
                                                 select new { Name = dataRow.Field<string>("LocFromTo") }).OrderBy(jj => jj.Name).Distinct().ToList();
                                     if (respcode == ((int)Enums.ResposeCodes.Success).ToString())
                                     {
-                                        System.Collections.Generic.List<LorveNexEntities.Parties> _loc = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                        LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress();
-                                        System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                        System.Collections.Generic.List<ShuttleQEntities.Parties> _loc = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                        ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress();
+                                        System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                         foreach (System.Linq.IOrderedEnumerable<System.Data.DataRow>  p  in _partiesLoc)
                                         {
                                             foreach (System.Data.DataRow row in System.Linq.Enumerable.AsEnumerable(p))
                                             {
-                                                LorveNexEntities.Parties _data = new LorveNexEntities.Parties();
-                                                System.Collections.Generic.List<LorveNexEntities.IconList> _lstIconlist = new System.Collections.Generic.List<LorveNexEntities.IconList>();
+                                                ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
+                                                System.Collections.Generic.List<ShuttleQEntities.IconList> _lstIconlist = new System.Collections.Generic.List<ShuttleQEntities.IconList>();
 
                                                 _data.Booking_Date = row["Booking_Date"].ToString();
                                                 _data.FirstName = row["FirstName"].ToString();
@@ -1186,7 +1186,7 @@ namespace DalsaNo
                                                 {
                                                     foreach (System.Data.DataRow dr in ds1.Tables[0].Rows)
                                                     {
-                                                        LorveNexEntities.IconList _datalist = new LorveNexEntities.IconList();
+                                                        ShuttleQEntities.IconList _datalist = new ShuttleQEntities.IconList();
                                                         _datalist.IconList_PK = System.Convert.ToInt32(dr["IconList_PK"].ToString());
                                                         _datalist.IconName = dr["Name"].ToString();
                                                         _datalist.Image = IconPath + dr["Image"].ToString();
@@ -1199,15 +1199,15 @@ namespace DalsaNo
                                                 _data.PartySMS = System.Convert.ToBoolean(row["PartySMS"]);
                                                 _loc.Add(_data);
 
-                                                System.Collections.Generic.List<LorveNexEntities.Parties> _locList = new System.Collections.Generic.List<LorveNexEntities.Parties>();
-                                                System.Collections.Generic.List<LorveNexEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<LorveNexEntities.LocationFrom>();
+                                                System.Collections.Generic.List<ShuttleQEntities.Parties> _locList = new System.Collections.Generic.List<ShuttleQEntities.Parties>();
+                                                System.Collections.Generic.List<ShuttleQEntities.LocationFrom> _lstDataLocations = new System.Collections.Generic.List<ShuttleQEntities.LocationFrom>();
 
 
                                                 string cols = string.Empty;
                                                 foreach (var i in _dts)
                                                 {
 
-                                                    LorveNexEntities.LocationFrom _datalocation = new LorveNexEntities.LocationFrom();
+                                                    ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
                                                     _datalocation.LocFromTo = i.Name;
                                                     // Parties are matched to a group by exact LocFromTo
                                                     // text.
@@ -1228,7 +1228,7 @@ namespace DalsaNo
 
                                         foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                            ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                             _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                             _datamessage.Message = dr["Message"].ToString();
                                             _datamessage.Code = dr["Code"].ToString();
@@ -1245,7 +1245,7 @@ namespace DalsaNo
                                         System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                         foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                         {
-                                            LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                            ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                             _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                             _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                             _partycount.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
@@ -1262,13 +1262,13 @@ namespace DalsaNo
                                     exres.ResposeCode = "117";
                                     exres.Description = "No records found";
 
-                                    LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                    System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                    ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                    System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                     dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                     foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                        ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                         _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                         _datamessage.Message = dr["Message"].ToString();
                                         _datamessage.Code = dr["Code"].ToString();
@@ -1286,7 +1286,7 @@ namespace DalsaNo
                                     System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                     foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                     {
-                                        LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                        ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                         _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                                 + dr["mydropoffsize"].ToString() + ")";
                                         _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -1304,13 +1304,13 @@ namespace DalsaNo
                                 exres.ResposeCode = "117";
                                 exres.Description = "No records found";
 
-                                LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                                System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                                ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                                System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                                 dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                                 foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                    ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                     _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                     _datamessage.Message = dr["Message"].ToString();
                                     _datamessage.Code = dr["Code"].ToString();
@@ -1328,7 +1328,7 @@ namespace DalsaNo
                                 System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                                 foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                                 {
-                                    LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                    ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                     _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                             + dr["mydropoffsize"].ToString() + ")";
                                     _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
@@ -1346,13 +1346,13 @@ namespace DalsaNo
                             exres.ResposeCode = "117";
                             exres.Description = "No records found";
 
-                            LorveNexEntities.PartyAddress _partyaddress = new LorveNexEntities.PartyAddress { };
-                            System.Collections.Generic.List<LorveNexEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<LorveNexEntities.PartyMessages>();
+                            ShuttleQEntities.PartyAddress _partyaddress = new ShuttleQEntities.PartyAddress { };
+                            System.Collections.Generic.List<ShuttleQEntities.PartyMessages> _lstpartymessages = new System.Collections.Generic.List<ShuttleQEntities.PartyMessages>();
                             dsMessages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
 
                             foreach (System.Data.DataRow dr in dsMessages.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartyMessages _datamessage = new LorveNexEntities.PartyMessages();
+                                ShuttleQEntities.PartyMessages _datamessage = new ShuttleQEntities.PartyMessages();
                                 _datamessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
                                 _datamessage.Message = dr["Message"].ToString();
                                 _datamessage.Code = dr["Code"].ToString();
@@ -1370,7 +1370,7 @@ namespace DalsaNo
                             System.Data.DataSet dsdrivercounts = dal.GetPickupAndDropoffCounts(id, userId);
                             foreach (System.Data.DataRow dr in dsdrivercounts.Tables["table"].Rows)
                             {
-                                LorveNexEntities.PartysCounts _partycount = new LorveNexEntities.PartysCounts();
+                                ShuttleQEntities.PartysCounts _partycount = new ShuttleQEntities.PartysCounts();
                                 _partycount.MyDropOff = dr["mydropoffcounts"].ToString() + "("
                                                         + dr["mydropoffsize"].ToString() + ")";
                                 _partycount.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
-using LorveNexDAL;
-using LorveNex.ScriptResource;
-using LorveNexEntities;
+using ShuttleQDAL;
+using ShuttleQEntities;
 using Stripe;
 using System.Web.Configuration;
 using DalsaNo;
@@ -13,12 +12,6 @@ namespace DalsaNo
 {
     public partial class GetAllAssignmentsBal
     {
-        private static bool _seeAssigned;
-        private static bool _seeUnassigned;
-        private static bool _seeOthers;
-        private static bool _isDirectDropOff;
-        private static bool _remove;
-        private static bool _edit;
         public PartyHistoryResult PartyHistory(string companyId, string partyId, string message, string userName, string deviceType, string key)
         {
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();

@@ -14,12 +14,6 @@ namespace DalsaNo
     {
         #region Private Members
 
-        private static bool _seeAssigned;
-        private static bool _seeUnassigned;
-        private static bool _seeOthers;
-        private static bool _isDirectDropOff;
-        private static bool _remove;
-        private static bool _edit;
 
         #endregion
         public PartyResult AllAssignmentsBetweenDateByTime(string fromDate, string toDate, string FilterType, string FromId, string ToId, string companyId, string userId, string type, string deviceType,string filterQry, string key)

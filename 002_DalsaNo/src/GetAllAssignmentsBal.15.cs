@@ -1,5 +1,5 @@
-using LorveNexDAL;
-using LorveNexEntities;
+using ShuttleQDAL;
+using ShuttleQEntities;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -6,7 +6,6 @@ using ShuttleQDAL;
 using ShuttleQEntities;
 using System.Web;
 using System.Web.Configuration;
-using ShuttleQDAL.Common;
 using Stripe;
 using System.Security.Cryptography;
 

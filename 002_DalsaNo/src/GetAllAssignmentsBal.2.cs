@@ -4,9 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Web.Configuration;
-using DalsaNo.Library;
-using DalsaNo.Security;
-using ShuttleQDAL.Provider;
 using ShuttleQEntities;
 
 namespace DalsaNo

@@ -5,7 +5,6 @@ using System.Web;
 using ShuttleQEntities;
 using ShuttleQDAL;
 using System.Data;
-using static ShuttleQEntities.ShuttleQServices;
 using System.Web.Script.Serialization;
 using Stripe;
 namespace DalsaNo

@@ -10,12 +10,6 @@ namespace DalsaNo
 
     public partial class GetAllAssignmentsBal
     {
-        static bool _seeAssigned = false;
-        static bool _seeUnassigned = false;
-        static bool _seeOthers = false;
-        static bool _isDirectDropOff = false;
-        static bool _remove = false;
-        static bool _edit = false;
 
         /// <summary>
         /// This method is used to get all
@@ -452,11 +446,5 @@ namespace DalsaNo
             return dataResult;
         }
 
-        private static string EscapeRowFilterValue(string value)
-        {
-            if (string.IsNullOrEmpty(value))
-                return value;
-            return value.Replace("'", "''");
-        }
     }
 }

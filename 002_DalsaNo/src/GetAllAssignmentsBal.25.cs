@@ -11,12 +11,6 @@ namespace DalsaNo
 {
     public partial class GetAllAssignmentsBal
     {
-        static bool _seeAssigned;
-        static bool _seeUnassigned;
-        static bool _seeOthers;
-        static bool _isDirectDropOff;
-        static bool _remove;
-        static bool _edit;
 
         /// <summary>
         /// Returns the completed rides for one company and a single day that the user's access

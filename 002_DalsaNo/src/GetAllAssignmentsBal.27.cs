@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web.Configuration;
-using LorveNexEntities;
-using LorveNexDAL;
+using ShuttleQEntities;
+using ShuttleQDAL;
 
 namespace DalsaNo
 {

@@ -9,13 +9,11 @@ using System.Data.SqlClient;
 using System.Web;
 using System.Net.Mail;
 using System.Net.Mime;
-using ShuttleQExceptionDAL;
 using System.Reflection;
 using Twilio;
 using ShuttleQDAL;
 using ShuttleQEntities;
 using System.Web.Configuration;
-using Bandwidth.Sdk;
 
 namespace DalsaNo
 {

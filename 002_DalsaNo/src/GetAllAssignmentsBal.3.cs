@@ -14,18 +14,6 @@ namespace DalsaNo
 {
     public partial class GetAllAssignmentsBal
     {
-        [ThreadStatic]
-        static bool _seeAssigned = false;
-        [ThreadStatic]
-        static bool _seeUnassigned = false;
-        [ThreadStatic]
-        static bool _seeOthers = false;
-        [ThreadStatic]
-        static bool _isDirectDropOff = false;
-        [ThreadStatic]
-        static bool _remove = false;
-        [ThreadStatic]
-        static bool _edit = false;
         public AllAssignmentsResult GetAllAssignmentsByTime(int id, string Userid,string DeviceType, string Key)
         {
             string name = MethodBase.GetCurrentMethod().Name.Trim();

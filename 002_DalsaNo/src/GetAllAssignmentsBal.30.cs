@@ -1,6 +1,6 @@
 using Microsoft.IdentityModel.Tokens;
-using LorveNexDAL;
-using LorveNexEntities;
+using ShuttleQDAL;
+using ShuttleQEntities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -378,7 +378,7 @@ namespace DalsaNo
             return breakfast;
         }
 
-        public LorveNexEntities.ChangestatusToGmapResult ConverttoGmapPending(string PartyIds, int status, string ModifiedBy,
+        public ShuttleQEntities.ChangestatusToGmapResult ConverttoGmapPending(string PartyIds, int status, string ModifiedBy,
            string commandType, bool notifyGuest, string DeviceType, string Key)
         {
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();

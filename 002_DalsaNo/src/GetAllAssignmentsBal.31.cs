@@ -11,18 +11,8 @@ using System.Web.Hosting;
 
 namespace DalsaNo
 {
-    public class GetAllAssignmentsBal
+    public partial class GetAllAssignmentsBal
     {
-        static bool _seeAssigned;
-        static bool _seeUnassigned;
-        static bool _seeOthers;
-        static bool _isDirectDropOff;
-        static bool _remove;
-        static bool _edit;
-        AllParities dal = new AllParities();
-        GetUserAccount Userdal = new GetUserAccount();
-        PushNotification notification = new PushNotification();
-        AndroidPushNotification Andriodnotification = new AndroidPushNotification();
         /// <summary>
         /// Checks every comma-separated party id against the conversion rules for commandType. The
         /// first party that fails a rule decides the whole result, and later ids are not checked.
@@ -350,27 +340,27 @@ namespace DalsaNo
                     {
                         // Each rule row sets one flag from its Access column. Rule ids with no
                         // matching branch are ignored.
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.SeeAssignedTo)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.SeeUnassigned)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.SeeOthers)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.IsDirectDropOffLocation)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.RemovePartiesbutton)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Helper.Rules.EditCustomer)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(dr["Access"]);
                         }

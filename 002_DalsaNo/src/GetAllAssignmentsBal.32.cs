@@ -20,12 +20,6 @@ namespace DalsaNo
 {
     public partial class GetAllAssignmentsBal
     {
-        private static bool _seeAssigned;
-        private static bool _seeUnassigned;
-        private static bool _seeOthers;
-        private static bool _isDirectDropOff;
-        private static bool _remove;
-        private static bool _edit;
 
         public ParkingEntityResult GetParkingPermitsBetweenDatesParkingType(string companyId, string startDate, string endDate, string userId, string commandType, string key,string filterQuery)
         {

@@ -1,5 +1,5 @@
 using System.Web;
-using LorveNexEntities;
+using ShuttleQEntities;
 using System.Web.Configuration;
 using System.Data.SqlClient;
 
@@ -8,10 +8,10 @@ namespace DalsaNo
     public partial class GetAllAssignmentsBal
     {
 
-        LorveNexDAL.AllParities dal = new LorveNexDAL.AllParities();
-        LorveNexDAL.GpsDAL gps = new LorveNexDAL.GpsDAL();
-        LorveNexDAL.GetUserAccount Userdal = new LorveNexDAL.GetUserAccount();
-        LorveNexDAL.GetUserAccount user = new LorveNexDAL.GetUserAccount();
+        ShuttleQDAL.AllParities dal = new ShuttleQDAL.AllParities();
+        ShuttleQDAL.GpsDAL gps = new ShuttleQDAL.GpsDAL();
+        ShuttleQDAL.GetUserAccount Userdal = new ShuttleQDAL.GetUserAccount();
+        ShuttleQDAL.GetUserAccount user = new ShuttleQDAL.GetUserAccount();
         PushNotification notification = new PushNotification();
         AndroidPushNotification Andriodnotification = new AndroidPushNotification();
         string assignedMessage = "";

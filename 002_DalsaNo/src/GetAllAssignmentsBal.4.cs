@@ -1,7 +1,5 @@
 using System;
 using Bandwidth.Standard;
-using Bandwidth.Standard.Utilities;
-using Bandwidth.Standard.Models;
 using ShuttleQDAL;
 using ShuttleQEntities;
 using System.Collections.Generic;
@@ -12,19 +10,11 @@ using Twilio.Rest.Conversations.V1.Conversation;
 using System.Net.Security;
 using System.Net.Mail;
 using Twilio.TwiML.Voice;
-using static ShuttleQDAL.DAL;
 
 namespace DalsaNo
 {
     public partial class GetAllAssignmentsBal
     {
-        /// <summary>
-        /// These flags are static, so they are shared by every instance and every request; a value
-        /// set for one user stays until another user's rule row overwrites it.
-        /// </summary>
-        static bool _seeAssigned = false;
-        static bool _seeUnassigned = false, _seeOthers = false, _isDirectDropOff = false, _remove = false, _edit = false;
-        
 
         #region ChangePending
         /// <summary>

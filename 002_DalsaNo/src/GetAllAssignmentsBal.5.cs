@@ -46,27 +46,27 @@ namespace DalsaNo
                 {
                     foreach (DataRow dr in dsUserRule.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.SeeAssignedParties)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.SeeUnassignedParties)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.SeeOtherDriversParties)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.IsDirectDropOff)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.Remove)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)Rules.Edit)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(dr["Access"]);
                         }

@@ -340,7 +340,7 @@ namespace DalsaNo
                                         // PartyAllcounts uses the same count(size) form. For
                                         // example, "3(7)".
                                         partyadd.PartyAllcounts = TotalParties.ToString() + "(" + PartySize + ")";
-                                        Result.data = (object)partyadd;
+                                        Result.data = partyadd;
                                     }
                                 }
                                 else
@@ -377,7 +377,7 @@ namespace DalsaNo
                                     }
                                     partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                     partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                                    Result.data = (object)partyadd;
+                                    Result.data = partyadd;
                                 }
                             }
                             else
@@ -413,7 +413,7 @@ namespace DalsaNo
                                 }
                                 partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                 partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                                Result.data = (object)partyadd;
+                                Result.data = partyadd;
                             }
                         }
                         else
@@ -449,7 +449,7 @@ namespace DalsaNo
                             }
                             partyadd.PickupAndDropoffCounts = lstPartyCounts;
                             partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                            Result.data = (object)partyadd;
+                            Result.data = partyadd;
                         }
                     }
                     else if (setting == "bytime")
@@ -657,7 +657,7 @@ namespace DalsaNo
                                         }
                                         partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                         partyadd.PartyAllcounts = TotalParties.ToString() + "(" + PartySize + ")";
-                                        Result.data = (object)partyadd;
+                                        Result.data = partyadd;
                                     }
                                 }
                                 else
@@ -691,7 +691,7 @@ namespace DalsaNo
                                     }
                                     partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                     partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                                    Result.data = (object)partyadd;
+                                    Result.data = partyadd;
                                 }
                             }
                             else
@@ -725,7 +725,7 @@ namespace DalsaNo
                                 }
                                 partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                 partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                                Result.data = (object)partyadd;
+                                Result.data = partyadd;
                             }
                         }
                         else
@@ -759,7 +759,7 @@ namespace DalsaNo
                             }
                             partyadd.PickupAndDropoffCounts = lstPartyCounts;
                             partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                            Result.data = (object)partyadd;
+                            Result.data = partyadd;
                         }
                     }
                     else if (dsallparties.Tables[0].Rows.Count > 0)
@@ -960,7 +960,7 @@ namespace DalsaNo
                                     }
                                     partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                     partyadd.PartyAllcounts = TotalParties.ToString() + "(" + PartySize + ")";
-                                    Result.data = (object)partyadd;
+                                    Result.data = partyadd;
                                 }
                             }
                             else
@@ -994,7 +994,7 @@ namespace DalsaNo
                                 }
                                 partyadd.PickupAndDropoffCounts = lstPartyCounts;
                                 partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                                Result.data = (object)partyadd;
+                                Result.data = partyadd;
                             }
                         }
                         else
@@ -1028,7 +1028,7 @@ namespace DalsaNo
                             }
                             partyadd.PickupAndDropoffCounts = lstPartyCounts;
                             partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                            Result.data = (object)partyadd;
+                            Result.data = partyadd;
                         }
                     }
                     else
@@ -1065,7 +1065,7 @@ namespace DalsaNo
                         }
                         partyadd.PickupAndDropoffCounts = lstPartyCounts;
                         partyadd.PartyAllcounts = TotalParties.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
-                        Result.data = (object)partyadd;
+                        Result.data = partyadd;
                     }
                 }
                 else

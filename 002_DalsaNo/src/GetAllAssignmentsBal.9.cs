@@ -48,27 +48,27 @@ namespace DalsaNo
                     // once, the last row wins.
                     foreach (DataRow dr in ruleds.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.SeeAssignedParties)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.SeeUnassignedParties)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.SeeOtherDriverParties)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.IsDirectDropoff)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.Remove)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)ShuttleQEntities.RuleAccess.Edit)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(dr["Access"]);
                         }

@@ -1,7 +1,7 @@
 namespace DalsaNo
 {
-    using LorveNexDAL;
-    using LorveNexEntities;
+    using ShuttleQDAL;
+    using ShuttleQEntities;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -14,12 +14,6 @@ namespace DalsaNo
         /// These static flags are shadowed by the locals of the same names declared inside
         /// GetAllAssignmentsByTimeOne, so that method never reads or writes them.
         /// </summary>
-        static bool _seeAssigned;
-        static bool _seeUnassigned;
-        static bool _seeOthers;
-        static bool _isDirectDropOff;
-        static bool _remove;
-        static bool _edit;
 
         /// <summary>
         /// it return  all Assignments

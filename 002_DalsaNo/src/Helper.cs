@@ -1,5 +1,5 @@
-using LorveNexDAL;
-using LorveNexEntities;
+using ShuttleQDAL;
+using ShuttleQEntities;
 using System;
 using System.Collections;
 using System.Configuration;
@@ -10,12 +10,12 @@ using System.Text;
 using System.Web;
 using System.Web.Configuration;
 using Twilio;
+using Twilio.Clients;
 using Microsoft.IdentityModel.Tokens;
 using System.Threading;
 using Bandwidth.Standard;
 using System.Threading.Tasks;
 using Bandwidth.Standard.Messaging.Models;
-using Bandwidth.Standard.Http;
 using Bandwidth.Standard.Http.Response;
 using Bandwidth.Standard.Messaging;
 using System.Net.Mail;
@@ -547,6 +547,14 @@ string confirmationCardPhone, string confirmationCardName, string locationAddres
                 }
             }
         }
+        /// <summary>
+        /// The old client's SendMessage, handed on to the message resource of the current API.
+        /// </summary>
+        static Twilio.Rest.Api.V2010.Account.MessageResource SendMessage(this TwilioRestClient client, string from, string to, string body)
+        {
+            return Twilio.Rest.Api.V2010.Account.MessageResource.Create(to: new Twilio.Types.PhoneNumber(to), from: new Twilio.Types.PhoneNumber(from), body: body, client: client);
+        }
+
         static void SendAsynMessage1(TwilioRestClient client, string number, string message, int partyId, int companyId, string username, string identifier,
         string communicationType, string actionType, string twilioNumber)
         {
