@@ -1,20 +1,45 @@
 #!/usr/bin/env bash
-# Builds the services and hosts them the way IIS does: Mono's ASP.NET FastCGI host behind nginx,
-# on http://127.0.0.1:8080. `./start.sh stop` stops them.
+# Starts the database and hosts the services the way IIS does: MariaDB loaded from Database/,
+# the SQL Server stand-in (stubs/SqlServer) in front of it, and Mono's ASP.NET FastCGI host
+# behind nginx on http://localhost:8080. `./start.sh stop` stops them. The stand-in's port and
+# the database name are the ones in the Web.config connection string.
 set -e
 cd "$(dirname "$0")"
 top=$(pwd)
 mkdir -p run
+config=004_DalsaNoServices/src/Web.config
+sql_port=$(grep -o 'Data Source=127.0.0.1,[0-9]*' $config | cut -d, -f2)
+database=$(grep -o 'Initial Catalog=[A-Za-z0-9_]*' $config | cut -d= -f2)
 
 stop() {
     [ -f run/nginx.pid ] && nginx -p "$top/" -c host/nginx.conf -s stop 2>/dev/null || true
-    [ -f run/fastcgi.pid ] && kill "$(cat run/fastcgi.pid)" 2>/dev/null || true
-    rm -f run/fastcgi.pid
+    for name in fastcgi sqlserver; do
+        [ -f run/$name.pid ] && kill "$(cat run/$name.pid)" 2>/dev/null || true
+        rm -f run/$name.pid
+    done
 }
 if [ "${1:-}" = "stop" ]; then stop; exit 0; fi
 stop
 
+# MariaDB, with a fresh database loaded from Database/.
+mariadb-admin -uroot status >/dev/null 2>&1 || service mariadb start >/dev/null
+mariadb -uroot <<SQL
+DROP DATABASE IF EXISTS $database;
+CREATE DATABASE $database CHARACTER SET utf8mb4;
+CREATE USER IF NOT EXISTS 'shuttle'@'localhost' IDENTIFIED BY 'shuttle';
+CREATE USER IF NOT EXISTS 'shuttle'@'127.0.0.1' IDENTIFIED BY 'shuttle';
+GRANT ALL ON $database.* TO 'shuttle'@'localhost';
+GRANT ALL ON $database.* TO 'shuttle'@'127.0.0.1';
+SQL
+for f in Database/*.sql; do mariadb -uroot "$database" < "$f"; done
+
+dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v q -clp:ErrorsOnly
 dotnet build 004_DalsaNoServices/DalsaNoServices.csproj -nologo -v q -clp:ErrorsOnly
+
+nohup dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port "$sql_port" \
+    --mariadb "Server=127.0.0.1;Port=3306;Database=$database;User ID=shuttle;Password=shuttle" \
+    > run/sqlserver.log 2>&1 &
+echo $! > run/sqlserver.pid
 
 export MONO_IOMAP=all
 nohup fastcgi-mono-server4 /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:9000 \
@@ -23,8 +48,8 @@ echo $! > run/fastcgi.pid
 nginx -p "$top/" -c host/nginx.conf
 
 for i in $(seq 1 60); do
-    if curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:8080/UserAccount/UserAccount.svc/GetLocationCategory?CompanyId=0&Status=0" | grep -q 200; then
-        echo "services are up on http://127.0.0.1:8080"; exit 0
+    if curl -s -o /dev/null -w '%{http_code}' "http://localhost:8080/AllAssignments/AllAssignments.svc/GetvehicleColors?key=start" | grep -q 200; then
+        echo "services are up on http://localhost:8080"; exit 0
     fi
     sleep 1
 done

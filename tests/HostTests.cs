@@ -27,11 +27,11 @@ namespace Tests
         }
 
         [Fact]
-        public void UserAccountServiceAnswersJson()
+        public void UserAccountServiceRefusesAnUnknownCompanyKey()
         {
-            var result = Http.Get<LocationCategoryResult>("/UserAccount/UserAccount.svc/GetLocationCategory?CompanyId=1&Status=1");
+            var result = Http.Get<UserAccountResult>("/UserAccount/UserAccount.svc/UserLogin?UserName=ann&Password=secret&Longitude=0&Latitude=0&DeviceType=Android&Key=no-such-key&DeviceToken=");
 
-            Assert.NotNull(result);
+            Assert.Equal("103", result.ResposeCode);
         }
     }
 }

@@ -2,18 +2,20 @@ using System.Collections;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Data.Entity.Core.EntityClient;
 
 namespace ShuttleQDAL
 {
   public class Utilities
   {
     /// <summary>
-    /// The key is the same name the EF context uses; if it is missing, the indexer returns null and
-    /// ToString throws, so the null check in GetSqlConnection never catches that case.
+    /// The key is the same name the EF context uses, so the SqlConnection takes the provider
+    /// connection string out of the EF one; if the key is missing, the indexer returns null and
+    /// this throws, so the null check in GetSqlConnection never catches that case.
     /// </summary>
     public string GetConnectionString()
     {
-      return ConfigurationManager.ConnectionStrings["ShuttleMobileEntities"].ToString();
+      return new EntityConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ShuttleMobileEntities"].ToString()).ProviderConnectionString;
     }
 
     public SqlConnection GetSqlConnection()
