@@ -2,7 +2,8 @@
 # Starts the database and hosts the services the way IIS does: MariaDB loaded from Database/,
 # the SQL Server stand-in (stubs/SqlServer) in front of it, and Mono's ASP.NET FastCGI host
 # behind nginx on http://localhost:8080. `./start.sh stop` stops them. The stand-in's port and
-# the database name are the ones in the Web.config connection string.
+# the database name are the ones in the Web.config connection string, the host's ports those in
+# host/nginx.conf.
 set -e
 cd "$(dirname "$0")"
 top=$(pwd)
@@ -10,6 +11,8 @@ mkdir -p run
 config=004_DalsaNoServices/src/Web.config
 sql_port=$(grep -o 'Data Source=127.0.0.1,[0-9]*' $config | cut -d, -f2)
 database=$(grep -o 'Initial Catalog=[A-Za-z0-9_]*' $config | cut -d= -f2)
+web_port=$(grep -o 'listen 127.0.0.1:[0-9]*' host/nginx.conf | cut -d: -f2)
+fastcgi_port=$(grep -o 'fastcgi_pass 127.0.0.1:[0-9]*' host/nginx.conf | cut -d: -f2)
 
 stop() {
     [ -f run/nginx.pid ] && nginx -p "$top/" -c host/nginx.conf -s stop 2>/dev/null || true
@@ -42,14 +45,14 @@ nohup dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port "$sql_port" 
 echo $! > run/sqlserver.pid
 
 export MONO_IOMAP=all
-nohup fastcgi-mono-server4 /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:9000 \
+nohup fastcgi-mono-server4 /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:$fastcgi_port \
     > run/fastcgi.log 2>&1 &
 echo $! > run/fastcgi.pid
 nginx -p "$top/" -c host/nginx.conf
 
 for i in $(seq 1 60); do
-    if curl -s -o /dev/null -w '%{http_code}' "http://localhost:8080/AllAssignments/AllAssignments.svc/GetvehicleColors?key=start" | grep -q 200; then
-        echo "services are up on http://localhost:8080"; exit 0
+    if curl -s -o /dev/null -w '%{http_code}' "http://localhost:$web_port/AllAssignments/AllAssignments.svc/GetvehicleColors?key=start" | grep -q 200; then
+        echo "services are up on http://localhost:$web_port"; exit 0
     fi
     sleep 1
 done

@@ -47,6 +47,31 @@ namespace Tests
                 companyId, role, userName, stored, userName, driver ? 1 : 0);
         }
 
+        /// <summary>
+        /// A pickup or drop-off place of the company, in a category of its own.
+        /// </summary>
+        public static int NewPlace(int companyId, string name, bool airline = false)
+        {
+            long category = Insert("INSERT INTO Location (CompanyId_Fk, Name, Code) VALUES (@p0, @p1, @p2)", companyId, name + " category", airline ? "AIR" : "OTH");
+            return (int)Insert("INSERT INTO SubLocation (LocationId_Fk, CompanyId_Fk, SubLocation, Address, IsAirline) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                category, companyId, name, name + " address", airline);
+        }
+
+        /// <summary>
+        /// A party of the company from one place to another; other columns can be set afterwards
+        /// with Execute.
+        /// </summary>
+        public static int NewParty(int companyId, string code, int fromId, int toId, int status = 7, int driverId = -1, int typeId = 11, DateTime? booking = null, int adults = 2, int children = 0)
+        {
+            return (int)Insert("INSERT INTO Party (CompanyId_Fk, Code, FromId, ToId, Status, DriverId_Fk, PartyTypeId_Fk, Booking_Date, AdultCount, ChildCount, FirstName, LastName, PhoneNumber, CreatedBy) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, 'Guest', @p1, '555-0199', 'test')",
+                companyId, code, fromId, toId, status, driverId, typeId, booking ?? DateTime.Now, adults, children);
+        }
+
+        public static void Execute(string sql, params object[] values)
+        {
+            Insert(sql, values);
+        }
+
         static MySqlConnection Open()
         {
             var connection = new MySqlConnection(ConnectionString);
