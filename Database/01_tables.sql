@@ -356,3 +356,55 @@ INSERT INTO PartyStatus (StatusId_Pk, Name, Activity) VALUES
   (4, 'Will Call', 'WILLCALL'), (5, 'Picked Up', 'PICKEDUP'), (6, 'Dropped Off', 'DROPPEDOFF'),
   (7, 'Active', 'ACTIVE'), (8, 'Removed', 'CANCELLED'), (24, 'Gmap', 'GMAP'), (54, 'Deleted', 'DELETED'),
   (59, 'Pending', 'PENDING'), (74, 'In Transit', 'INTRANSIT');
+
+-- A company's settings for outside services by type, e.g. 'Stripe': first the public key, then
+-- the secret key (USP_Mobile_AppSettings).
+CREATE TABLE AppSettings (
+  AppSettingId_Pk INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyId_Fk INT NOT NULL,
+  Type VARCHAR(50) NOT NULL,
+  Name VARCHAR(100) NOT NULL,
+  Value VARCHAR(300) NOT NULL
+);
+
+-- A card payment taken for a party or a parking permit.
+CREATE TABLE PaymentDetails (
+  PaymentDetailsId_Pk INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyId_Fk INT NOT NULL,
+  PartyId_Fk INT NOT NULL DEFAULT 0,
+  ParkingId INT NOT NULL DEFAULT 0,
+  PaymentOptionId INT NOT NULL,
+  Amount DECIMAL(10,2) NOT NULL,
+  FirstName VARCHAR(100) NOT NULL DEFAULT '',
+  LastName VARCHAR(100) NOT NULL DEFAULT '',
+  Phone VARCHAR(30) NOT NULL DEFAULT '',
+  Email VARCHAR(200) NOT NULL DEFAULT '',
+  CardNumber VARCHAR(30) NOT NULL DEFAULT '',
+  ChargeId VARCHAR(100) NOT NULL DEFAULT '',
+  CommonId VARCHAR(50) NOT NULL DEFAULT '',
+  CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Every payment recorded for a party (RecordType R reservation, D dispatch) or a parking
+-- permit (P).
+CREATE TABLE PaymentTransactionHistory (
+  PaymentTransactionId_Pk INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyId_Fk INT NOT NULL,
+  PartyId_Fk INT NOT NULL DEFAULT 0,
+  ParkingId INT NOT NULL DEFAULT 0,
+  OperatedBy VARCHAR(100) NOT NULL DEFAULT '',
+  RecordType VARCHAR(10) NOT NULL DEFAULT '',
+  PaymentOption VARCHAR(50) NOT NULL DEFAULT '',
+  PaymentOptionId INT NOT NULL,
+  AccountRefNumber VARCHAR(50) NOT NULL DEFAULT '',
+  discounttype VARCHAR(50) NOT NULL DEFAULT '',
+  OriginalCharge DECIMAL(10,2) NOT NULL DEFAULT 0,
+  luggagecost DECIMAL(10,2) NOT NULL DEFAULT 0,
+  taxAmount DECIMAL(10,2) NOT NULL DEFAULT 0,
+  ServiceTaxAmount DECIMAL(10,2) NOT NULL DEFAULT 0,
+  Gratuiaty DECIMAL(10,2) NOT NULL DEFAULT 0,
+  PassengerCost DECIMAL(10,2) NOT NULL DEFAULT 0,
+  AddlGratuiaty DECIMAL(10,2) NOT NULL DEFAULT 0,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);

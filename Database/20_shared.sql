@@ -1,7 +1,7 @@
 -- Procedures that many operations share: the company row, a party by code or id, the icons,
 -- button messages and counts every party list attaches, drivers and locations, notice
--- templates, party history, the message log with the package usage that limits texts, and the
--- status and driver changes of parties.
+-- templates, party history, the message log with the package usage that limits texts, the
+-- status and driver changes of parties, and the payment records of parties and parking permits.
 DELIMITER $$
 
 CREATE PROCEDURE Usp_Mobile_Get_Company_Deatils(IN CompanyID INT)
@@ -179,6 +179,30 @@ BEGIN
   UPDATE Party p SET p.DriverId_Fk = DriverId, p.ModifiedBy = ModifiedBy, p.ModifiedDate = NOW()
     WHERE FIND_IN_SET(p.PartyId_Pk, PartyID);
   SELECT 1 AS respcode, 'Driver assigned' AS description;
+END$$
+
+CREATE PROCEDURE USP_Mobile_AppSettings(IN CompanyId INT, IN Type VARCHAR(50))
+BEGIN
+  SELECT a.Name, a.Value FROM AppSettings a
+    WHERE a.CompanyId_Fk = CompanyId AND a.Type = Type ORDER BY a.AppSettingId_Pk;
+END$$
+
+CREATE PROCEDURE USP_Mobile_InsertPaymentDetails(IN PartyId_Fk INT, IN PaymentOptionId INT, IN Amount DECIMAL(10,2), IN CompanyId INT, IN CreatedBy VARCHAR(100), IN FirstName VARCHAR(100), IN LastName VARCHAR(100), IN Phone VARCHAR(30), IN Email VARCHAR(200), IN cardnumber VARCHAR(30), IN chargeid VARCHAR(100), IN commonid VARCHAR(50), IN parkingid INT)
+BEGIN
+  INSERT INTO PaymentDetails (CompanyId_Fk, PartyId_Fk, ParkingId, PaymentOptionId, Amount, FirstName, LastName, Phone, Email, CardNumber, ChargeId, CommonId, CreatedBy)
+    VALUES (CompanyId, COALESCE(PartyId_Fk, 0), COALESCE(parkingid, 0), PaymentOptionId, Amount, COALESCE(FirstName, ''), COALESCE(LastName, ''),
+            COALESCE(Phone, ''), COALESCE(Email, ''), COALESCE(cardnumber, ''), COALESCE(chargeid, ''), COALESCE(commonid, ''), COALESCE(CreatedBy, ''));
+  SELECT 1 AS respcode, 'Success' AS description;
+END$$
+
+CREATE PROCEDURE USP_Mobile_InsertPaymentTransactionHistory(IN PartyId_Fk INT, IN ParkingId INT, IN OperatedBy VARCHAR(100), IN RecordType VARCHAR(10), IN CompanyId_Fk INT, IN PaymentOption VARCHAR(50), IN AccountRefNumber VARCHAR(50), IN discounttype VARCHAR(50), IN OriginalCharge DECIMAL(10,2), IN PaymentOptionId INT, IN luggagecost DECIMAL(10,2), IN taxAmount DECIMAL(10,2), IN ServiceTaxAmount DECIMAL(10,2), IN Gratuiaty DECIMAL(10,2), IN PassengerCost DECIMAL(10,2), IN AddlGratuiaty DECIMAL(10,2))
+BEGIN
+  INSERT INTO PaymentTransactionHistory (CompanyId_Fk, PartyId_Fk, ParkingId, OperatedBy, RecordType, PaymentOption, PaymentOptionId, AccountRefNumber,
+                                         discounttype, OriginalCharge, luggagecost, taxAmount, ServiceTaxAmount, Gratuiaty, PassengerCost, AddlGratuiaty)
+    VALUES (CompanyId_Fk, COALESCE(PartyId_Fk, 0), COALESCE(ParkingId, 0), COALESCE(OperatedBy, ''), COALESCE(RecordType, ''), COALESCE(PaymentOption, ''),
+            PaymentOptionId, COALESCE(AccountRefNumber, ''), COALESCE(discounttype, ''), COALESCE(OriginalCharge, 0), COALESCE(luggagecost, 0),
+            COALESCE(taxAmount, 0), COALESCE(ServiceTaxAmount, 0), COALESCE(Gratuiaty, 0), COALESCE(PassengerCost, 0), COALESCE(AddlGratuiaty, 0));
+  SELECT 1 AS respcode, 'Success' AS description;
 END$$
 
 DELIMITER ;
