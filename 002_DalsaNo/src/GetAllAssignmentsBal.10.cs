@@ -119,9 +119,7 @@ namespace DalsaNo
                             // filter.
                             System.Data.DataView view = dssyssettings.Tables[0].DefaultView;
                             // Every later RowFilter assignment replaces this whole expression,
-                            // Status=5 included. Status=5 therefore stays in force only when all
-                            // three permissions are true, because no branch below matches that
-                            // case.
+                            // Status=5 included, so Status=5 is joined back on after them.
                             if (view != null) view.RowFilter = "Status=5";
                             // A user with none of the three permissions sees nothing. view becomes
                             // null, no table is added and the "No records found" path runs.
@@ -164,6 +162,7 @@ namespace DalsaNo
                             }
 
 
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=5");
                             if (view != null)
                             {
                                 // ds.Tables[0] exists only when this runs. The check below tests
@@ -632,6 +631,7 @@ namespace DalsaNo
                             }
 
 
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=5");
                             if (view != null)
                             {
                                 ds.Tables.Add(view.ToTable());
@@ -1029,6 +1029,7 @@ namespace DalsaNo
                             }
 
 
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=5");
                             if (view != null)
                             {
                                 ds.Tables.Add(view.ToTable());

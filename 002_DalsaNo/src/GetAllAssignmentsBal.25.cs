@@ -148,6 +148,7 @@ namespace DalsaNo
                             // The requester's own rides, plus rides with no driver.
                             view_1.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                         }
+                        if (view_1 != null) view_1.RowFilter = AppendRowFilter(view_1.RowFilter, "Status=6");
                         if (view_1 != null)
                         {
                             view_1.Sort = "Booking_Date ASC";

@@ -107,9 +107,8 @@ namespace DalsaNo
                     if (ds.Tables[0].Rows.Count > 0)
                     {
                         var dv = ds.Tables[0].DefaultView;
-                        // Status 8 is the only status kept, but each access branch below replaces
-                        // this filter instead of adding to it. So the status filter only stays
-                        // when all three flags are true.
+                        // Status 8 is the only status kept. Each access branch below replaces
+                        // this filter instead of adding to it, so it is joined back on after them.
                         if (dv != null)
                             dv.RowFilter = "Status=8";
 
@@ -151,12 +150,12 @@ namespace DalsaNo
                         }
                         else if ((seeAssigned) && (seeUnassigned) && (!seeOthers))
                         {
-                            // Own plus unassigned. With all three flags true, no branch matches
-                            // and the Status=8 filter stays.
+                            // Own plus unassigned. With all three flags true, no branch matches.
                             dv.RowFilter = "DriverId_Fk=" + driverFilterId + " or DriverId_Fk=" + (-1) + "";
                         }
 
 
+                        if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Status=8");
                         if (dv != null)
                         {
                             // Sorting by booking date before copying makes the detached table, and

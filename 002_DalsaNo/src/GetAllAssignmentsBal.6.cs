@@ -113,9 +113,8 @@ namespace DalsaNo
                             var mapSetting = dt.Rows[0]["GMapSetting"];
 
                             // DefaultView is the table's own shared view. Assigning RowFilter
-                            // replaces the current filter rather than adding to it. The Status=6
-                            // condition therefore remains only when all three see-flags are true,
-                            // because no branch below matches that case.
+                            // replaces the current filter rather than adding to it, so the Status=6
+                            // condition is joined back on after the permission branches below.
                             var dataView = _dataResult.Tables[0].DefaultView;
                             if (dataView != null)
                                 dataView.RowFilter = "Status=6";
@@ -168,6 +167,7 @@ namespace DalsaNo
                             }
 
 
+                            if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             if (dataView != null)
                             {
                                 // ToTable copies the rows that pass the filter into a new table.
@@ -654,6 +654,7 @@ namespace DalsaNo
                             }
 
 
+                            if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             if (dataView != null)
                             {
                                 _dataResult2.Tables.Add(dataView.ToTable()); //add datatable to dataset
@@ -1068,6 +1069,7 @@ namespace DalsaNo
                             }
 
 
+                            if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             if (dataView != null)
                             {
                                 _dataResult2.Tables.Add(dataView.ToTable()); //add datatable to dataset

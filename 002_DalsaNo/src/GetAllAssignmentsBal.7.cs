@@ -81,9 +81,7 @@ namespace DalsaNo
                             var gmapsetting = (object)dt_Companymaster.Rows[0]["GMapSetting"];
                             DataView dataView = dsallparties.Tables[0].DefaultView;
                             // Each later RowFilter assignment replaces this one instead of adding
-                            // to it. The Status=6 condition therefore applies only when all three
-                            // visibility flags are true, because no branch below then overwrites
-                            // it.
+                            // to it, so the Status=6 condition is joined back on after them.
                             dataView.RowFilter = "Status=6";
                             // Driver id -1 marks an unassigned ride. With userId 7, the
                             // combinations give: others only -> DriverId_Fk<>7 and
@@ -106,6 +104,7 @@ namespace DalsaNo
                                 dataView.RowFilter = "DriverId_Fk<>-1";
                             else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                                 dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
+                            if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             // ToTable copies only the rows that pass the filter into a new table,
                             // which becomes Tables[0] of dsPartyCounts. When the view is null no
                             // table is added, so the next check must test dataView first or
@@ -476,6 +475,7 @@ namespace DalsaNo
                                 dataView.RowFilter = "DriverId_Fk<>-1";
                             else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                                 dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
+                            if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             if (dataView != null)
                                 dsPartyCounts.Tables.Add(dataView.ToTable());
                             if (dataView != null && dsPartyCounts.Tables[0].Rows.Count > 0)
@@ -784,6 +784,7 @@ namespace DalsaNo
                             dataView.RowFilter = "DriverId_Fk<>-1";
                         else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                             dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
+                        if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                         if (dataView != null)
                             dsPartyCounts.Tables.Add(dataView.ToTable());
                         if (dataView != null && dsPartyCounts.Tables[0].Rows.Count > 0)

@@ -96,6 +96,7 @@ namespace DalsaNo
                             }
                             #endregion View Filter
                             #endregion
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=8");
                             if (view != null)
                             {
                                 dsresult.Tables.Add(view.ToTable());
@@ -441,6 +442,7 @@ namespace DalsaNo
                             }
                             #endregion View Filter
                             #endregion
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=8");
                             if (view != null)
                             {
                                 dsresult.Tables.Add(view.ToTable());
@@ -786,6 +788,7 @@ namespace DalsaNo
                             }
                             #endregion View Filter
                             #endregion
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=8");
                             if (view != null)
                             {
                                 dsresult.Tables.Add(view.ToTable());
