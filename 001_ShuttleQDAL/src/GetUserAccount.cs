@@ -189,5 +189,25 @@ namespace ShuttleQDAL
       };
       return ExecuteDataSet("[USP_Get_Locations_List]", getlocationlist);
     }
+
+    public DataSet AddSubLocation(Location location)
+    {
+      Hashtable addlocation = new Hashtable
+      {
+        { "@LocationId", location.LocationId_Fk },
+        { "@CompanyId", location.CompanyId_Fk },
+        { "@SubLocation", location.LocationName },
+        { "@Code", location.Code },
+        { "@Address", location.Address },
+        { "@LPoint", location.LocationPoint },
+        { "@SubLocNotes", location.PickupNotes },
+        { "@SubLocDropoffNotes", location.DropOffNotes },
+        { "@Phone", location.Phone },
+        { "@Url", location.Url },
+        { "@Latitude", location.Latitude },
+        { "@Longitude", location.Longitude }
+      };
+      return ExecuteDataSet("[USP_Mobile_AddSubLocation]", addlocation);
+    }
   }
 }

@@ -137,8 +137,9 @@ namespace DalsaNo
 
             try
             {
-                response.ResposeCode = "1";
-				response.Description = "Success";
+                ds = dal.AddSubLocation(location);
+                string respCode = ds.Tables["table"].Rows[retCode]["respcode"].ToString(); string description = ds.Tables["table"].Rows[retCode]["description"].ToString();
+                response.ResposeCode = respCode; response.Description = description;
 			}
 			catch (Exception ex)
             {
