@@ -185,9 +185,15 @@ namespace DalsaNo
             return response;
         }
 
+        /// <summary>
+        /// The company's midnight starting the day (today there when no date is given), in the
+        /// server's time, which stamps each position.
+        /// </summary>
         DateTime HistoryDate(string companyId, string date)
         {
-            return string.IsNullOrEmpty(date) ? Helper.GetCompanyTimeZone(Convert.ToInt32(companyId)).Date : Convert.ToDateTime(date).Date;
+            TimeZoneInfo zone = TimeZoneInfo.FindSystemTimeZoneById(gps.GetCompanyTimeZone(Convert.ToInt32(companyId)).Tables[0].Rows[0]["Identifier"].ToString());
+            DateTime day = string.IsNullOrEmpty(date) ? TimeZoneInfo.ConvertTime(DateTime.Now, zone).Date : Convert.ToDateTime(date).Date;
+            return TimeZoneInfo.ConvertTime(day, zone, TimeZoneInfo.Local);
         }
 
         static Gps ToGps(DataRow dr)
