@@ -22,7 +22,10 @@ namespace ShuttleQDAL
     {
       string strConnectionString = GetConnectionString();
       if (strConnectionString == null) return null;
-      SqlConnection objSqlConnection = new SqlConnection(strConnectionString);
+      // Enlist=false: the procedure calls never join an ambient transaction. Under Mono the WCF
+      // host leaves one open on the thread that opened the service, and every call served on
+      // that thread would run in it, never committed.
+      SqlConnection objSqlConnection = new SqlConnection(strConnectionString + ";Enlist=false");
       return objSqlConnection;
     }
 
