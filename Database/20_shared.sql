@@ -148,9 +148,11 @@ END$$
 
 -- Moves the listed parties (ids followed by commas) of the company whose key is given. Status 0
 -- keeps the status. PICKUP, DROPOFF, INTRANIST, CHANGEINTRANIST and the assignment types
--- (assigndriver, pickup, dropoff, Other…) give the parties to DriverID; the KEEP… types keep
--- their driver. INTRANIST types set the in-transit flag and UNDOINTRANIST clears it. Picked up,
--- dropped off and Gmap are stamped with their time.
+-- (assigndriver, pickup, dropoff, Other…) give the parties to DriverID; the KEEP… and UNDO… types
+-- (UNDOINTRANIST, UNDODROPOFF, UNDOCANCELLED) keep their driver. INTRANIST types set the
+-- in-transit flag and UNDOINTRANIST clears it. Picked up, dropped off and Gmap are stamped with
+-- their time; an UNDO… type keeps the pickup time and takes the drop-off time away from a party
+-- it moves out of dropped off.
 CREATE PROCEDURE USP_Mobile_ChangePartyStatus(IN CompanyKey VARCHAR(100), IN DriverID INT, IN Type VARCHAR(30), IN PartyID VARCHAR(4000), IN ModifiedBy VARCHAR(100), IN Status INT)
 BEGIN
   DECLARE v_company INT DEFAULT (SELECT c.CompanyId_Pk FROM Company c WHERE c.CompanyKey = CompanyKey);
@@ -161,11 +163,11 @@ BEGIN
     SELECT 105 AS respcode, 'No party found' AS description;
   ELSE
     UPDATE Party p
-       SET p.PickedupTime = IF(Status = 5 AND p.Status <> 5, NOW(), p.PickedupTime),
-           p.DroppedOffTime = IF(Status = 6, NOW(), p.DroppedOffTime),
+       SET p.PickedupTime = IF(Status = 5 AND p.Status <> 5 AND v_type NOT LIKE 'UNDO%', NOW(), p.PickedupTime),
+           p.DroppedOffTime = CASE WHEN Status = 6 THEN NOW() WHEN v_type LIKE 'UNDO%' AND p.Status = 6 AND COALESCE(Status, 0) <> 0 THEN NULL ELSE p.DroppedOffTime END,
            p.GmapTime = IF(Status = 24, NOW(), p.GmapTime),
            p.Status = IF(COALESCE(Status, 0) = 0, p.Status, Status),
-           p.DriverId_Fk = IF(DriverID IS NOT NULL AND v_type NOT LIKE 'KEEP%' AND v_type NOT IN ('PENDING', 'GMAP', 'UNDOINTRANIST'), DriverID, p.DriverId_Fk),
+           p.DriverId_Fk = IF(DriverID IS NOT NULL AND v_type NOT LIKE 'KEEP%' AND v_type NOT LIKE 'UNDO%' AND v_type NOT IN ('PENDING', 'GMAP'), DriverID, p.DriverId_Fk),
            p.InTransit = CASE WHEN v_type LIKE '%INTRANIST' AND v_type <> 'UNDOINTRANIST' THEN 1 WHEN v_type = 'UNDOINTRANIST' THEN 0 ELSE p.InTransit END,
            p.ModifiedBy = ModifiedBy, p.ModifiedDate = NOW()
      WHERE p.CompanyId_Fk = v_company AND FIND_IN_SET(p.PartyId_Pk, PartyID);
