@@ -41,7 +41,7 @@ namespace DalsaNo
                 string partyid = KeyValues("PartyId_Pk", item);
                 // The whole batch is refused if the check finds a picked-up party; no party in the
                 // list is changed in that case.
-                if (!CheckPartyIsPickedUp(partyid, item))
+                if (!item.Any(p => p.Status == 5))
                 {
                     // The update result is read from the "Table" table of the returned set, first
                     // row; an empty result throws and is caught below, leaving the model empty.
