@@ -52,9 +52,9 @@ END$$
 -- do (active, pending), drop-offs still to do (picked up) and Gmap.
 CREATE PROCEDURE USP_Mobile_Get_Counts_For_Allassingments(IN CompanyId INT, IN DriverId INT)
 BEGIN
-  SELECT SUM(p.Status IN (7, 59)) AS mypickupcounts, COALESCE(SUM(IF(p.Status IN (7, 59), p.AdultCount + p.ChildCount, 0)), 0) AS mypickupfsize,
-         SUM(p.Status = 5) AS mydropoffcounts, COALESCE(SUM(IF(p.Status = 5, p.AdultCount + p.ChildCount, 0)), 0) AS mydropoffsize,
-         SUM(p.Status = 24) AS mygmapcounts, COALESCE(SUM(IF(p.Status = 24, p.AdultCount + p.ChildCount, 0)), 0) AS mygmapsize
+  SELECT COALESCE(SUM(p.Status IN (7, 59)), 0) AS mypickupcounts, COALESCE(SUM(IF(p.Status IN (7, 59), p.AdultCount + p.ChildCount, 0)), 0) AS mypickupfsize,
+         COALESCE(SUM(p.Status = 5), 0) AS mydropoffcounts, COALESCE(SUM(IF(p.Status = 5, p.AdultCount + p.ChildCount, 0)), 0) AS mydropoffsize,
+         COALESCE(SUM(p.Status = 24), 0) AS mygmapcounts, COALESCE(SUM(IF(p.Status = 24, p.AdultCount + p.ChildCount, 0)), 0) AS mygmapsize
     FROM (SELECT 1) one
     LEFT JOIN Party p ON p.CompanyId_Fk = CompanyId AND p.DriverId_Fk = DriverId;
 END$$

@@ -136,15 +136,15 @@ namespace DalsaNo
                             dvPhone.Sort = "Booking_Date ASC";
                             if (FromId != "" && ToId != "")
                             {
-                                dvPhone.RowFilter = "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%' and LocTo like '%" + EscapeRowFilterValue(ToId) + "%'";
+                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%' and LocTo like '%" + EscapeRowFilterValue(ToId) + "%'");
                             }
                             else if (FromId != "" & ToId == "")
                             {
-                                dvPhone.RowFilter = "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%'";
+                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%'");
                             }
                             else if (FromId == "" && ToId != "")
                             {
-                                dvPhone.RowFilter = "LocTo LIKE '%" + EscapeRowFilterValue(ToId) + "%'";
+                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocTo LIKE '%" + EscapeRowFilterValue(ToId) + "%'");
                             }
                             dss.Tables.Add(dvPhone.ToTable());
                         }
