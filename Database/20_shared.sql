@@ -116,6 +116,11 @@ BEGIN
     SELECT p.CompanyId_Fk, p.PartyId_Pk, COALESCE(options, ''), COALESCE(FieldName, ''), COALESCE(OldValue, ''), COALESCE(NewValue, ''),
            COALESCE(Message, ''), COALESCE(UseName, ''), COALESCE(Longitude, ''), COALESCE(Latitude, '')
       FROM Party p WHERE p.CompanyId_Fk = CompanyId AND FIND_IN_SET(p.PartyId_Pk, PartyIds);
+  -- The parking payments hand their permit ids here too (ParkingPermit, 38_parking.sql).
+  INSERT INTO ParkingHistory (CompanyId_Fk, ParkingPermitId_Fk, Options, FieldName, OldValue, NewValue, Message, UserName)
+    SELECT pp.CompanyId_Fk, pp.ParkingPermitId_Pk, COALESCE(options, ''), COALESCE(FieldName, ''), COALESCE(OldValue, ''), COALESCE(NewValue, ''),
+           COALESCE(Message, ''), COALESCE(UseName, '')
+      FROM ParkingPermit pp WHERE pp.CompanyId_Fk = CompanyId AND FIND_IN_SET(pp.ParkingPermitId_Pk, PartyIds);
   SELECT 1 AS respcode, 'Success' AS description;
 END$$
 
