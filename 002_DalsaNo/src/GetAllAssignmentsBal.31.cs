@@ -470,6 +470,7 @@ namespace DalsaNo
                             };
                             result.ResposeCode = respCode;
                             result.Description = respdescription;
+                            result.data = new ParkingPackageEntity { ParkingType = new List<ParkingType> { new ParkingType { ParkingList = assignees } }, PartyAllcounts = Old + "(" + checkedInCount + ")" };
                         }
                     }
                 }
