@@ -178,9 +178,7 @@ namespace Tests
             int other = Db.NewCompany(out _);
             Parking.Permit(other, Parking.Type(other, "Daily"), null, "PAY2", 10, 2);
 
-            // Over HTTP: the exception log written in-process leaves this test process without its
-            // connection string under Mono.
-            var result = Http.Get<PaymentStatusResult>("/AllAssignments/AllAssignments.svc/UpdateParkingPaymentStatus?paymentOption=57&uniqueCode=PAY2&companyId=" + company + "&AccountNumber=&type=Android&UserName=pat&key=" + key);
+            var result = service.UpdateParkingPaymentStatus("57", "PAY2", company.ToString(), "", "Android", "pat", key);
 
             Assert.Null(result.ResposeCode);
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM PaymentTransactionHistory WHERE CompanyId_Fk IN (@p0, @p1)", company, other));
