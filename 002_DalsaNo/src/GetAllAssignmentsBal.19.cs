@@ -237,16 +237,19 @@ namespace DalsaNo
                 DataSet dsPaymentInfo = dal.PartyInfoByCode(companyId, uniqueCode, key);
                 string Status = dsPaymentInfo.Tables[0].Rows[0]["Status"].ToString();
                 ds = dal.UpdatePartyPaymentStatus(paymentOption, uniqueCode, Status, AccountNumber, companyId, UserName, dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString(),key);
-                string PaymentType = paymentOption == "56" ? "Credit" : paymentOption == "55" ? "Account" : paymentOption == "57" ? "Cash" : "Collect@Pickup";
-                string PartyType = dsPaymentInfo.Tables[0].Rows[0]["PartyTypeId_Fk"].ToString() == "12" ? "R" : "D";
-                dal.InsertPaymentTransactionHistory(Convert.ToInt32(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString()), UserName, PartyType, PaymentType, Convert.ToInt32(companyId), AccountNumber
-                    , "0", Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Charge"].ToString()), Convert.ToInt32(paymentOption), 0, Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["taxAmount"].ToString())
-                    , Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()), Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Gratuiaty"].ToString()), 0, Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString()), 0);
-                decimal totalAmount = (Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Charge"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Gratuiaty"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString()));
-                string Description = PaymentType + " Payment for the amount of $" + totalAmount.ToString("0.00") + " is done by " + UserName + " From " + type + " Mobile ";
-                dal.InsertPartyHistory(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString() + ",", "AddToParty", "", "", Description, UserName, "New Record", Convert.ToInt32(companyId), "", "");
                 string respCode = ds.Tables["Table"].Rows[i]["respcode"].ToString();
                 string description = ds.Tables["Table"].Rows[i]["description"].ToString();
+                string PaymentType = paymentOption == "56" ? "Credit" : paymentOption == "55" ? "Account" : paymentOption == "57" ? "Cash" : "Collect@Pickup";
+                string PartyType = dsPaymentInfo.Tables[0].Rows[0]["PartyTypeId_Fk"].ToString() == "12" ? "R" : "D";
+                // A payment the procedure refused (wrong key, unknown option) is not recorded.
+                if (respCode == "1")
+                    dal.InsertPaymentTransactionHistory(Convert.ToInt32(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString()), UserName, PartyType, PaymentType, Convert.ToInt32(companyId), AccountNumber
+                        , "0", Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Charge"].ToString()), Convert.ToInt32(paymentOption), 0, Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["taxAmount"].ToString())
+                        , Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()), Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Gratuiaty"].ToString()), 0, Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString()), 0);
+                decimal totalAmount = (Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Charge"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Gratuiaty"].ToString()) + Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString()));
+                string Description = PaymentType + " Payment for the amount of $" + totalAmount.ToString("0.00") + " is done by " + UserName + " From " + type + " Mobile ";
+                if (respCode == "1")
+                    dal.InsertPartyHistory(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString() + ",", "AddToParty", "", "", Description, UserName, "New Record", Convert.ToInt32(companyId), "", "");
                 response.ResposeCode = respCode;
                 response.Description = description;
             }
