@@ -4,6 +4,28 @@
 -- status and driver changes of parties, and the payment records of parties and parking permits.
 DELIMITER $$
 
+-- A date, or a date and time, as the apps send it: month/day/year or year-month-day, then
+-- nothing, h:mm(:ss) AM/PM or HH:mm(:ss), after a space, a 'T' or a '|'. NULL when it is none of
+-- these or no real date.
+CREATE FUNCTION Fn_ClientDate(Value VARCHAR(50)) RETURNS DATETIME DETERMINISTIC
+BEGIN
+  DECLARE t VARCHAR(50) DEFAULT TRIM(REPLACE(REPLACE(COALESCE(Value, ''), '|', ' '), 'T', ' '));
+  DECLARE d VARCHAR(50) DEFAULT SUBSTRING_INDEX(t, ' ', 1);
+  DECLARE tm VARCHAR(50) DEFAULT TRIM(SUBSTRING(t, CHAR_LENGTH(d) + 1));
+  DECLARE v_day DATE;
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
+  IF d REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}$' THEN SET v_day = STR_TO_DATE(d, '%m/%d/%Y');
+  ELSEIF d REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}$' THEN SET v_day = STR_TO_DATE(d, '%Y-%m-%d');
+  ELSE RETURN NULL;
+  END IF;
+  IF tm = '' THEN RETURN v_day;
+  ELSEIF tm REGEXP '^(0?[1-9]|1[0-2]):[0-5][0-9](:[0-5][0-9])? ?[AaPp][Mm]$' THEN
+    RETURN TIMESTAMP(v_day, STR_TO_DATE(REPLACE(tm, ' ', ''), IF(tm REGEXP ':[0-9]{2}:', '%h:%i:%s%p', '%h:%i%p')));
+  ELSEIF tm REGEXP '^([01]?[0-9]|2[0-3]):[0-5][0-9](:[0-5][0-9])?$' THEN RETURN TIMESTAMP(v_day, tm);
+  END IF;
+  RETURN NULL;
+END$$
+
 CREATE PROCEDURE Usp_Mobile_Get_Company_Deatils(IN CompanyID INT)
 BEGIN
   SELECT c.CompanyId_Pk AS CompanyId, c.CompanyName, c.Domain, c.TwilioNumber, c.BandWidth, c.DefaultQuoateTime,

@@ -4,24 +4,6 @@
 -- leaves out what the user's rules or the driver do not allow.
 DELIMITER $$
 
--- A date or date and time as the clients send it: 12/13/2026, 12/13/2026 9:30 AM,
--- 12/13/2026 09:30(:00), 2026-12-13 or 2026-12-13 09:30(:00). NULL when it is none of these
--- or no real date.
-CREATE FUNCTION PartyList_Date(d VARCHAR(50)) RETURNS DATETIME DETERMINISTIC
-BEGIN
-  DECLARE t VARCHAR(50) DEFAULT TRIM(COALESCE(d, ''));
-  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
-  IF t REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}$' THEN RETURN STR_TO_DATE(t, '%m/%d/%Y');
-  ELSEIF t REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4} [0-9]{1,2}:[0-9]{2} ?[AaPp][Mm]$' THEN RETURN STR_TO_DATE(REPLACE(t, ' ', ''), '%m/%d/%Y%h:%i%p');
-  ELSEIF t REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4} [0-9]{1,2}:[0-9]{2}$' THEN RETURN STR_TO_DATE(t, '%m/%d/%Y %H:%i');
-  ELSEIF t REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4} [0-9]{1,2}:[0-9]{2}:[0-9]{2}$' THEN RETURN STR_TO_DATE(t, '%m/%d/%Y %H:%i:%s');
-  ELSEIF t REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}$' THEN RETURN STR_TO_DATE(t, '%Y-%m-%d');
-  ELSEIF t REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}[ T][0-9]{1,2}:[0-9]{2}$' THEN RETURN STR_TO_DATE(REPLACE(t, 'T', ' '), '%Y-%m-%d %H:%i');
-  ELSEIF t REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}[ T][0-9]{1,2}:[0-9]{2}:[0-9]{2}$' THEN RETURN STR_TO_DATE(REPLACE(t, 'T', ' '), '%Y-%m-%d %H:%i:%s');
-  END IF;
-  RETURN NULL;
-END$$
-
 -- The open parties of the company: active, pending, and Gmap ones until the company's Gmap time
 -- (GMapSetting minutes) has passed. GetMyPickUps keeps the driver's own.
 CREATE PROCEDURE USP_Mobile_Get_All_Assignments(IN CompanyID INT, IN CompanyKey VARCHAR(100))
@@ -44,7 +26,7 @@ END$$
 CREATE PROCEDURE USP_Mobile_Get_All_Assignments_new(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN Type VARCHAR(30), IN BookingDate VARCHAR(50))
 BEGIN
   DECLARE v_valid INT DEFAULT (SELECT COUNT(*) FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey);
-  DECLARE v_day DATE DEFAULT DATE(PartyList_Date(BookingDate));
+  DECLARE v_day DATE DEFAULT DATE(Fn_ClientDate(BookingDate));
   DECLARE v_type VARCHAR(30) DEFAULT (SELECT CAST(t.PartyTypeId_Pk AS CHAR) FROM PartyType t
                                        WHERE CAST(t.PartyTypeId_Pk AS CHAR) = TRIM(Type) OR t.Name = TRIM(Type));
   SELECT v.*, v.PaymentName AS Name
@@ -71,8 +53,8 @@ END$$
 CREATE PROCEDURE USP_Mobile_Get_All_Assignments_BetweenDates(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN Type VARCHAR(30), IN FromDate VARCHAR(50), IN ToDate VARCHAR(50), IN FilterQry VARCHAR(1000))
 BEGIN
   DECLARE v_valid INT DEFAULT (SELECT COUNT(*) FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey);
-  DECLARE v_from DATETIME DEFAULT PartyList_Date(FromDate);
-  DECLARE v_to DATETIME DEFAULT PartyList_Date(ToDate);
+  DECLARE v_from DATETIME DEFAULT Fn_ClientDate(FromDate);
+  DECLARE v_to DATETIME DEFAULT Fn_ClientDate(ToDate);
   DECLARE v_type VARCHAR(30) DEFAULT (SELECT CAST(t.PartyTypeId_Pk AS CHAR) FROM PartyType t
                                        WHERE CAST(t.PartyTypeId_Pk AS CHAR) = TRIM(Type) OR t.Name = TRIM(Type));
   DECLARE v_words VARCHAR(1000) DEFAULT LOWER(REGEXP_REPLACE(TRIM(COALESCE(FilterQry, '')), '[[:space:],;|]+', ','));

@@ -4,30 +4,14 @@
 -- company key, 104 for a date that can't be read.
 DELIMITER $$
 
--- A date as the clients send it ('12/13/2026', '12/13/2026 2:30 PM', '2026-12-13 14:30', …);
--- NULL when it can't be read.
-CREATE FUNCTION Fn_FinishedList_Date(Value VARCHAR(50)) RETURNS DATETIME DETERMINISTIC
-BEGIN
-  DECLARE v_text VARCHAR(50) DEFAULT NULLIF(TRIM(Value), '');
-  DECLARE v_date DATETIME;
-  -- A format that doesn't fit raises an error under the strict mode; the next one is tried.
-  DECLARE CONTINUE HANDLER FOR SQLEXCEPTION BEGIN END;
-  SET v_date = STR_TO_DATE(v_text, '%m/%d/%Y %h:%i:%s %p');
-  IF v_date IS NULL THEN SET v_date = STR_TO_DATE(v_text, '%m/%d/%Y %h:%i %p'); END IF;
-  IF v_date IS NULL THEN SET v_date = STR_TO_DATE(v_text, '%m/%d/%Y %H:%i:%s'); END IF;
-  IF v_date IS NULL THEN SET v_date = STR_TO_DATE(v_text, '%Y-%m-%d %H:%i:%s'); END IF;
-  IF v_date IS NULL THEN SET v_date = STR_TO_DATE(v_text, '%Y-%m-%dT%H:%i:%s'); END IF;
-  RETURN v_date;
-END$$
-
 -- The company's picked-up (5), dropped-off (6) and cancelled (8) parties booked from FromDate
 -- to ToDate; a ToDate without a time (or at midnight) takes in its whole day. The callers keep
 -- the one state their list shows.
 CREATE PROCEDURE USP_Mobile_Get_CompletedCancelAllPickups_BetweenDate(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN FromDate VARCHAR(50), IN ToDate VARCHAR(50))
 BEGIN
   DECLARE v_valid INT DEFAULT (SELECT COUNT(*) FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey);
-  DECLARE v_from DATETIME DEFAULT Fn_FinishedList_Date(FromDate);
-  DECLARE v_to DATETIME DEFAULT Fn_FinishedList_Date(ToDate);
+  DECLARE v_from DATETIME DEFAULT Fn_ClientDate(FromDate);
+  DECLARE v_to DATETIME DEFAULT Fn_ClientDate(ToDate);
   IF TIME(v_to) = '00:00:00' THEN
     SET v_to = v_to + INTERVAL 1 DAY - INTERVAL 1 SECOND;
   END IF;
@@ -48,7 +32,7 @@ END$$
 CREATE PROCEDURE USP_Mobile_Get_Reservation_List_ByDate(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN BookingDate VARCHAR(50))
 BEGIN
   DECLARE v_valid INT DEFAULT (SELECT COUNT(*) FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey);
-  DECLARE v_day DATE DEFAULT DATE(Fn_FinishedList_Date(BookingDate));
+  DECLARE v_day DATE DEFAULT DATE(Fn_ClientDate(BookingDate));
   SELECT v.*, v.PaymentName AS Name FROM vw_Party v
     WHERE v_valid = 1 AND v.CompanyId_Fk = CompanyID AND v.Activity = 'CANCELLED'
       AND v.Booking_Date >= v_day AND v.Booking_Date < v_day + INTERVAL 1 DAY

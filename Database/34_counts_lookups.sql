@@ -45,8 +45,7 @@ END$$
 CREATE PROCEDURE USP_Mobile_Get_All_RecordManagement_Counts_ByDate(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN BookingDate VARCHAR(50))
 BEGIN
   DECLARE v_valid INT DEFAULT (SELECT COUNT(*) FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey);
-  DECLARE v_text VARCHAR(50) DEFAULT SUBSTRING_INDEX(TRIM(COALESCE(BookingDate, '')), ' ', 1);
-  DECLARE v_day DATE DEFAULT IF(v_text LIKE '%/%', STR_TO_DATE(v_text, '%m/%d/%Y'), STR_TO_DATE(v_text, '%Y-%m-%d'));
+  DECLARE v_day DATE DEFAULT DATE(Fn_ClientDate(BookingDate));
   SELECT v.PartyId_Pk, v.PartyType, v.ReserveTime, v.PartyTypeId_Fk, v.Status, v.Wait, v.AdultCount, v.ChildCount,
          v.QuotedWait, v.TimeWarn
     FROM vw_Party v

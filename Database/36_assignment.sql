@@ -43,16 +43,7 @@ END$$
 -- pending); 0 or none keeps them.
 CREATE PROCEDURE USP_Mobile_ActiveToConvertion(IN CompanyID INT, IN PartyId VARCHAR(4000), IN ModifiedBy VARCHAR(100), IN Status INT, IN CompanyKey VARCHAR(100), IN QuotedWait INT, IN commandType VARCHAR(30), IN PartyTypeId INT, IN BookingDate VARCHAR(50))
 BEGIN
-  DECLARE v_text VARCHAR(50) DEFAULT TRIM(REPLACE(COALESCE(BookingDate, ''), 'T', ' '));
-  DECLARE v_format VARCHAR(40) DEFAULT CONCAT(
-      CASE WHEN v_text REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN '%m/%d/%Y'
-           WHEN v_text REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN '%Y-%m-%d' END,
-      CASE WHEN v_text REGEXP ' [0-9]{1,2}:[0-9]{2}:[0-9]{2} [AaPp][Mm]$' THEN ' %h:%i:%s %p'
-           WHEN v_text REGEXP ' [0-9]{1,2}:[0-9]{2} [AaPp][Mm]$' THEN ' %h:%i %p'
-           WHEN v_text REGEXP ' [0-9]{1,2}:[0-9]{2}:[0-9]{2}$' THEN ' %H:%i:%s'
-           WHEN v_text REGEXP ' [0-9]{1,2}:[0-9]{2}$' THEN ' %H:%i'
-           ELSE '' END);
-  DECLARE v_date DATETIME DEFAULT IF(v_format IS NULL, NULL, STR_TO_DATE(v_text, v_format));
+  DECLARE v_date DATETIME DEFAULT Fn_ClientDate(BookingDate);
   IF NOT EXISTS (SELECT 1 FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey) THEN
     SELECT 103 AS respcode, 'Invalid company key' AS description;
   ELSEIF NOT EXISTS (SELECT 1 FROM Party p WHERE p.CompanyId_Fk = CompanyID AND FIND_IN_SET(p.PartyId_Pk, REPLACE(PartyId, ' ', ''))) THEN

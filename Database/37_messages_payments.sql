@@ -27,14 +27,6 @@ CREATE TABLE FilterLookUp (
 
 DELIMITER $$
 
--- STR_TO_DATE that answers NULL, not an error, for text in another format or an impossible date,
--- so a procedure can try the formats clients send one after another.
-CREATE FUNCTION Try_Str_To_Date(Value VARCHAR(50), Format VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
-BEGIN
-  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
-  RETURN STR_TO_DATE(Value, Format);
-END$$
-
 -- The messages logged for one party of the company, oldest first, each row with respcode and
 -- description; 117 when there are none.
 CREATE PROCEDURE USP_Mobile_Party_Messages(IN CompanyID INT, IN CompanyKey VARCHAR(100), IN PartyId INT)
@@ -140,12 +132,8 @@ END$$
 -- month/day/year or year-month-day, with or without a time.
 CREATE PROCEDURE USP_GET_Transactions_BetweenDates(IN CompanyID INT, IN FromDate VARCHAR(50), IN ToDate VARCHAR(50))
 BEGIN
-  DECLARE v_from_text VARCHAR(50) DEFAULT NULLIF(TRIM(REPLACE(COALESCE(FromDate, ''), '|', ' ')), '');
-  DECLARE v_to_text VARCHAR(50) DEFAULT NULLIF(TRIM(REPLACE(COALESCE(ToDate, ''), '|', ' ')), '');
-  DECLARE v_from DATETIME DEFAULT COALESCE(Try_Str_To_Date(v_from_text, '%m/%d/%Y %h:%i:%s %p'), Try_Str_To_Date(v_from_text, '%m/%d/%Y %h:%i %p'),
-                                           Try_Str_To_Date(v_from_text, '%m/%d/%Y %H:%i:%s'), Try_Str_To_Date(v_from_text, '%Y-%m-%d %H:%i:%s'));
-  DECLARE v_to DATETIME DEFAULT COALESCE(Try_Str_To_Date(v_to_text, '%m/%d/%Y %h:%i:%s %p'), Try_Str_To_Date(v_to_text, '%m/%d/%Y %h:%i %p'),
-                                         Try_Str_To_Date(v_to_text, '%m/%d/%Y %H:%i:%s'), Try_Str_To_Date(v_to_text, '%Y-%m-%d %H:%i:%s'));
+  DECLARE v_from DATETIME DEFAULT Fn_ClientDate(FromDate);
+  DECLARE v_to DATETIME DEFAULT Fn_ClientDate(ToDate);
   IF TIME(v_to) = '00:00:00' THEN
     SET v_to = v_to + INTERVAL 1 DAY - INTERVAL 1 SECOND;
   END IF;
@@ -165,9 +153,8 @@ CREATE PROCEDURE USP_BulkUpdate_Reservations(IN CompanyId INT, IN PartyIds VARCH
 BEGIN
   DECLARE v_date_text VARCHAR(50) DEFAULT NULLIF(TRIM(COALESCE(ReservationDate, '')), '');
   DECLARE v_time_text VARCHAR(30) DEFAULT NULLIF(TRIM(COALESCE(ReservationTime, '')), '');
-  DECLARE v_date DATE DEFAULT DATE(COALESCE(Try_Str_To_Date(v_date_text, '%m/%d/%Y %h:%i:%s %p'), Try_Str_To_Date(v_date_text, '%m/%d/%Y %h:%i %p'),
-                                            Try_Str_To_Date(v_date_text, '%Y-%m-%d %H:%i:%s')));
-  DECLARE v_time TIME DEFAULT TIME(COALESCE(Try_Str_To_Date(v_time_text, '%h:%i:%s %p'), Try_Str_To_Date(v_time_text, '%h:%i %p'), Try_Str_To_Date(v_time_text, '%H:%i:%s')));
+  DECLARE v_date DATE DEFAULT DATE(Fn_ClientDate(v_date_text));
+  DECLARE v_time TIME DEFAULT TIME(Fn_ClientDate(CONCAT('2000-01-01 ', v_time_text)));
   DECLARE v_from INT DEFAULT IF(TRIM(COALESCE(PickupLocation, '')) REGEXP '^[0-9]{1,9}$', CAST(TRIM(PickupLocation) AS SIGNED), NULL);
   DECLARE v_to INT DEFAULT IF(TRIM(COALESCE(DrpOffLocation, '')) REGEXP '^[0-9]{1,9}$', CAST(TRIM(DrpOffLocation) AS SIGNED), NULL);
   DECLARE v_driver INT DEFAULT IF(TRIM(COALESCE(Driver, '')) REGEXP '^-?[0-9]{1,9}$', CAST(TRIM(Driver) AS SIGNED), NULL);

@@ -167,27 +167,6 @@ SELECT p.ParkingPermitId_Pk AS ParkingPermitId, p.ParkingPermitId_Pk, p.CompanyI
   LEFT JOIN ParkingLot l ON l.ParkingLotId_Pk = p.ParkingLotId_Fk
   LEFT JOIN PartyStatus ps ON ps.StatusId_Pk = p.Status;
 
--- A date as the apps send it ('12/13/2026 10:00 AM', '12/13/2026 22:00', '12/13/2026',
--- '2026-12-13 22:00:00', '2026-12-13'), or NULL. Made without strict mode, so that a text that is
--- not in one of the formats tried gives NULL instead of an error.
-SET @parking_sql_mode = @@sql_mode;
-SET sql_mode = '';
-DELIMITER $$
-CREATE FUNCTION Parking_Date(Value VARCHAR(50)) RETURNS DATETIME DETERMINISTIC
-BEGIN
-  DECLARE v VARCHAR(50) DEFAULT TRIM(REPLACE(Value, 'T', ' '));
-  IF v IS NULL OR v = '' THEN
-    RETURN NULL;
-  ELSEIF v REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN
-    RETURN COALESCE(STR_TO_DATE(v, '%m/%d/%Y %h:%i:%s %p'), STR_TO_DATE(v, '%m/%d/%Y %h:%i %p'),
-                    STR_TO_DATE(v, '%m/%d/%Y %H:%i:%s'), STR_TO_DATE(v, '%m/%d/%Y %H:%i'), STR_TO_DATE(v, '%m/%d/%Y'));
-  ELSEIF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN
-    RETURN COALESCE(STR_TO_DATE(v, '%Y-%m-%d %H:%i:%s'), STR_TO_DATE(v, '%Y-%m-%d %H:%i'), STR_TO_DATE(v, '%Y-%m-%d'));
-  END IF;
-  RETURN NULL;
-END$$
-DELIMITER ;
-SET sql_mode = @parking_sql_mode;
 DELIMITER $$
 
 -- The company's permits between two dates, then respcode. CommandType CHECKIN takes the permits
@@ -201,8 +180,8 @@ BEGIN
   DECLARE v_end DATETIME;
   DECLARE v_type VARCHAR(30) DEFAULT UPPER(COALESCE(CommandType, ''));
   DECLARE v_statuses VARCHAR(500) DEFAULT REPLACE(COALESCE(FilterQry, ''), ' ', '');
-  SET v_start = Parking_Date(StartDate);
-  SET v_end = Parking_Date(EndDate);
+  SET v_start = Fn_ClientDate(StartDate);
+  SET v_end = Fn_ClientDate(EndDate);
   IF LOCATE(':', COALESCE(EndDate, '')) = 0 THEN
     SET v_end = v_end + INTERVAL 1 DAY - INTERVAL 1 SECOND;
   END IF;
@@ -300,8 +279,8 @@ BEGIN
   DECLARE v_lot INT;
   DECLARE v_from DATETIME;
   DECLARE v_to DATETIME;
-  SET v_from = Parking_Date(fromDate);
-  SET v_to = Parking_Date(ToDate);
+  SET v_from = Fn_ClientDate(fromDate);
+  SET v_to = Fn_ClientDate(ToDate);
   SET v_type = (SELECT t.ParkingTypeId_Pk FROM ParkingType t WHERE t.CompanyId_Fk = CompanyID AND t.ParkingTypeId_Pk = ParkingTypeId);
   SET v_lot = (SELECT l.ParkingLotId_Pk FROM ParkingLot l WHERE l.CompanyId_Fk = CompanyID AND l.ParkingLotId_Pk = ParkingLocId);
   IF NOT EXISTS (SELECT 1 FROM Company c WHERE c.CompanyId_Pk = CompanyID AND c.CompanyKey = CompanyKey) THEN
