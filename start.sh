@@ -45,7 +45,9 @@ nohup dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port "$sql_port" 
 echo $! > run/sqlserver.pid
 
 export MONO_IOMAP=all
-nohup fastcgi-mono-server4 /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:$fastcgi_port \
+# A copy of the host's exe, so that Mono reads host/'s config beside it.
+cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe host/fastcgi-mono-server4.exe.config run/
+nohup mono run/fastcgi-mono-server4.exe /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:$fastcgi_port \
     > run/fastcgi.log 2>&1 &
 echo $! > run/fastcgi.pid
 nginx -p "$top/" -c host/nginx.conf

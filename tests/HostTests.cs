@@ -27,6 +27,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUnreadableNumberFailsAloneAndTheHostStaysUp()
+        {
+            Http.Send("/AllAssignments/AllAssignments.svc/GetFromToLocations?CompanyId=&DeviceType=Android&Key=x");
+
+            var result = Http.Get<ParkingvechileColors>("/AllAssignments/AllAssignments.svc/GetvehicleColors?key=x");
+
+            Assert.Equal("1", result.ResposeCode);
+        }
+
+        [Fact]
         public void UserAccountServiceRefusesAnUnknownCompanyKey()
         {
             var result = Http.Get<UserAccountResult>("/UserAccount/UserAccount.svc/UserLogin?UserName=ann&Password=secret&Longitude=0&Latitude=0&DeviceType=Android&Key=no-such-key&DeviceToken=");

@@ -20,6 +20,11 @@ namespace Tests
             return Read<T>(Client.GetAsync(BaseUrl + path).Result);
         }
 
+        public static void Send(string path)
+        {
+            Client.GetAsync(BaseUrl + path).Result.Dispose();
+        }
+
         public static T Post<T>(string path, object body)
         {
             var stream = new MemoryStream();
