@@ -166,6 +166,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AllAssignmentsBetweenDateAndByTimeKeepTheUsersRulesWithAPlace()
+        {
+            var f = new Fleet();
+            string today = Fleet.Day(DateTime.Today);
+
+            var byRoute = service.AllAssignmentsBetweenDate(today, today, "FT", "Hot", "", f.Company.ToString(), f.Bob.ToString(), "", "Android", "Active", f.Key);
+            var byTime = service.AllAssignmentsBetweenDateByTime(today, today, "T", "Hot", "", f.Company.ToString(), f.Bob.ToString(), "", "Android", "Active", f.Key);
+            var dispatcher = service.AllAssignmentsBetweenDate(today, today, "FT", "Hot", "", f.Company.ToString(), f.Dispatcher.ToString(), "", "Android", "Active", f.Key);
+
+            Assert.Equal(new[] { f.Unassigned }, Fleet.Ids(byRoute.data));
+            Assert.Equal(new[] { f.Unassigned }, Fleet.Ids(byTime.data.PartyTime.SelectMany(t => t.Parties).SelectMany(l => l.PartiesList)));
+            Assert.Equal(Fleet.Ids(f.Unassigned, f.AnnOpen), Fleet.Ids(dispatcher.data));
+        }
+
+        [Fact]
         public void AllAssignmentsBetweenDateByTimeOneKeepsTheUsersRulesWithAPlace()
         {
             var f = new Fleet();

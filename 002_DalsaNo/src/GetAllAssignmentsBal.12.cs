@@ -112,8 +112,8 @@ namespace DalsaNo
                             if (FromId != "" && ToId != "")
                             {
                                 // Each filter branch sets RowFilter directly. The
-                                // driver-permission block below also assigns RowFilter, so
-                                // whatever it sets replaces this location filter.
+                                // driver-permission block below assigns RowFilter too, so this
+                                // location filter is kept aside and joined back on after it.
                                 dataView.RowFilter = "[LocFrom] LIKE '%" + fromFilter + "%' and [LocTo] LIKE '%" + toFilter + "%'";
                             }
                             else if (FromId != "" && ToId == "")
@@ -124,6 +124,7 @@ namespace DalsaNo
                             {
                                 dataView.RowFilter = "[LocTo] LIKE '%" + toFilter + "%'";
                             }
+                            string placeFilter = dataView.RowFilter;
 
                             if (dataView != null)
                                 if (!_seeAssigned && !_seeUnassigned && !_seeOthers)//All are false
@@ -160,6 +161,7 @@ namespace DalsaNo
                                     // unassigned ones.
                                     dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + "-1";
                                 }
+                            if (dataView != null && placeFilter != "" && dataView.RowFilter != placeFilter) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, placeFilter);
                             if (dataView != null)
                             {
                                 // ToTable copies the rows that pass the filter into a new table,

@@ -109,6 +109,7 @@ namespace DalsaNo
                                 ViewObj.RowFilter = "[LocTo] LIKE '%" + EscapeFilterValue(ToId) + "%'";
 
                             }
+                            string placeFilter = ViewObj.RowFilter;
 
                             if (ViewObj != null)
                                 if (!seeAssigned && !seeUnassigned && !seeOthers)
@@ -140,6 +141,7 @@ namespace DalsaNo
                                     ViewObj.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                                 }
 
+                            if (ViewObj != null && placeFilter != "" && ViewObj.RowFilter != placeFilter) ViewObj.RowFilter = AppendRowFilter(ViewObj.RowFilter, placeFilter);
                             if (ViewObj != null)
                             {
                                 ViewObj.Sort = "Booking_Date ASC";
