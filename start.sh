@@ -26,6 +26,8 @@ stop
 
 # MariaDB, with a fresh database loaded from Database/.
 mariadb-admin -uroot status >/dev/null 2>&1 || service mariadb start >/dev/null
+# The time zones, for a reservation's wait in its company's own time.
+mariadb-tzinfo-to-sql /usr/share/zoneinfo 2>/dev/null | mariadb -uroot mysql
 mariadb -uroot <<SQL
 DROP DATABASE IF EXISTS $database;
 CREATE DATABASE $database CHARACTER SET utf8mb4;

@@ -1,6 +1,7 @@
 -- vw_Party: one row per party in the shape the party lists read, with its driver, places,
 -- payment option and times worked out. Wait is in minutes: for a reservation (12) the time left
--- until it, negative when late; for a dispatch party (11) the time it has waited.
+-- until it in the company's own time (its Identifier), negative when late; for a dispatch party
+-- (11) the time it has waited.
 -- timeDisappearfromGmap is the minutes since a party went to Gmap.
 CREATE VIEW vw_Party AS
 SELECT p.PartyId_Pk, p.CompanyId_Fk, p.PartyTypeId_Fk, pt.Name AS PartyType, p.Code, p.CommonId,
@@ -21,11 +22,11 @@ SELECT p.PartyId_Pk, p.CompanyId_Fk, p.PartyTypeId_Fk, pt.Name AS PartyType, p.C
        DATE_FORMAT(p.Booking_Date, '%p') AS Reserve_day_format,
        DATE_FORMAT(p.Booking_Date, '%m/%d/%Y %l:%i %p') AS ReservationDateTime,
        p.QuotedWait,
-       CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, NOW(), p.Booking_Date)
+       CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, CONVERT_TZ(UTC_TIMESTAMP(), 'UTC', c.Identifier), p.Booking_Date)
             ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END AS Wait,
-       CONCAT(ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, NOW(), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) DIV 1440, 'D ',
-              ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, NOW(), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) MOD 1440 DIV 60, 'H ',
-              ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, NOW(), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) MOD 60, 'M') AS WaitDHM,
+       CONCAT(ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, CONVERT_TZ(UTC_TIMESTAMP(), 'UTC', c.Identifier), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) DIV 1440, 'D ',
+              ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, CONVERT_TZ(UTC_TIMESTAMP(), 'UTC', c.Identifier), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) MOD 1440 DIV 60, 'H ',
+              ABS(CASE p.PartyTypeId_Fk WHEN 12 THEN TIMESTAMPDIFF(MINUTE, CONVERT_TZ(UTC_TIMESTAMP(), 'UTC', c.Identifier), p.Booking_Date) ELSE TIMESTAMPDIFF(MINUTE, p.CreatedDate, NOW()) END) MOD 60, 'M') AS WaitDHM,
        c.TimeWarn,
        CASE WHEN p.Status = 24 THEN TIMESTAMPDIFF(MINUTE, p.GmapTime, NOW()) END AS timeDisappearfromGmap,
        p.FromId, p.ToId,

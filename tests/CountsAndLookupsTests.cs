@@ -79,6 +79,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AReservationsWaitIsMeasuredInTheCompanysTime()
+        {
+            int company = Db.NewCompany(out string key);
+            int a = Db.NewPlace(company, "Hotel"), b = Db.NewPlace(company, "Airport");
+            DateTime now = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "America/New_York");
+            int late = Db.NewParty(company, "R1", a, b, 7, -1, 12, now.AddMinutes(-30));
+            int ahead = Db.NewParty(company, "R2", a, b, 7, -1, 12, now.AddMinutes(90));
+
+            var list = service.AllAssignmentsDashboard(company, "0", "Android", key).data.PartiesList;
+
+            Assert.Equal(new[] { late, ahead }, list.Select(p => p.PartyId_Pk));
+            Assert.Equal("overdue", list[0].WaitingColor);
+            Assert.NotEqual("overdue", list[1].WaitingColor);
+            Assert.InRange(list[1].Wait.Value, 88, 90);
+        }
+
+        [Fact]
         public void DashboardLeavesOutFinishedAndLongGoneGmapParties()
         {
             int company = Db.NewCompany(out string key);
