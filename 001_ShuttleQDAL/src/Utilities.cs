@@ -59,7 +59,7 @@ namespace ShuttleQDAL
     }
 
     ///<summary>
-    /// Executes a table-direct command and returns a Dataset filled with the results.
+    /// Reads the whole of a table and returns a Dataset filled with the results.
     /// </summary>
     /// <param name="commandText">Table to be read</param>
     /// <returns>Dataset filled with results from the command</returns>
@@ -75,8 +75,8 @@ namespace ShuttleQDAL
       SqlCommand command = new SqlCommand
       {
         Connection = connection,
-        CommandType = CommandType.TableDirect,
-        CommandText = commandText
+        CommandType = CommandType.Text,
+        CommandText = "SELECT * FROM " + commandText
       };
       foreach (DictionaryEntry param in htParameters)
       {
