@@ -413,6 +413,7 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(e, methodName, serviceName);
                 responsexml = Helper.ErrorXml(e.Message, serviceName);
+                party = new PartiesResult();
             }
             return party;
         }
