@@ -70,7 +70,7 @@ namespace DalsaNo
 
             DataSet Ds = new DataSet();
 
-            dt1 = dsTest.Tables[0];
+            dt1 = dv.ToTable();
 
             // Rows for this driver are grouped by DriverName, and each group is ordered by
             // PartyId_Pk. The output order is group order, then ascending party id within each
@@ -400,7 +400,7 @@ namespace DalsaNo
 
             DataSet Ds = new DataSet();
 
-            dt1 = dsTest.Tables[0];
+            dt1 = dv.ToTable();
 
             // In the time grouping, rows are grouped by the ReserveTime value, and each group is
             // ordered by PartyId_Pk.
@@ -688,7 +688,7 @@ namespace DalsaNo
 
             DataSet Ds = new DataSet();
 
-            dt1 = dsTest.Tables[0];
+            dt1 = dv.ToTable();
 
             // The default grouping is by the LocFromTo route, with each group ordered by
             // PartyId_Pk.
