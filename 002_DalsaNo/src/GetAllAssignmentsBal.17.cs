@@ -17,7 +17,7 @@ namespace DalsaNo
         /// Builds one driver's party list for a company. "setting" picks the grouping: "bydriver"
         /// groups by driver name, "bytime" by reservation time, and any other value (including
         /// null) by the LocFromTo route key. The match is exact and case-sensitive. Any exception
-        /// is logged and the partly filled result is returned rather than rethrown.
+        /// is logged and an empty result is returned rather than rethrown.
         /// </summary>
         public PartiesResult GetMyDropOffs(string companyId, string driverId, string deviceType, string setting,string key)
         {
@@ -974,9 +974,10 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                // Logs the failure under this method's name. Whatever ResposeCode, Description and
-                // data were set before the failure stay on the returned result.
+                // Logs the failure under this method's name. Anything set on the result before the
+                // failure is dropped, so no success code is returned with partial data.
                 ExceptionBAL.Exception(ex, Method, ExLogPath);
+                result = new PartiesResult();
                 // The error XML is built into strOutPut, which is not part of the returned result.
                 strOutPut = Helper.ErrorXml(ex.Message, ExMethod);
             }
