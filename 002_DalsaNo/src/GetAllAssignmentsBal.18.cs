@@ -291,7 +291,7 @@ namespace DalsaNo
                                     {
                                         ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
                                         _datalocation.LocFromTo = _PList.Name;
-                                        PartyList = _dLocation.Where(j => j.DriverName == _datalocation.LocFromTo).ToList<ShuttleQEntities.Parties>();
+                                        PartyList = _dLocation.Where(j => j.DriverName == (_datalocation.LocFromTo ?? "")).ToList<ShuttleQEntities.Parties>();
                                         // PartyCount and Cmpcount are overwritten for every
                                         // bucket, so after the loop they reflect only the last
                                         // bucket.
