@@ -87,6 +87,7 @@ namespace Tests
             Assert.Equal("103", service.UpdatePartyPaymentStatus("57", "PS2", company.ToString(), "", "Android", "desk", "wrong-key").ResposeCode);
             Assert.Null(service.UpdatePartyPaymentStatus("57", "NO-SUCH", company.ToString(), "", "Android", "desk", key).ResposeCode);
             Assert.Equal(58, Convert.ToInt32(Db.Scalar("SELECT PaymentOption FROM Party WHERE PartyId_Pk = @p0", party)));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM PaymentTransactionHistory WHERE PartyId_Fk = @p0", party) + Count("SELECT COUNT(*) FROM PartyHistory WHERE PartyId_Fk = @p0", party));
         }
 
         static StripePaymentDetails Card()

@@ -237,6 +237,12 @@ namespace DalsaNo
                 DataSet dsPaymentInfo = dal.PartyInfoByCode(companyId, uniqueCode, key);
                 string Status = dsPaymentInfo.Tables[0].Rows[0]["Status"].ToString();
                 ds = dal.UpdatePartyPaymentStatus(paymentOption, uniqueCode, Status, AccountNumber, companyId, UserName, dsPaymentInfo.Tables[0].Rows[0]["AddlGratuiaty"].ToString(),key);
+                if (ds.Tables["Table"].Rows[i]["respcode"].ToString() != "1")
+                {
+                    response.ResposeCode = ds.Tables["Table"].Rows[i]["respcode"].ToString();
+                    response.Description = ds.Tables["Table"].Rows[i]["description"].ToString();
+                    return response;
+                }
                 string PaymentType = paymentOption == "56" ? "Credit" : paymentOption == "55" ? "Account" : paymentOption == "57" ? "Cash" : "Collect@Pickup";
                 string PartyType = dsPaymentInfo.Tables[0].Rows[0]["PartyTypeId_Fk"].ToString() == "12" ? "R" : "D";
                 dal.InsertPaymentTransactionHistory(Convert.ToInt32(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString()), UserName, PartyType, PaymentType, Convert.ToInt32(companyId), AccountNumber
@@ -343,6 +349,8 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(e, className, guid);
                 errorXml = Helper.ErrorXml(e.Message, guid);
+                response.ResposeCode = "101";
+                response.Description = e.Message;
             }
             return response;
         }
