@@ -107,7 +107,7 @@ namespace DalsaNo
                             // The setting is pasted into the expression as text, so it must format
                             // as a number the DataView expression parser accepts.
                             if (dv != null)
-                                dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString();
+                                dv.RowFilter = "(Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString() + ")";
                             // When all three rights are set, none of these branches matches and
                             // the view keeps only the status and map-time filter set just above.
                             // When none is set, the view is dropped and the result falls to code
@@ -118,27 +118,27 @@ namespace DalsaNo
                             }
                             else if (!_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk<>" + Userid + " and DriverId_Fk<>-1";
+                                dv.RowFilter += " and (DriverId_Fk<>" + Userid + " and DriverId_Fk<>-1)";
                             }
                             else if (!_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk=-1";
+                                dv.RowFilter += " and (DriverId_Fk=-1)";
                             }
                             else if (!_seeAssigned && _seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk<>" + Userid;
+                                dv.RowFilter += " and (DriverId_Fk<>" + Userid + ")";
                             }
                             else if (_seeAssigned && !_seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk=" + Userid;
+                                dv.RowFilter += " and (DriverId_Fk=" + Userid + ")";
                             }
                             else if (_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk<>-1";
+                                dv.RowFilter += " and (DriverId_Fk<>-1)";
                             }
                             else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
+                                dv.RowFilter += " and (DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1 + ")";
                             }
                             if (dv != null) _dss2.Tables.Add(dv.ToTable());
                             if (dv != null && _dss2.Tables[0].Rows.Count > 0)
@@ -218,9 +218,9 @@ namespace DalsaNo
                                                 _dataparty.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
                                                 // This is the total charge less the added gratuity.
                                                 // For example, 50.00 - 5.00 = 45.00. This line
-                                                // converts AddlGratuiaty directly, without the
-                                                // empty-string check used on the line above.
-                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
+                                                // uses the AddlGratuiaty value read above, where an
+                                                // empty value already reads as zero.
+                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - _dataparty.AddlGratuiaty);
                                                 _dataparty.Status = Convert.ToInt32(dataRow["Status"].ToString());
                                                 _dataparty.Wait = Convert.ToInt32(dataRow["Wait"]);
                                                 // An empty QuotedWait is treated as 0. Wait, party
@@ -344,7 +344,7 @@ namespace DalsaNo
                                                     LocationFrom _datalocation = new LocationFrom();
                                                     _datalocation.LocFromTo = items.Name;
 
-                                                    _partylocfromto = (lstparty.Where(j => j.DriverName == _datalocation.LocFromTo)).ToList();
+                                                    _partylocfromto = (lstparty.Where(j => j.DriverName == (_datalocation.LocFromTo ?? ""))).ToList();
                                                     _locsessize = _partylocfromto.Count();
                                                     _locsize = _partylocfromto.Sum(kk => kk.Size).ToString();
 
@@ -544,6 +544,7 @@ namespace DalsaNo
                             {
                                 dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
                             }
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString());
                             // Sorting the view before copying makes first-seen reserve times
                             // follow booking order. The header list below is not sorted again, so
                             // it keeps that order.
@@ -619,7 +620,7 @@ namespace DalsaNo
                                                 _dataparty.Gratuiaty = Convert.ToDouble(dataRow["Gratuiaty"]);
                                                 _dataparty.AddlGratuiaty = Convert.ToDouble(dataRow["AddlGratuiaty"].ToString() == "" ? "0" : dataRow["AddlGratuiaty"].ToString());
                                                 _dataparty.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
-                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
+                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - _dataparty.AddlGratuiaty);
                                                 _dataparty.Status = Convert.ToInt32(dataRow["Status"].ToString());
                                                 _dataparty.Wait = Convert.ToInt32(dataRow["Wait"]);
                                                 _dataparty.WaitingColor = Getwaitingcolor((Convert.ToInt32(dataRow["Wait"])), (Convert.ToInt32(dataRow["PartyTypeId_Fk"])), Convert.ToInt32(dataRow["QuotedWait"].ToString() == "" ? "0" : dataRow["QuotedWait"].ToString()), Convert.ToInt32(dataRow["TimeWarn"]));
@@ -897,6 +898,7 @@ namespace DalsaNo
                             {
                                 dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
                             }
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString());
                             if (dv != null) _dss2.Tables.Add(dv.ToTable());
                             if (dv != null && _dss2.Tables[0].Rows.Count > 0)
                             {
@@ -966,7 +968,7 @@ namespace DalsaNo
                                                 _dataparty.Gratuiaty = Convert.ToDouble(dataRow["Gratuiaty"]);
                                                 _dataparty.AddlGratuiaty = Convert.ToDouble(dataRow["AddlGratuiaty"].ToString() == "" ? "0" : dataRow["AddlGratuiaty"].ToString());
                                                 _dataparty.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
-                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
+                                                _dataparty.TotalChargeWithOutAddlGratuity = (Convert.ToDouble(dataRow["TotalCharge"]) - _dataparty.AddlGratuiaty);
                                                 _dataparty.Status = Convert.ToInt32(dataRow["Status"].ToString());
                                                 _dataparty.Wait = Convert.ToInt32(dataRow["Wait"]);
                                                 _dataparty.WaitingColor = Getwaitingcolor((Convert.ToInt32(dataRow["Wait"])), (Convert.ToInt32(dataRow["PartyTypeId_Fk"])), (Convert.ToInt32(dataRow["QuotedWait"].ToString() == "" ? "0" : dataRow["QuotedWait"].ToString())), Convert.ToInt32(dataRow["TimeWarn"]));
