@@ -96,6 +96,11 @@ namespace Tests
             Assert.Equal(5, Get("Status", a));
             Assert.NotNull(Get("PickedupTime", a));
             Assert.Equal(2L, Count("SELECT COUNT(*) FROM DriverHistory WHERE UserId_Fk = @p0 AND PartyId_Fk = @p1", dan, a));
+
+            var refused = service.ChangeAssignedDriver(Items(Item(a, dan, 5)), C, "Android", "wrong-key", "disp", dan.ToString(), "", "dropoff", "0", "0");
+
+            Assert.Equal("103", refused.ResposeCode);
+            Assert.Equal(5, Get("Status", a));
         }
 
         [Fact]
@@ -111,6 +116,14 @@ namespace Tests
             Assert.Equal(6, Get("Status", a));
             Assert.Equal(6, Get("Status", b));
             Assert.NotNull(Get("DroppedOffTime", b));
+
+            int free = Party("free"), held = Party("held", driver: eve);
+            var mixed = service.KeepAssignedDriver(Items(Item(free), Item(held, eve)), C, "Android", key, "disp", dan.ToString(), "", "pickup", "0", "0");
+
+            Assert.Equal("1", mixed.ResposeCode);
+            Assert.Equal(dan, Get("DriverId_Fk", free));
+            Assert.Equal(eve, Get("DriverId_Fk", held));
+            Assert.Equal(5, Get("Status", held));
         }
 
         [Fact]

@@ -481,8 +481,8 @@ namespace DalsaNo
         }
 
         /// <summary>
-        /// Cancels without refund. The guest notification and history do not depend on the returned
-        /// respcode.
+        /// Cancels without refund. The guest notification is sent only when respcode is "1". The
+        /// history does not depend on the returned respcode.
         /// </summary>
         public PartyCancelResult PartyCancel(List<Parties> item, string companyId, string deviceType, string key, string userName)
         {
@@ -498,11 +498,11 @@ namespace DalsaNo
             {
                 string partyIds = KeyValues("PartyId_Pk", item);
                 result = dal.PartyCancel(partyIds, companyId, deviceType, key, userName);
-                // Sent before the database result is read, so guests are notified even when the
-                // cancel is refused.
-                SendCancelNotificationForGuest(partyIds, "");
                 string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
                 string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                // Guests are notified only when the cancel is accepted.
+                if (rspcode == "1")
+                    SendCancelNotificationForGuest(partyIds, "");
                 CrearePartyHistory(partyIds, "Party Cancelled without Refund is done by " + userName + " From " + deviceType + "Mobile", userName, Convert.ToInt32(companyId));
 
                 Response.ResposeCode = rspcode;
@@ -565,8 +565,15 @@ namespace DalsaNo
                     result1 = dal.UpdatePartyStatus(key, driverId, type, partyIds, userName, "6");
                     CreateDriverHistory(Convert.ToInt32(driverId), "Dropped Off", userName, Convert.ToInt32(companyId), key, partyIds, longitude, latitude, devicetocken);
 
-                    Response.ResposeCode = "1";
-                    Response.Description = "Success";
+                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
+                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    if (rspcode == "1")
+                    {
+                        rspcode = result1.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
+                        desc = result1.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    }
+                    Response.ResposeCode = rspcode;
+                    Response.Description = desc;
                 }
             }
             catch (Exception e)
@@ -621,11 +628,12 @@ namespace DalsaNo
                         }
                         else
                         {
-                            // Assigns and updates the whole batch, not just this party. It runs
-                            // again for each party without a driver and can override the kept
-                            // drivers from earlier iterations.
-                            rd = AssignDriver(item, partyIds, driverId, companyId, key, userName, deviceTocken);
-                            result = dal.UpdatePartyStatus(key, driverId, type, partyIds, userName, "5");
+                            // Assigns and updates only this party, so the kept drivers of the
+                            // other parties stay as they are.
+                            var single = item.Where(jj => jj.PartyId == p.PartyId).ToList();
+                            string singleId = KeyValues("PartyId_Pk", single);
+                            rd = AssignDriver(single, singleId, driverId, companyId, key, userName, deviceTocken);
+                            result = dal.UpdatePartyStatus(key, driverId, type, singleId, userName, "5");
                             CrearePartyHistory(partyIds, "Party pickup is done by " + userName + " From " + deviceType + "Mobile", userName, Convert.ToInt32(companyId));
                             CreateDriverHistory(Convert.ToInt32(driverId), "Picked up", userName, Convert.ToInt32(companyId), key, partyIds, longitude, latitude, deviceTocken);
                         }
@@ -649,8 +657,10 @@ namespace DalsaNo
                         }
                         else
                         {
-                            rd = AssignDriver(item, partyIds, driverId, companyId, key, userName, deviceTocken);
-                            result = dal.UpdatePartyStatus(key, driverId, type, partyIds, userName, "6");
+                            var single = item.Where(jj => jj.PartyId == p.PartyId).ToList();
+                            string singleId = KeyValues("PartyId_Pk", single);
+                            rd = AssignDriver(single, singleId, driverId, companyId, key, userName, deviceTocken);
+                            result = dal.UpdatePartyStatus(key, driverId, type, singleId, userName, "6");
                             CreateDriverHistory(Convert.ToInt32(driverId), "Dropped Off", userName, Convert.ToInt32(companyId), key, partyIds, longitude, latitude, deviceTocken);
                         }
                     }
