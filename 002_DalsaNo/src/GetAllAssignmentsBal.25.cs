@@ -227,10 +227,10 @@ namespace DalsaNo
                                             party.Gratuiaty = Convert.ToDouble(item["Gratuiaty"]);
                                             party.AddlGratuiaty = Convert.ToDouble(item["AddlGratuiaty"].ToString() == "" ? "0" : item["AddlGratuiaty"].ToString());
                                             party.TotalCharge = Convert.ToDouble(item["TotalCharge"]);
-                                            // This reads AddlGratuiaty directly, without the
-                                            // empty-string guard used on the line above. For
+                                            // This uses the AddlGratuiaty value read with the
+                                            // empty-string guard above. For
                                             // example, TotalCharge 50 and AddlGratuiaty 5 give 45.
-                                            party.TotalChargeWithOutAddlGratuity = Convert.ToDouble(item["TotalCharge"]) - Convert.ToDouble(item["AddlGratuiaty"]);
+                                            party.TotalChargeWithOutAddlGratuity = party.TotalCharge - party.AddlGratuiaty;
                                             party.Status = Convert.ToInt32(item["Status"].ToString());
                                             party.Wait = Convert.ToInt32(item["Wait"]);
                                             // An empty QuotedWait is passed as 0. Wait,
