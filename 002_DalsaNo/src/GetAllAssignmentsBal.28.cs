@@ -60,7 +60,7 @@ namespace DalsaNo
                         view.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + gmapDateTime.ToString();
                     DataTable table1 = new DataTable();
                     DataSet dsNew = new DataSet();
-                    table1 = results.Tables[0];
+                    table1 = view.ToTable();
                     // One group per distinct ReserveTime among this driver's rows, with the rows
                     // of each group ordered by PartyId_Pk. Field<int> throws if DriverId_Fk is
                     // null in any row.
@@ -85,7 +85,7 @@ namespace DalsaNo
 
                         // These are distinct (ReserveTime, LocFromTo) pairs for this driver.
                         // Anonymous types compare by value, so Distinct removes repeated pairs.
-                        var time_loc = results.Tables[0].AsEnumerable().Where(j => j.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId)).Select(dataRow => new
+                        var time_loc = table1.AsEnumerable().Where(j => j.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId)).Select(dataRow => new
                         {
                             ReserveTime = dataRow.Field<string>("ReserveTime"),
                             LocFromTo = dataRow.Field<string>("LocFromTo"),
