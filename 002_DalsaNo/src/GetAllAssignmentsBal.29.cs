@@ -297,7 +297,7 @@ namespace DalsaNo
                         }
                         fdata.PartyMessageslist = partyMessagesList;
                         // companyId must parse as an integer here, or Convert.ToInt32 throws and
-                        // the catch returns a partial response.
+                        // the catch returns an empty response.
                         dsgetMyCounts = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), UserId);
                         foreach (DataRow dataRows in dsgetMyCounts.Tables["table"].Rows)
                         {
@@ -358,9 +358,9 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(ex, methodName, descriptionCallingMethod);
                 xmlData = Helper.ErrorXml(ex.Message, descriptionCallingMethod);
+                partiesresponse = new PartiesResults();
             }
-            // If an exception is caught, the response is returned as filled so far. That may be
-            // empty, or have codes set but no data.
+            // If an exception is caught, the response is returned empty, with no code or data.
             return partiesresponse;
         }
 
