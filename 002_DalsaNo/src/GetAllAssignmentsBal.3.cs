@@ -86,8 +86,9 @@ namespace DalsaNo
                         dt = dss.Tables[0];
                         object mp = dt.Rows[0]["GMapSetting"];
                         DataView view = mainparty.Tables[0].DefaultView;
+                        string gmapFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + mp.ToString() + "";
                         if (view != null)
-                            view.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + mp.ToString() + "";
+                            view.RowFilter = gmapFilter;
                         if (_seeAssigned == false && _seeUnassigned == false && _seeOthers == false)//checking driver privilages
                         {
                             view = null;
@@ -116,6 +117,8 @@ namespace DalsaNo
                         {
                             view.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
                         }
+                        if (view != null && view.RowFilter != gmapFilter)
+                            view.RowFilter = "(" + gmapFilter + ") and (" + view.RowFilter + ")";
                         if (view != null)
                         {
                             ds.Tables.Add(view.ToTable());
