@@ -23,13 +23,13 @@ namespace Tests
             int type = Parking.Type(company, "Daily");
             int a = Parking.Permit(company, type, Parking.Lot(company, type, "North lot"), "A", 10, 2);
             int b = Parking.Permit(company, type, null, "B", 11, 2);
-            int south = Parking.Lot(company, type, "South lot");
+            int south = Parking.Lot(company, type, "South lot"), weekly = Parking.Type(company, "Weekly");
             int other = Db.NewCompany(out _);
             int foreign = Parking.Permit(other, Parking.Type(other, "Daily"), null, "A", 10, 2);
 
             var result = service.ParkingBulkUpdate(new ParkBulkUpdate
             {
-                CompanyId = company, ParkingIds = a + "," + b + "," + foreign, ParkingTypeId = -1, ParkingLocId = south, chkParkingLoc = true,
+                CompanyId = company, ParkingIds = a + "," + b + "," + foreign, ParkingTypeId = weekly, ParkingLocId = south, chkParkingLoc = true,
                 ParkingSpace = "S-9", chkParkingSpace = true, ToDate = "2026-12-20 10:00", chkToDate = true, InternalNotes = "vip",
                 chkIntNotes = true, ExternalNotes = "not applied", ModifiedBy = "pat", CompanyKey = key
             }, "Android", key);

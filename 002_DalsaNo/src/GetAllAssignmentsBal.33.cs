@@ -106,8 +106,8 @@ namespace DalsaNo
                     return result;
                 }
 
-                var ParkingType = (bulkUpdate.chkParkingType == false && bulkUpdate.ParkingTypeId == -1) ? null : bulkUpdate.ParkingTypeId.ToString();
-                var ParkingLoc = (bulkUpdate.chkParkingLoc == false && bulkUpdate.ParkingLocId == -1) ? null : bulkUpdate.ParkingLocId.ToString();
+                var ParkingType = (bulkUpdate.chkParkingType == false || bulkUpdate.ParkingTypeId == -1) ? null : bulkUpdate.ParkingTypeId.ToString();
+                var ParkingLoc = (bulkUpdate.chkParkingLoc == false || bulkUpdate.ParkingLocId == -1) ? null : bulkUpdate.ParkingLocId.ToString();
                 var fromDate = (bulkUpdate.chkFromDate == true) ? bulkUpdate.FromDate : null;
                 var toDate = (bulkUpdate.chkToDate == true) ? bulkUpdate.ToDate : null;
 
@@ -760,6 +760,8 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(ex, Method, ClassName);
                 Errormsg = Helper.ErrorXml(ex.Message, ClassName);
+                objresult.ResposeCode = "101";
+                objresult.Description = ex.Message;
             }
             return objresult;
         }
