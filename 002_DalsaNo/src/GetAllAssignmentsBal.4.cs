@@ -272,6 +272,7 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(ex, methodName, classname);
                 query = Helper.ErrorXml(ex.Message, classname);
+                model = new ReservationResult();
                 return model;
             }
 
@@ -511,6 +512,7 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(ex, methodName, classname);
                 query = Helper.ErrorXml(ex.Message, classname);
+                model = new DashboardResult();
                 return model;
             }
 
