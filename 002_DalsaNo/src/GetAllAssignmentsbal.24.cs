@@ -112,10 +112,11 @@ namespace DalsaNo
                     if (ds.Tables[0].Rows.Count > 0)
                     {
                         DataView dv = ds.Tables[0].DefaultView;
-                        // Only the case where all three visibility rights are granted keeps this
-                        // filter. Every other combination below assigns its own RowFilter and
-                        // replaces it, and the no-rights case discards the view.
-                        if (dv!=null) dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + Gmapsetting.ToString();
+                        // This filter applies to every combination of visibility rights. Every
+                        // other combination below assigns its own RowFilter, which is then joined
+                        // with this one, and the no-rights case discards the view.
+                        string gmapFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + Gmapsetting.ToString();
+                        if (dv!=null) dv.RowFilter = gmapFilter;
                         if (!_seeAssigned && !_seeUnassigned && !_seeOthers)
                         {
                             // A null view skips sorting and copying, so control falls to the "No
@@ -150,6 +151,7 @@ namespace DalsaNo
                         {
                             dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1 + "";
                         }
+                        if (dv!=null && dv.RowFilter != gmapFilter) dv.RowFilter = "(" + gmapFilter + ") and (" + dv.RowFilter + ")";
                         // The view is sorted before ToTable so ds1's rows, and the totals taken
                         // from them, come from the filtered set only.
                         if (dv!=null) dv.Sort = "Booking_Date ASC";
