@@ -8,7 +8,7 @@ set -e
 cd "$(dirname "$0")"
 top=$(pwd)
 mkdir -p run
-config=004_DalsaNoServices/src/Web.config
+config=DalsaNoServices/src/Web.config
 sql_port=$(grep -o 'Data Source=127.0.0.1,[0-9]*' $config | cut -d, -f2)
 database=$(grep -o 'Initial Catalog=[A-Za-z0-9_]*' $config | cut -d= -f2)
 web_port=$(grep -o 'listen 127.0.0.1:[0-9]*' host/nginx.conf | cut -d: -f2)
@@ -39,7 +39,7 @@ SQL
 for f in Database/*.sql; do mariadb -uroot "$database" < "$f"; done
 
 dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v q -clp:ErrorsOnly
-dotnet build 004_DalsaNoServices/DalsaNoServices.csproj -nologo -v q -clp:ErrorsOnly
+dotnet build DalsaNoServices/DalsaNoServices.csproj -nologo -v q -clp:ErrorsOnly
 
 nohup dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port "$sql_port" \
     --mariadb "Server=127.0.0.1;Port=3306;Database=$database;User ID=shuttle;Password=shuttle" \
@@ -49,7 +49,7 @@ echo $! > run/sqlserver.pid
 export MONO_IOMAP=all
 # A copy of the host's exe, so that Mono reads host/'s config beside it.
 cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe host/fastcgi-mono-server4.exe.config run/
-nohup mono run/fastcgi-mono-server4.exe /applications=/:"$top/004_DalsaNoServices/src" /socket=tcp:127.0.0.1:$fastcgi_port \
+nohup mono run/fastcgi-mono-server4.exe /applications=/:"$top/DalsaNoServices/src" /socket=tcp:127.0.0.1:$fastcgi_port \
     > run/fastcgi.log 2>&1 &
 echo $! > run/fastcgi.pid
 nginx -p "$top/" -c host/nginx.conf
