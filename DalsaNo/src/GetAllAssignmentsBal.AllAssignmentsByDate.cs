@@ -68,31 +68,31 @@ namespace DalsaNo
                 {
                     foreach (DataRow dataRow in dse.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             seeAssigned = Convert.ToBoolean(dataRow["Access"]);
                             _seeAssigned = seeAssigned;
                         }
-                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             seeUnassigned = Convert.ToBoolean(dataRow["Access"]);
                             _seeUnassigned = seeUnassigned;
                         }
-                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             seeOthers = Convert.ToBoolean(dataRow["Access"]);
                             _seeOthers = seeOthers;
                         }
-                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(dataRow["Access"]);
                         }
 
-                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(dataRow["Access"]);
                         }
-                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(dataRow["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(dataRow["Access"]);
                         }

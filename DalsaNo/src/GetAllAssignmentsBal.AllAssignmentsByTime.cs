@@ -45,27 +45,27 @@ namespace DalsaNo
                 {
                     foreach (DataRow r in Duserrule.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(r["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(r["Access"]);
                         }
-                        else if (Convert.ToInt32(r["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(r["Access"]);
                         }
-                        else if (Convert.ToInt32(r["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(r["Access"]);
                         }
-                        else if (Convert.ToInt32(r["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(r["Access"]);
                         }
-                        else if (Convert.ToInt32(r["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(r["Access"]);
                         }
-                        else if (Convert.ToInt32(r["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(r["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(r["Access"]);
                         }

@@ -69,27 +69,27 @@ namespace DalsaNo
                     // the flag. Ids not listed here are ignored.
                     foreach (DataRow row in ds4.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(row["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(row["Access"]);
                         }
-                        else if (Convert.ToInt32(row["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(row["Access"]);
                         }
-                        else if (Convert.ToInt32(row["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(row["Access"]);
                         }
-                        else if (Convert.ToInt32(row["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(row["Access"]);
                         }
-                        else if (Convert.ToInt32(row["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(row["Access"]);
                         }
-                        else if (Convert.ToInt32(row["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(row["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(row["Access"]);
                         }

@@ -67,18 +67,18 @@ namespace DalsaNo
                         // Rule ids: 42 is the driver's own pickups, 43 is unassigned (DriverId_Fk
                         // = -1), and 44 is other drivers'. 45, 52 and 53 are only stored in
                         // statics. If a rule id repeats, the later row wins.
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                             _seeAssigned = seeAssigned = Convert.ToBoolean(dr["Access"]);
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                             _seeUnassigned = seeUnassigned = Convert.ToBoolean(dr["Access"]);
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                             _seeOthers = seeOthers = Convert.ToBoolean(dr["Access"]);
 
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                             _isDirectDropOff = Convert.ToBoolean(dr["Access"]);
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                             _remove = Convert.ToBoolean(dr["Access"]);
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                             _edit = Convert.ToBoolean(dr["Access"]);
                     }
                 }

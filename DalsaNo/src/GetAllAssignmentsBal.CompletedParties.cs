@@ -59,27 +59,27 @@ namespace DalsaNo
                     {
                         // The rule id column is converted once per comparison. A DBNull or
                         // non-numeric RuleId_Fk throws and lands in the catch below.
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(dr["Access"]);
                         }

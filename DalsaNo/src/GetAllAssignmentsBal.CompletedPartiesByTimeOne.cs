@@ -58,28 +58,28 @@ namespace DalsaNo
                     // If several rows carry the same rule id, the last one read decides that flag.
                     foreach (DataRow dr in dsu.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(dr["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             seeAssigned = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             seeUnassigned = Convert.ToBoolean(dr["Access"]);
 
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             seeOthers = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 45) //Direct Dropoff
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff) //Direct Dropoff
                         {
                             isDirectDropOff = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             remove = Convert.ToBoolean(dr["Access"]);
                         }
-                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             edit = Convert.ToBoolean(dr["Access"]);
                         }

@@ -43,27 +43,27 @@ namespace DalsaNo
                 {
                     foreach (DataRow user in UserRuleAccess.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(user["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(user["Access"]);
                         }
@@ -255,27 +255,27 @@ namespace DalsaNo
                 {
                     foreach (DataRow user in UserRuleAccess.Tables[0].Rows)
                     {
-                        if (Convert.ToInt32(user["RuleId_Fk"]) == 42)
+                        if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
                             _seeAssigned = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 43)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeUnassigned)
                         {
                             _seeUnassigned = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 44)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.SeeOthers)
                         {
                             _seeOthers = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 45)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.IsDirectDropOff)
                         {
                             _isDirectDropOff = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 52)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.Remove)
                         {
                             _remove = Convert.ToBoolean(user["Access"]);
                         }
-                        else if (Convert.ToInt32(user["RuleId_Fk"]) == 53)
+                        else if (Convert.ToInt32(user["RuleId_Fk"]) == (int)UserRules.Edit)
                         {
                             _edit = Convert.ToBoolean(user["Access"]);
                         }
