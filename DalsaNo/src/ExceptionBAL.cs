@@ -11,11 +11,11 @@ namespace DalsaNo
         /// that caught it and the class or page it ran in. It is called from catch blocks, so a
         /// failure to log is only traced and never replaces the caller's result.
         /// </summary>
-        public static void Exception(Exception ex, string newQuestionDbSatus, string addParam)
+        public static void Exception(Exception ex, string methodName, string addParam)
         {
             try
             {
-                ExceptionDAL.Exception(ex.Message, ex.Source, ex.TargetSite?.ToString(), ex.StackTrace, addParam, newQuestionDbSatus);
+                ExceptionDAL.Exception(ex.Message, ex.Source, ex.TargetSite?.ToString(), ex.StackTrace, addParam, methodName);
             }
             catch (Exception logError)
             {

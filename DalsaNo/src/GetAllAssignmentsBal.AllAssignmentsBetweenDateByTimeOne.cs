@@ -21,7 +21,7 @@ namespace DalsaNo
         /// <returns></returns>
         public PartiesResults AllAssignmentsBetweenDateByTimeOne(string FromDate, string ToDate, string FromId, string ToId, string CompanyId, string userId, string Type, string DeviceType, string filterQry, string Key)
         {
-            string newQuestionDbStatus = MethodBase.GetCurrentMethod().Name.Trim();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim();
             string data = ToString();
             string lofFromText = ToString();
             string lofToText = ToString();
@@ -439,7 +439,7 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, newQuestionDbSatus: newQuestionDbStatus, addParam: data);
+                ExceptionBAL.Exception(ex, methodName: methodName, addParam: data);
                 fList = Helper.ErrorXml(ex.Message, data);
 
             }
