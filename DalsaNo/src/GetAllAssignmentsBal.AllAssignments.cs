@@ -14,10 +14,8 @@ namespace DalsaNo
     {
         public PartiesResult GetAllAssignments(int id, string Userid, string DeviceType, string setting, string Key)
         {
-            var title = MethodBase.GetCurrentMethod().Name.Trim();
-            var version = ToString();
-            var areaStatus = ToString();
-            var controllerStatus = ToString();
+            var methodName = MethodBase.GetCurrentMethod().Name.Trim();
+            var className = ToString();
             var errors = string.Empty;
             var _TotalCount = 0;
             int _locsessize = 0;
@@ -30,7 +28,7 @@ namespace DalsaNo
             DataSet _dsspecialmessage = new DataSet();
             List<PartysCounts> _PartysCounts = new List<PartysCounts>();
 
-            int alldata = 0;
+            int rowIndex = 0;
             PartiesResult obj = new PartiesResult();
 
 
@@ -80,8 +78,8 @@ namespace DalsaNo
                 // itself is in Tables[0]. A missing "Table1" or an empty one throws, and the call
                 // ends in the catch with an empty result.
                 _dss = dal.AllAssignments(id, Key);
-                var status1 = _dss.Tables["Table1"].Rows[alldata]["respcode"].ToString();
-                var status2 = _dss.Tables["Table1"].Rows[alldata]["description"].ToString();
+                var status1 = _dss.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                var status2 = _dss.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                 // Only respcode "1" goes on to build lists. Any other code and its description are
                 // passed back unchanged, with no data attached.
                 if (status1 == "1")
@@ -162,8 +160,8 @@ namespace DalsaNo
                                     // rows of 2, 3 and 4 give "9".
                                     _totalsize = _table.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
-                                    var _datastate0 = _dss.Tables["Table1"].Rows[alldata]["respcode"].ToString();
-                                    var _datastate1 = _dss.Tables["Table1"].Rows[alldata]["description"].ToString();
+                                    var _datastate0 = _dss.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    var _datastate1 = _dss.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                                     obj.ResposeCode = _datastate0;
                                     obj.Description = _datastate1;
@@ -567,8 +565,8 @@ namespace DalsaNo
                                     _TotalCount = _dss2.Tables[0].Rows.Count;
                                     _totalsize = _table.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
-                                    var _datastate0 = _dss.Tables["Table1"].Rows[alldata]["respcode"].ToString();
-                                    var _datastate1 = _dss.Tables["Table1"].Rows[alldata]["description"].ToString();
+                                    var _datastate0 = _dss.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    var _datastate1 = _dss.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                                     obj.ResposeCode = _datastate0;
                                     obj.Description = _datastate1;
@@ -917,8 +915,8 @@ namespace DalsaNo
                                     _TotalCount = _dss2.Tables[0].Rows.Count;
                                     _totalsize = _table.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
-                                    var _datastate0 = _dss.Tables["Table1"].Rows[alldata]["respcode"].ToString();
-                                    var _datastate1 = _dss.Tables["Table1"].Rows[alldata]["description"].ToString();
+                                    var _datastate0 = _dss.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    var _datastate1 = _dss.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                                     obj.ResposeCode = _datastate0;
                                     obj.Description = _datastate1;
@@ -1224,8 +1222,8 @@ namespace DalsaNo
             {
                 // Any failure is logged and swallowed. Whatever obj held at that point is
                 // returned, and it may have no code or data set.
-                ExceptionBAL.Exception(ex, title, version);
-                errors = Helper.ErrorXml(ex.Message, version);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errors = Helper.ErrorXml(ex.Message, className);
             }
             return obj;
         }

@@ -22,7 +22,7 @@ namespace DalsaNo
         /// </summary>
         public PartiesResult AllAssignmentsBetweenDate(string fromDate, string toDate, string FilterType, string FromId, string ToId, string companyId, string userId, string type, string deviceType, string filterQry, string key)
         {
-            string transMsg = MethodBase.GetCurrentMethod().Name.Trim();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim();
             string transXml = this.ToString();
             string sRequestXML = this.ToString();
             string sResponseXML = this.ToString();
@@ -39,7 +39,7 @@ namespace DalsaNo
             DataSet dsPartyMessages = new DataSet();
 
             List<PartysCounts> listPartyCounts = new List<PartysCounts>();
-            int resultcode = 0;
+            int rowIndex = 0;
             PartiesResult responseBal = new PartiesResult();
             // Location text is escaped once, up front, because FromId and ToId are spliced into
             // DataView LIKE filters. A quote or wildcard in a location name would otherwise break
@@ -90,8 +90,8 @@ namespace DalsaNo
                 // swapped back here. Table1 carries the status row, and Tables[0] carries the
                 // trips.
                 dsGetAssignment = dal.AllAssignmentsBetweenDate(fromDate.Replace('|', ' '), toDate.Replace('|', ' '), Convert.ToInt32(companyId), type, filterQry, key);
-                string table1respcode = dsGetAssignment.Tables["Table1"].Rows[resultcode]["respcode"].ToString();
-                string table1description = dsGetAssignment.Tables["Table1"].Rows[resultcode]["description"].ToString();
+                string table1respcode = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                string table1description = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                 // Only respcode "1" counts as success. Any other code, with its description, is
                 // passed through unchanged in the last else branch.
@@ -184,8 +184,8 @@ namespace DalsaNo
                                 // total is therefore only valid when every trip row has a size.
                                 // Example: sizes 2, 3 and 5 give "10".
                                 allSum = dt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[resultcode]["respcode"].ToString();
-                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[resultcode]["description"].ToString();
+                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                 responseBal.ResposeCode = Table1RespCode;
                                 responseBal.Description = Table1Description;
                                 // The anonymous type compares by value, so Distinct removes
@@ -207,139 +207,139 @@ namespace DalsaNo
                                         // time "10:30" give "10:30 3(7)".
                                         int sum = item.AsEnumerable().Sum(r => r.Field<int>("Size"));
                                         int count = item.AsEnumerable().Count();
-                                        foreach (DataRow aport in item.AsEnumerable())
+                                        foreach (DataRow row in item.AsEnumerable())
                                         {
-                                            Parties portconvert = new Parties();
+                                            Parties party = new Parties();
                                             List<IconList> ListIconlist = new List<IconList>();
 
-                                            portconvert.Booking_Date = aport["Booking_Date"].ToString();
-                                            portconvert.FirstName = aport["FirstName"].ToString();
-                                            portconvert.LastName = aport["LastName"].ToString();
+                                            party.Booking_Date = row["Booking_Date"].ToString();
+                                            party.FirstName = row["FirstName"].ToString();
+                                            party.LastName = row["LastName"].ToString();
 
-                                            portconvert.Counts = aport["ReserveTime"].ToString() + " " + count.ToString() + "(" + sum.ToString() + ")";
-                                            portconvert.PartyInfo = aport["PartyInfo"].ToString();
-                                            portconvert.Code = aport["Code"].ToString();
-                                            portconvert.CommonId = aport["CommonId"].ToString();
-                                            portconvert.DriverName = aport["DriverName"].ToString();
-                                            portconvert.LOC = aport["LOC"].ToString();
-                                            portconvert.PhoneNumber = aport["PhoneNumber"].ToString();
-                                            portconvert.PartyType = aport["PartyType"].ToString();
-                                            portconvert.RecordType = aport["RecordType"].ToString();
-                                            portconvert.LocTo = aport["LocTo"].ToString();
-                                            portconvert.LocFrom = aport["LocFrom"].ToString();
-                                            portconvert.LocFromTo = aport["LocFromTo"].ToString();
-                                            portconvert.FromLocationAddress = aport["FromLocationAddress"].ToString();
-                                            portconvert.ToLocationAddress = aport["ToLocationAddress"].ToString();
-                                            portconvert.ReserveTime = aport["ReserveTime"].ToString();
-                                            portconvert.FromId = Convert.ToInt32(aport["FromId"].ToString());
-                                            portconvert.ToId = Convert.ToInt32(aport["ToId"].ToString());
+                                            party.Counts = row["ReserveTime"].ToString() + " " + count.ToString() + "(" + sum.ToString() + ")";
+                                            party.PartyInfo = row["PartyInfo"].ToString();
+                                            party.Code = row["Code"].ToString();
+                                            party.CommonId = row["CommonId"].ToString();
+                                            party.DriverName = row["DriverName"].ToString();
+                                            party.LOC = row["LOC"].ToString();
+                                            party.PhoneNumber = row["PhoneNumber"].ToString();
+                                            party.PartyType = row["PartyType"].ToString();
+                                            party.RecordType = row["RecordType"].ToString();
+                                            party.LocTo = row["LocTo"].ToString();
+                                            party.LocFrom = row["LocFrom"].ToString();
+                                            party.LocFromTo = row["LocFromTo"].ToString();
+                                            party.FromLocationAddress = row["FromLocationAddress"].ToString();
+                                            party.ToLocationAddress = row["ToLocationAddress"].ToString();
+                                            party.ReserveTime = row["ReserveTime"].ToString();
+                                            party.FromId = Convert.ToInt32(row["FromId"].ToString());
+                                            party.ToId = Convert.ToInt32(row["ToId"].ToString());
                                             // In the route view, CommonKeyDriver holds the driver
                                             // name and CommonKeyTime holds the reserve time. The
                                             // other views fill these two keys from different
                                             // columns, so consumers must not assume a fixed
                                             // meaning.
-                                            portconvert.CommonKeyDriver = aport["DriverName"].ToString();
-                                            portconvert.CommonKeyTime = aport["ReserveTime"].ToString();
-                                            portconvert.TripCharge = Convert.ToDouble(aport["TripCharge"]);
-                                            portconvert.Tax = Convert.ToDouble(aport["Tax"]);
-                                            portconvert.ServiceFee = Convert.ToDouble(aport["ServiceFee"]);
-                                            portconvert.Gratuiaty = Convert.ToDouble(aport["Gratuiaty"]);
-                                            portconvert.AddlGratuiaty = Convert.ToDouble(aport["AddlGratuiaty"]);
-                                            portconvert.TotalCharge = Convert.ToDouble(aport["TotalCharge"]);
+                                            party.CommonKeyDriver = row["DriverName"].ToString();
+                                            party.CommonKeyTime = row["ReserveTime"].ToString();
+                                            party.TripCharge = Convert.ToDouble(row["TripCharge"]);
+                                            party.Tax = Convert.ToDouble(row["Tax"]);
+                                            party.ServiceFee = Convert.ToDouble(row["ServiceFee"]);
+                                            party.Gratuiaty = Convert.ToDouble(row["Gratuiaty"]);
+                                            party.AddlGratuiaty = Convert.ToDouble(row["AddlGratuiaty"]);
+                                            party.TotalCharge = Convert.ToDouble(row["TotalCharge"]);
 
                                             // The amount shown without extra gratuity. A
                                             // TotalCharge of 50 with AddlGratuiaty of 5 gives 45.
-                                            portconvert.TotalChargeWithOutAddlGratuity = Convert.ToDouble(aport["TotalCharge"]) - Convert.ToDouble(aport["AddlGratuiaty"]);
-                                            portconvert.Status = Convert.ToInt32(aport["Status"].ToString());
-                                            portconvert.Wait = Convert.ToInt32(aport["Wait"]);
+                                            party.TotalChargeWithOutAddlGratuity = Convert.ToDouble(row["TotalCharge"]) - Convert.ToDouble(row["AddlGratuiaty"]);
+                                            party.Status = Convert.ToInt32(row["Status"].ToString());
+                                            party.Wait = Convert.ToInt32(row["Wait"]);
                                             // An empty QuotedWait or DriverStatus is treated as 0
                                             // before conversion. Wait, PartyTypeId_Fk and TimeWarn
                                             // get no such guard and must be present.
-                                            portconvert.WaitingColor = Getwaitingcolor(Convert.ToInt32(aport["Wait"]), Convert.ToInt32(aport["PartyTypeId_Fk"]), Convert.ToInt32(aport["QuotedWait"].ToString() == "" ? "0" : aport["QuotedWait"].ToString()), Convert.ToInt32(aport["TimeWarn"]));
-                                            portconvert.WaitHours = GetMintsToHours(aport["Wait"].ToString());
-                                            portconvert.Direction = aport["Direction"].ToString();
-                                            portconvert.DriverId = Convert.ToInt32(aport["DriverId_Fk"]);
-                                            portconvert.DriverStatus = Convert.ToInt32(aport["DriverStatus"].ToString() == "" ? "0" : aport["DriverStatus"].ToString());
-                                            portconvert.PartyId = Convert.ToInt32(aport["PartyId_Pk"]);
+                                            party.WaitingColor = Getwaitingcolor(Convert.ToInt32(row["Wait"]), Convert.ToInt32(row["PartyTypeId_Fk"]), Convert.ToInt32(row["QuotedWait"].ToString() == "" ? "0" : row["QuotedWait"].ToString()), Convert.ToInt32(row["TimeWarn"]));
+                                            party.WaitHours = GetMintsToHours(row["Wait"].ToString());
+                                            party.Direction = row["Direction"].ToString();
+                                            party.DriverId = Convert.ToInt32(row["DriverId_Fk"]);
+                                            party.DriverStatus = Convert.ToInt32(row["DriverStatus"].ToString() == "" ? "0" : row["DriverStatus"].ToString());
+                                            party.PartyId = Convert.ToInt32(row["PartyId_Pk"]);
                                             // A trip with Status "4" reports PaymentOption 999
                                             // whatever its stored option is.
-                                            portconvert.PaymentOption = Convert.ToInt32(aport["Status"].ToString() == "4" ? "999" : aport["PaymentOption"].ToString());
-                                            portconvert.Size = Convert.ToInt32(aport["Size"]);
-                                            portconvert.ChildCount = Convert.ToInt32(aport["ChildCount"]);
-                                            portconvert.AdultCount = Convert.ToInt32(aport["AdultCount"]);
-                                            portconvert.DriverPhone = aport["DriverPhone"].ToString();
-                                            portconvert.Res_Hours = aport["Res_Hours"].ToString();
-                                            portconvert.Res_Minutes = aport["Res_Minutes"].ToString();
-                                            portconvert.SMSProvider = aport["SMSProvider"].ToString();
-                                            portconvert.PaymentName = aport["Name"].ToString();
-                                            portconvert.RoomNumber = aport["RoomNumber"].ToString();
-                                            portconvert.Notes = aport["Notes"].ToString();
-                                            portconvert.ExternalNotes = aport["ExternalNotes"].ToString();
-                                            portconvert.PartyTypeId = Convert.ToInt32(aport["PartyTypeId_Fk"]);
-                                            portconvert.AlternatePhone = aport["AlternatePhone"].ToString();
-                                            portconvert.PickedupTime = aport["PickedupTime"].ToString();
-                                            portconvert.Reserve_day_format = aport["Reserve_day_format"].ToString();
+                                            party.PaymentOption = Convert.ToInt32(row["Status"].ToString() == "4" ? "999" : row["PaymentOption"].ToString());
+                                            party.Size = Convert.ToInt32(row["Size"]);
+                                            party.ChildCount = Convert.ToInt32(row["ChildCount"]);
+                                            party.AdultCount = Convert.ToInt32(row["AdultCount"]);
+                                            party.DriverPhone = row["DriverPhone"].ToString();
+                                            party.Res_Hours = row["Res_Hours"].ToString();
+                                            party.Res_Minutes = row["Res_Minutes"].ToString();
+                                            party.SMSProvider = row["SMSProvider"].ToString();
+                                            party.PaymentName = row["Name"].ToString();
+                                            party.RoomNumber = row["RoomNumber"].ToString();
+                                            party.Notes = row["Notes"].ToString();
+                                            party.ExternalNotes = row["ExternalNotes"].ToString();
+                                            party.PartyTypeId = Convert.ToInt32(row["PartyTypeId_Fk"]);
+                                            party.AlternatePhone = row["AlternatePhone"].ToString();
+                                            party.PickedupTime = row["PickedupTime"].ToString();
+                                            party.Reserve_day_format = row["Reserve_day_format"].ToString();
                                             // The placeholder text "No FlightNumber" is normalised
                                             // to an empty string. The tracking link below is built
                                             // only when a real number remains.
-                                            portconvert.FlightNUmber = aport["FlightNUmber"].ToString() == "No FlightNumber" ? "" : aport["FlightNUmber"].ToString();
-                                            portconvert.Email = aport["Email"].ToString();
-                                            portconvert.navurl = aport["navurl"].ToString();
-                                            portconvert.navurl2 = aport["navurl2"].ToString();
-                                            portconvert.FlightNumberDeparture = aport["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : aport["FlightNumberDeparture"].ToString();
+                                            party.FlightNUmber = row["FlightNUmber"].ToString() == "No FlightNumber" ? "" : row["FlightNUmber"].ToString();
+                                            party.Email = row["Email"].ToString();
+                                            party.navurl = row["navurl"].ToString();
+                                            party.navurl2 = row["navurl2"].ToString();
+                                            party.FlightNumberDeparture = row["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : row["FlightNumberDeparture"].ToString();
 
                                             ////FAFlightER Pick Up 
-                                            if (portconvert.FlightNUmber != "")
+                                            if (party.FlightNUmber != "")
                                             {
                                                 // The link is FlightTrackingUrl, then navurl, then
                                                 // "/", then the flight number, with the booking date
                                                 // split into year, month and day query values.
                                                 // Booking_Date must parse as a date, or the whole
                                                 // request fails into the catch.
-                                                portconvert.PickupAirlineUrl = FlightTrackingUrl + portconvert.navurl + "/" + portconvert.FlightNUmber + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.PickupAirlineUrl = FlightTrackingUrl + party.navurl + "/" + party.FlightNUmber + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.PickupAirlineUrl = "";
+                                                party.PickupAirlineUrl = "";
                                             }
                                             //FAFlightER Drop Off
-                                            if (portconvert.FlightNumberDeparture != "")
+                                            if (party.FlightNumberDeparture != "")
                                             {
-                                                portconvert.DropoffAirlineUrl = FlightTrackingUrl + portconvert.navurl2 + "/" + portconvert.FlightNumberDeparture + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.DropoffAirlineUrl = FlightTrackingUrl + party.navurl2 + "/" + party.FlightNumberDeparture + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.DropoffAirlineUrl = "";
+                                                party.DropoffAirlineUrl = "";
                                             }
-                                            portconvert.CreatedBy = aport["CreatedBy"].ToString();
-                                            portconvert.VIP = aport["VIP"].ToString();
-                                            portconvert.WheelChair = aport["WheelChair"].ToString();
-                                            portconvert.BabySeat = aport["BabySeat"].ToString();
-                                            portconvert.Pet = aport["Pet"].ToString();
+                                            party.CreatedBy = row["CreatedBy"].ToString();
+                                            party.VIP = row["VIP"].ToString();
+                                            party.WheelChair = row["WheelChair"].ToString();
+                                            party.BabySeat = row["BabySeat"].ToString();
+                                            party.Pet = row["Pet"].ToString();
                                             // ParkingType becomes true for any non-empty value.
                                             // The raw text is kept separately in ParkingTypeName.
-                                            portconvert.ParkingType = Convert.ToBoolean(aport["ParkingType"].ToString() == "" ? 0 : 1);
-                                            portconvert.FromLocLat = aport["FromLocLat"].ToString();
-                                            portconvert.FromLocLong = aport["FromLocLong"].ToString();
-                                            portconvert.ToLocLat = aport["ToLocLat"].ToString();
-                                            portconvert.ToLocLong = aport["ToLocLong"].ToString();
-                                            portconvert.ToLocName = aport["ToLocName"].ToString();
-                                            portconvert.FromLocName = aport["FromLocName"].ToString();
-                                            portconvert.FromLocPhone = aport["FromLocPhone"].ToString();
-                                            portconvert.ToLocPhone = aport["ToLocPhone"].ToString();
-                                            portconvert.FromLocUrl = aport["FromLocUrl"].ToString();
-                                            portconvert.ToLocUrl = aport["ToLocUrl"].ToString();
-                                            portconvert.FromPickupNote = aport["FromPickupNote"].ToString();
-                                            portconvert.FromDropOffNote = aport["FromDropOffNote"].ToString();
-                                            portconvert.ToPickupNote = aport["ToPickupNote"].ToString();
-                                            portconvert.ToDropOffNote = aport["ToDropOffNote"].ToString();
-                                            portconvert.ParkingTypeName = aport["ParkingType"].ToString();
+                                            party.ParkingType = Convert.ToBoolean(row["ParkingType"].ToString() == "" ? 0 : 1);
+                                            party.FromLocLat = row["FromLocLat"].ToString();
+                                            party.FromLocLong = row["FromLocLong"].ToString();
+                                            party.ToLocLat = row["ToLocLat"].ToString();
+                                            party.ToLocLong = row["ToLocLong"].ToString();
+                                            party.ToLocName = row["ToLocName"].ToString();
+                                            party.FromLocName = row["FromLocName"].ToString();
+                                            party.FromLocPhone = row["FromLocPhone"].ToString();
+                                            party.ToLocPhone = row["ToLocPhone"].ToString();
+                                            party.FromLocUrl = row["FromLocUrl"].ToString();
+                                            party.ToLocUrl = row["ToLocUrl"].ToString();
+                                            party.FromPickupNote = row["FromPickupNote"].ToString();
+                                            party.FromDropOffNote = row["FromDropOffNote"].ToString();
+                                            party.ToPickupNote = row["ToPickupNote"].ToString();
+                                            party.ToDropOffNote = row["ToDropOffNote"].ToString();
+                                            party.ParkingTypeName = row["ParkingType"].ToString();
 
                                             string iconlist = WebConfigurationManager.AppSettings["IconListPath"];
 
                                             // One icon query runs per trip, so the number of DAL
                                             // calls grows with the number of trips returned.
-                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(aport["PartyId_Pk"]));
+                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(row["PartyId_Pk"]));
 
                                             if (dsGetIconList.Tables[0].Rows.Count > 0)
                                             {
@@ -354,12 +354,12 @@ namespace DalsaNo
                                                     // IconList is set only when the party has at least
                                                     // one icon. A trip with no icons keeps the default
                                                     // from the Parties class.
-                                                    portconvert.IconList = ListIconlist;
+                                                    party.IconList = ListIconlist;
 
                                                 }
                                             }
-                                            portconvert.PartySMS = Convert.ToBoolean(aport["PartySMS"]);
-                                            partyList.Add(portconvert);
+                                            party.PartySMS = Convert.ToBoolean(row["PartySMS"]);
+                                            partyList.Add(party);
                                             List<Parties> gridDataList = new List<Parties>();
                                             List<LocationFrom> listLocation = new List<LocationFrom>();
                                             string groupText = string.Empty;
@@ -409,13 +409,13 @@ namespace DalsaNo
                                     dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                     foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                     {
-                                        PartysCounts portssConvert = new PartysCounts();
+                                        PartysCounts partyCounts = new PartysCounts();
                                         // Each count is shown as "count(size)". For example, 2
                                         // drop-offs carrying 5 passengers gives "2(5)".
-                                        portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                        portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                        portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                        listPartyCounts.Add(portssConvert);
+                                        partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                        partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                        partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                        listPartyCounts.Add(partyCounts);
                                     }
                                     partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                     // The overall badge uses every filtered trip. With 12 trips
@@ -452,11 +452,11 @@ namespace DalsaNo
                                 dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                 foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                 {
-                                    PartysCounts portssConvert = new PartysCounts();
-                                    portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                    portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                    portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    listPartyCounts.Add(portssConvert);
+                                    PartysCounts partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                    listPartyCounts.Add(partyCounts);
                                 }
                                 partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                 // allSum is still empty in this branch, so it is shown as "0".
@@ -491,11 +491,11 @@ namespace DalsaNo
                             dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                             foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                             {
-                                PartysCounts portssConvert = new PartysCounts();
-                                portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                listPartyCounts.Add(portssConvert);
+                                PartysCounts partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                listPartyCounts.Add(partyCounts);
                             }
                             partyAddress.PickupAndDropoffCounts = listPartyCounts;
                             partyAddress.PartyAllcounts = countGroup.ToString() + "(" + (allSum.ToString() == "" ? "0" : allSum) + ")";
@@ -584,8 +584,8 @@ namespace DalsaNo
                                                                 .Select(g => g.OrderBy(r => r["Booking_Date"])).ToList();
                                 countGroup = dsGetAssignmentPatitalGroup.Tables[0].Rows.Count;
                                 allSum = dt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[resultcode]["respcode"].ToString();
-                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[resultcode]["description"].ToString();
+                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                 responseBal.ResposeCode = Table1RespCode;
                                 responseBal.Description = Table1Description;
                                 // Headers follow the order in which times first appear in the
@@ -599,119 +599,119 @@ namespace DalsaNo
                                     List<PartyMessages> partyMessageslist = new List<PartyMessages>();
                                     foreach (var item in list)
                                     {
-                                        foreach (DataRow aport in item.AsEnumerable())
+                                        foreach (DataRow row in item.AsEnumerable())
                                         {
-                                            Parties portconvert = new Parties();
+                                            Parties party = new Parties();
                                             List<IconList> ListIconlist = new List<IconList>();
 
-                                            portconvert.Booking_Date = aport["Booking_Date"].ToString();
-                                            portconvert.FirstName = aport["FirstName"].ToString();
-                                            portconvert.LastName = aport["LastName"].ToString();
-                                            portconvert.PartyInfo = aport["PartyInfo"].ToString();
-                                            portconvert.Code = aport["Code"].ToString();
-                                            portconvert.CommonId = aport["CommonId"].ToString();
-                                            portconvert.DriverName = aport["DriverName"].ToString();
-                                            portconvert.LOC = aport["LOC"].ToString();
-                                            portconvert.PhoneNumber = aport["PhoneNumber"].ToString();
-                                            portconvert.PartyType = aport["PartyType"].ToString();
-                                            portconvert.RecordType = aport["RecordType"].ToString();
-                                            portconvert.LocTo = aport["LocTo"].ToString();
-                                            portconvert.LocFrom = aport["LocFrom"].ToString();
-                                            portconvert.LocFromTo = aport["LocFromTo"].ToString();
+                                            party.Booking_Date = row["Booking_Date"].ToString();
+                                            party.FirstName = row["FirstName"].ToString();
+                                            party.LastName = row["LastName"].ToString();
+                                            party.PartyInfo = row["PartyInfo"].ToString();
+                                            party.Code = row["Code"].ToString();
+                                            party.CommonId = row["CommonId"].ToString();
+                                            party.DriverName = row["DriverName"].ToString();
+                                            party.LOC = row["LOC"].ToString();
+                                            party.PhoneNumber = row["PhoneNumber"].ToString();
+                                            party.PartyType = row["PartyType"].ToString();
+                                            party.RecordType = row["RecordType"].ToString();
+                                            party.LocTo = row["LocTo"].ToString();
+                                            party.LocFrom = row["LocFrom"].ToString();
+                                            party.LocFromTo = row["LocFromTo"].ToString();
 
-                                            portconvert.FromLocationAddress = aport["FromLocationAddress"].ToString();
+                                            party.FromLocationAddress = row["FromLocationAddress"].ToString();
 
-                                            portconvert.ToLocationAddress = aport["ToLocationAddress"].ToString();
+                                            party.ToLocationAddress = row["ToLocationAddress"].ToString();
 
-                                            portconvert.ReserveTime = aport["ReserveTime"].ToString();
-                                            portconvert.FromId = Convert.ToInt32(aport["FromId"].ToString());
-                                            portconvert.ToId = Convert.ToInt32(aport["ToId"].ToString());
+                                            party.ReserveTime = row["ReserveTime"].ToString();
+                                            party.FromId = Convert.ToInt32(row["FromId"].ToString());
+                                            party.ToId = Convert.ToInt32(row["ToId"].ToString());
                                             // In the time view, CommonKeyDriver holds the route
                                             // text and CommonKeyTime holds the driver name, which
                                             // is the reverse of what the names suggest.
-                                            portconvert.CommonKeyDriver = aport["LocFromTo"].ToString();
-                                            portconvert.CommonKeyTime = aport["DriverName"].ToString();
-                                            portconvert.TripCharge = Convert.ToDouble(aport["TripCharge"]);
-                                            portconvert.Tax = Convert.ToDouble(aport["Tax"]);
-                                            portconvert.ServiceFee = Convert.ToDouble(aport["ServiceFee"]);
-                                            portconvert.Gratuiaty = Convert.ToDouble(aport["Gratuiaty"]);
-                                            portconvert.AddlGratuiaty = Convert.ToDouble(aport["AddlGratuiaty"]);
-                                            portconvert.TotalCharge = Convert.ToDouble(aport["TotalCharge"]);
-                                            portconvert.TotalChargeWithOutAddlGratuity = Convert.ToDouble(aport["TotalCharge"]) - Convert.ToDouble(aport["AddlGratuiaty"]); ;
-                                            portconvert.Status = Convert.ToInt32(aport["Status"].ToString());
-                                            portconvert.Wait = Convert.ToInt32(aport["Wait"]);
-                                            portconvert.WaitingColor = Getwaitingcolor(Convert.ToInt32(aport["Wait"]), Convert.ToInt32(aport["PartyTypeId_Fk"]), Convert.ToInt32(aport["QuotedWait"].ToString() == "" ? "0" : aport["QuotedWait"].ToString()), Convert.ToInt32(aport["TimeWarn"]));
-                                            portconvert.WaitHours = GetMintsToHours(aport["Wait"].ToString());
-                                            portconvert.Direction = aport["Direction"].ToString();
-                                            portconvert.DriverId = Convert.ToInt32(aport["DriverId_Fk"]);
-                                            portconvert.DriverStatus = Convert.ToInt32(aport["DriverStatus"].ToString() == "" ? "0" : aport["DriverStatus"].ToString());
-                                            portconvert.PartyId = Convert.ToInt32(aport["PartyId_Pk"]);
-                                            portconvert.PaymentOption = Convert.ToInt32(aport["Status"].ToString() == "4" ? "999" : aport["PaymentOption"].ToString());
-                                            portconvert.Size = Convert.ToInt32(aport["Size"]);
-                                            portconvert.ChildCount = Convert.ToInt32(aport["ChildCount"]);
-                                            portconvert.AdultCount = Convert.ToInt32(aport["AdultCount"]);
-                                            portconvert.DriverPhone = aport["DriverPhone"].ToString();
-                                            portconvert.Res_Hours = aport["Res_Hours"].ToString();
-                                            portconvert.Res_Minutes = aport["Res_Minutes"].ToString();
-                                            portconvert.SMSProvider = aport["SMSProvider"].ToString();
-                                            portconvert.PaymentName = aport["Name"].ToString();
-                                            portconvert.RoomNumber = aport["RoomNumber"].ToString();
-                                            portconvert.Notes = aport["Notes"].ToString();
-                                            portconvert.ExternalNotes = aport["ExternalNotes"].ToString();
-                                            portconvert.PartyTypeId = Convert.ToInt32(aport["PartyTypeId_Fk"]);
-                                            portconvert.AlternatePhone = aport["AlternatePhone"].ToString();
-                                            portconvert.PickedupTime = aport["PickedupTime"].ToString();
-                                            portconvert.Reserve_day_format = aport["Reserve_day_format"].ToString();
-                                            portconvert.FlightNUmber = aport["FlightNUmber"].ToString() == "No FlightNumber" ? "" : aport["FlightNUmber"].ToString();
-                                            portconvert.Email = aport["Email"].ToString();
-                                            portconvert.navurl = aport["navurl"].ToString();
-                                            portconvert.navurl2 = aport["navurl2"].ToString();
-                                            portconvert.FlightNumberDeparture = aport["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : aport["FlightNumberDeparture"].ToString();
+                                            party.CommonKeyDriver = row["LocFromTo"].ToString();
+                                            party.CommonKeyTime = row["DriverName"].ToString();
+                                            party.TripCharge = Convert.ToDouble(row["TripCharge"]);
+                                            party.Tax = Convert.ToDouble(row["Tax"]);
+                                            party.ServiceFee = Convert.ToDouble(row["ServiceFee"]);
+                                            party.Gratuiaty = Convert.ToDouble(row["Gratuiaty"]);
+                                            party.AddlGratuiaty = Convert.ToDouble(row["AddlGratuiaty"]);
+                                            party.TotalCharge = Convert.ToDouble(row["TotalCharge"]);
+                                            party.TotalChargeWithOutAddlGratuity = Convert.ToDouble(row["TotalCharge"]) - Convert.ToDouble(row["AddlGratuiaty"]); ;
+                                            party.Status = Convert.ToInt32(row["Status"].ToString());
+                                            party.Wait = Convert.ToInt32(row["Wait"]);
+                                            party.WaitingColor = Getwaitingcolor(Convert.ToInt32(row["Wait"]), Convert.ToInt32(row["PartyTypeId_Fk"]), Convert.ToInt32(row["QuotedWait"].ToString() == "" ? "0" : row["QuotedWait"].ToString()), Convert.ToInt32(row["TimeWarn"]));
+                                            party.WaitHours = GetMintsToHours(row["Wait"].ToString());
+                                            party.Direction = row["Direction"].ToString();
+                                            party.DriverId = Convert.ToInt32(row["DriverId_Fk"]);
+                                            party.DriverStatus = Convert.ToInt32(row["DriverStatus"].ToString() == "" ? "0" : row["DriverStatus"].ToString());
+                                            party.PartyId = Convert.ToInt32(row["PartyId_Pk"]);
+                                            party.PaymentOption = Convert.ToInt32(row["Status"].ToString() == "4" ? "999" : row["PaymentOption"].ToString());
+                                            party.Size = Convert.ToInt32(row["Size"]);
+                                            party.ChildCount = Convert.ToInt32(row["ChildCount"]);
+                                            party.AdultCount = Convert.ToInt32(row["AdultCount"]);
+                                            party.DriverPhone = row["DriverPhone"].ToString();
+                                            party.Res_Hours = row["Res_Hours"].ToString();
+                                            party.Res_Minutes = row["Res_Minutes"].ToString();
+                                            party.SMSProvider = row["SMSProvider"].ToString();
+                                            party.PaymentName = row["Name"].ToString();
+                                            party.RoomNumber = row["RoomNumber"].ToString();
+                                            party.Notes = row["Notes"].ToString();
+                                            party.ExternalNotes = row["ExternalNotes"].ToString();
+                                            party.PartyTypeId = Convert.ToInt32(row["PartyTypeId_Fk"]);
+                                            party.AlternatePhone = row["AlternatePhone"].ToString();
+                                            party.PickedupTime = row["PickedupTime"].ToString();
+                                            party.Reserve_day_format = row["Reserve_day_format"].ToString();
+                                            party.FlightNUmber = row["FlightNUmber"].ToString() == "No FlightNumber" ? "" : row["FlightNUmber"].ToString();
+                                            party.Email = row["Email"].ToString();
+                                            party.navurl = row["navurl"].ToString();
+                                            party.navurl2 = row["navurl2"].ToString();
+                                            party.FlightNumberDeparture = row["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : row["FlightNumberDeparture"].ToString();
 
                                             ////FAFlightER Pick Up 
-                                            if (portconvert.FlightNUmber != "")
+                                            if (party.FlightNUmber != "")
                                             {
-                                                portconvert.PickupAirlineUrl = FlightTrackingUrl + portconvert.navurl + "/" + portconvert.FlightNUmber + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.PickupAirlineUrl = FlightTrackingUrl + party.navurl + "/" + party.FlightNUmber + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.PickupAirlineUrl = "";
+                                                party.PickupAirlineUrl = "";
                                             }
                                             //FAFlightER Drop Off
-                                            if (portconvert.FlightNumberDeparture != "")
+                                            if (party.FlightNumberDeparture != "")
                                             {
-                                                portconvert.DropoffAirlineUrl = FlightTrackingUrl + portconvert.navurl2 + "/" + portconvert.FlightNumberDeparture + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.DropoffAirlineUrl = FlightTrackingUrl + party.navurl2 + "/" + party.FlightNumberDeparture + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.DropoffAirlineUrl = "";
+                                                party.DropoffAirlineUrl = "";
                                             }
-                                            portconvert.CreatedBy = aport["CreatedBy"].ToString();
-                                            portconvert.VIP = aport["VIP"].ToString();
-                                            portconvert.WheelChair = aport["WheelChair"].ToString();
-                                            portconvert.BabySeat = aport["BabySeat"].ToString();
-                                            portconvert.Pet = aport["Pet"].ToString();
-                                            portconvert.ParkingType = Convert.ToBoolean(aport["ParkingType"].ToString() == "" ? 0 : 1);
-                                            portconvert.FromLocLat = aport["FromLocLat"].ToString();
-                                            portconvert.FromLocLong = aport["FromLocLong"].ToString();
-                                            portconvert.ToLocLat = aport["ToLocLat"].ToString();
-                                            portconvert.ToLocLong = aport["ToLocLong"].ToString();
-                                            portconvert.ToLocName = aport["ToLocName"].ToString();
-                                            portconvert.FromLocName = aport["FromLocName"].ToString();
-                                            portconvert.FromLocPhone = aport["FromLocPhone"].ToString();
-                                            portconvert.ToLocPhone = aport["ToLocPhone"].ToString();
-                                            portconvert.FromLocUrl = aport["FromLocUrl"].ToString();
-                                            portconvert.ToLocUrl = aport["ToLocUrl"].ToString();
-                                            portconvert.FromPickupNote = aport["FromPickupNote"].ToString();
-                                            portconvert.FromDropOffNote = aport["FromDropOffNote"].ToString();
-                                            portconvert.ToPickupNote = aport["ToPickupNote"].ToString();
-                                            portconvert.ToDropOffNote = aport["ToDropOffNote"].ToString();
-                                            portconvert.ParkingTypeName = aport["ParkingType"].ToString();
+                                            party.CreatedBy = row["CreatedBy"].ToString();
+                                            party.VIP = row["VIP"].ToString();
+                                            party.WheelChair = row["WheelChair"].ToString();
+                                            party.BabySeat = row["BabySeat"].ToString();
+                                            party.Pet = row["Pet"].ToString();
+                                            party.ParkingType = Convert.ToBoolean(row["ParkingType"].ToString() == "" ? 0 : 1);
+                                            party.FromLocLat = row["FromLocLat"].ToString();
+                                            party.FromLocLong = row["FromLocLong"].ToString();
+                                            party.ToLocLat = row["ToLocLat"].ToString();
+                                            party.ToLocLong = row["ToLocLong"].ToString();
+                                            party.ToLocName = row["ToLocName"].ToString();
+                                            party.FromLocName = row["FromLocName"].ToString();
+                                            party.FromLocPhone = row["FromLocPhone"].ToString();
+                                            party.ToLocPhone = row["ToLocPhone"].ToString();
+                                            party.FromLocUrl = row["FromLocUrl"].ToString();
+                                            party.ToLocUrl = row["ToLocUrl"].ToString();
+                                            party.FromPickupNote = row["FromPickupNote"].ToString();
+                                            party.FromDropOffNote = row["FromDropOffNote"].ToString();
+                                            party.ToPickupNote = row["ToPickupNote"].ToString();
+                                            party.ToDropOffNote = row["ToDropOffNote"].ToString();
+                                            party.ParkingTypeName = row["ParkingType"].ToString();
 
 
                                             string iconlist = WebConfigurationManager.AppSettings["IconListPath"];
 
-                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(aport["PartyId_Pk"]));
+                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(row["PartyId_Pk"]));
 
                                             if (dsGetIconList.Tables[0].Rows.Count > 0)
                                             {
@@ -723,12 +723,12 @@ namespace DalsaNo
                                                     Iconlistconvert.IconName = dr["Name"].ToString();
                                                     Iconlistconvert.Image = iconlist + dr["Image"].ToString();
                                                     ListIconlist.Add(Iconlistconvert);
-                                                    portconvert.IconList = ListIconlist;
+                                                    party.IconList = ListIconlist;
 
                                                 }
                                             }
-                                            portconvert.PartySMS = Convert.ToBoolean(aport["PartySMS"]);
-                                            partyList.Add(portconvert);
+                                            party.PartySMS = Convert.ToBoolean(row["PartySMS"]);
+                                            partyList.Add(party);
                                             List<Parties> gridDataList = new List<Parties>();
                                             List<LocationFrom> listLocation = new List<LocationFrom>();
                                             string groupText = string.Empty;
@@ -771,11 +771,11 @@ namespace DalsaNo
                                     dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                     foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                     {
-                                        PartysCounts portssConvert = new PartysCounts();
-                                        portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                        portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                        portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                        listPartyCounts.Add(portssConvert);
+                                        PartysCounts partyCounts = new PartysCounts();
+                                        partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                        partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                        partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                        listPartyCounts.Add(partyCounts);
                                     }
                                     partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                     partyAddress.PartyAllcounts = countGroup.ToString() + "(" + allSum + ")";
@@ -806,11 +806,11 @@ namespace DalsaNo
                                 dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                 foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                 {
-                                    PartysCounts portssConvert = new PartysCounts();
-                                    portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                    portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                    portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    listPartyCounts.Add(portssConvert);
+                                    PartysCounts partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                    listPartyCounts.Add(partyCounts);
                                 }
                                 partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                 partyAddress.PartyAllcounts = countGroup.ToString() + "(" + (allSum.ToString() == "" ? "0" : allSum) + ")";
@@ -842,11 +842,11 @@ namespace DalsaNo
                             dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                             foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                             {
-                                PartysCounts portssConvert = new PartysCounts();
-                                portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                listPartyCounts.Add(portssConvert);
+                                PartysCounts partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                listPartyCounts.Add(partyCounts);
                             }
                             partyAddress.PickupAndDropoffCounts = listPartyCounts;
                             partyAddress.PartyAllcounts = countGroup.ToString() + "(" + (allSum.ToString() == "" ? "0" : allSum) + ")";
@@ -931,8 +931,8 @@ namespace DalsaNo
                                                                 .Select(g => g.OrderBy(r => r["Booking_Date"])).ToList();
                                 countGroup = dsGetAssignmentPatitalGroup.Tables[0].Rows.Count;
                                 allSum = dt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[resultcode]["respcode"].ToString();
-                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[resultcode]["description"].ToString();
+                                string Table1RespCode = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                string Table1Description = dsGetAssignment.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                 responseBal.ResposeCode = Table1RespCode;
                                 responseBal.Description = Table1Description;
                                 // Driver sections are listed in name order. Distinct on the
@@ -948,119 +948,119 @@ namespace DalsaNo
                                     List<PartyMessages> partyMessageslist = new List<PartyMessages>();
                                     foreach (var item in list)
                                     {
-                                        foreach (DataRow aport in item.AsEnumerable())
+                                        foreach (DataRow row in item.AsEnumerable())
                                         {
-                                            Parties portconvert = new Parties();
+                                            Parties party = new Parties();
                                             List<IconList> ListIconlist = new List<IconList>();
 
-                                            portconvert.Booking_Date = aport["Booking_Date"].ToString();
-                                            portconvert.FirstName = aport["FirstName"].ToString();
-                                            portconvert.LastName = aport["LastName"].ToString();
-                                            portconvert.PartyInfo = aport["PartyInfo"].ToString();
-                                            portconvert.Code = aport["Code"].ToString();
-                                            portconvert.CommonId = aport["CommonId"].ToString();
-                                            portconvert.DriverName = aport["DriverName"].ToString();
-                                            portconvert.LOC = aport["LOC"].ToString();
-                                            portconvert.PhoneNumber = aport["PhoneNumber"].ToString();
-                                            portconvert.PartyType = aport["PartyType"].ToString();
-                                            portconvert.RecordType = aport["RecordType"].ToString();
-                                            portconvert.LocTo = aport["LocTo"].ToString();
-                                            portconvert.LocFrom = aport["LocFrom"].ToString();
-                                            portconvert.LocFromTo = aport["LocFromTo"].ToString();
+                                            party.Booking_Date = row["Booking_Date"].ToString();
+                                            party.FirstName = row["FirstName"].ToString();
+                                            party.LastName = row["LastName"].ToString();
+                                            party.PartyInfo = row["PartyInfo"].ToString();
+                                            party.Code = row["Code"].ToString();
+                                            party.CommonId = row["CommonId"].ToString();
+                                            party.DriverName = row["DriverName"].ToString();
+                                            party.LOC = row["LOC"].ToString();
+                                            party.PhoneNumber = row["PhoneNumber"].ToString();
+                                            party.PartyType = row["PartyType"].ToString();
+                                            party.RecordType = row["RecordType"].ToString();
+                                            party.LocTo = row["LocTo"].ToString();
+                                            party.LocFrom = row["LocFrom"].ToString();
+                                            party.LocFromTo = row["LocFromTo"].ToString();
 
-                                            portconvert.FromLocationAddress = aport["FromLocationAddress"].ToString();
+                                            party.FromLocationAddress = row["FromLocationAddress"].ToString();
 
-                                            portconvert.ToLocationAddress = aport["ToLocationAddress"].ToString();
+                                            party.ToLocationAddress = row["ToLocationAddress"].ToString();
 
-                                            portconvert.ReserveTime = aport["ReserveTime"].ToString();
-                                            portconvert.FromId = Convert.ToInt32(aport["FromId"].ToString());
-                                            portconvert.ToId = Convert.ToInt32(aport["ToId"].ToString());
+                                            party.ReserveTime = row["ReserveTime"].ToString();
+                                            party.FromId = Convert.ToInt32(row["FromId"].ToString());
+                                            party.ToId = Convert.ToInt32(row["ToId"].ToString());
                                             // In the driver view, CommonKeyDriver holds the route
                                             // text and CommonKeyTime holds the reserve time.
-                                            portconvert.CommonKeyDriver = aport["LocFromTo"].ToString();
-                                            portconvert.CommonKeyTime = aport["ReserveTime"].ToString();
-                                            portconvert.TripCharge = Convert.ToDouble(aport["TripCharge"]);
-                                            portconvert.Tax = Convert.ToDouble(aport["Tax"]);
-                                            portconvert.ServiceFee = Convert.ToDouble(aport["ServiceFee"]);
-                                            portconvert.Gratuiaty = Convert.ToDouble(aport["Gratuiaty"]);
-                                            portconvert.AddlGratuiaty = Convert.ToDouble(aport["AddlGratuiaty"]);
-                                            portconvert.TotalCharge = Convert.ToDouble(aport["TotalCharge"]);
+                                            party.CommonKeyDriver = row["LocFromTo"].ToString();
+                                            party.CommonKeyTime = row["ReserveTime"].ToString();
+                                            party.TripCharge = Convert.ToDouble(row["TripCharge"]);
+                                            party.Tax = Convert.ToDouble(row["Tax"]);
+                                            party.ServiceFee = Convert.ToDouble(row["ServiceFee"]);
+                                            party.Gratuiaty = Convert.ToDouble(row["Gratuiaty"]);
+                                            party.AddlGratuiaty = Convert.ToDouble(row["AddlGratuiaty"]);
+                                            party.TotalCharge = Convert.ToDouble(row["TotalCharge"]);
 
-                                            portconvert.TotalChargeWithOutAddlGratuity = Convert.ToDouble(aport["TotalCharge"]) - Convert.ToDouble(aport["AddlGratuiaty"]);
-                                            portconvert.Status = Convert.ToInt32(aport["Status"].ToString());
-                                            portconvert.DriverId = Convert.ToInt32(aport["DriverId_Fk"]);
-                                            portconvert.Wait = Convert.ToInt32(aport["Wait"]);
-                                            portconvert.WaitingColor = Getwaitingcolor(Convert.ToInt32(aport["Wait"]), Convert.ToInt32(aport["PartyTypeId_Fk"]), Convert.ToInt32(aport["QuotedWait"].ToString() == "" ? "0" : aport["QuotedWait"].ToString()), Convert.ToInt32(aport["TimeWarn"]));
-                                            portconvert.WaitHours = GetMintsToHours(aport["Wait"].ToString());
-                                            portconvert.Direction = aport["Direction"].ToString();
-                                            portconvert.PartyId = Convert.ToInt32(aport["PartyId_Pk"]);
-                                            portconvert.PaymentOption = Convert.ToInt32(aport["Status"].ToString() == "4" ? "999" : aport["PaymentOption"].ToString());
-                                            portconvert.Size = Convert.ToInt32(aport["Size"]);
-                                            portconvert.ChildCount = Convert.ToInt32(aport["ChildCount"]);
-                                            portconvert.AdultCount = Convert.ToInt32(aport["AdultCount"]);
-                                            portconvert.DriverStatus = Convert.ToInt32(aport["DriverStatus"].ToString() == "" ? "0" : aport["DriverStatus"].ToString());
-                                            portconvert.DriverPhone = aport["DriverPhone"].ToString();
-                                            portconvert.Res_Hours = aport["Res_Hours"].ToString();
-                                            portconvert.Res_Minutes = aport["Res_Minutes"].ToString();
-                                            portconvert.SMSProvider = aport["SMSProvider"].ToString();
-                                            portconvert.PaymentName = aport["Name"].ToString();
-                                            portconvert.RoomNumber = aport["RoomNumber"].ToString();
-                                            portconvert.Notes = aport["Notes"].ToString();
-                                            portconvert.ExternalNotes = aport["ExternalNotes"].ToString();
-                                            portconvert.PartyTypeId = Convert.ToInt32(aport["PartyTypeId_Fk"]);
-                                            portconvert.AlternatePhone = aport["AlternatePhone"].ToString();
-                                            portconvert.PickedupTime = aport["PickedupTime"].ToString();
-                                            portconvert.Reserve_day_format = aport["Reserve_day_format"].ToString();
-                                            portconvert.FlightNUmber = aport["FlightNUmber"].ToString() == "No FlightNumber" ? "" : aport["FlightNUmber"].ToString();
-                                            portconvert.Email = aport["Email"].ToString();
-                                            portconvert.navurl = aport["navurl"].ToString();
-                                            portconvert.navurl2 = aport["navurl2"].ToString();
-                                            portconvert.FlightNumberDeparture = aport["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : aport["FlightNumberDeparture"].ToString();
+                                            party.TotalChargeWithOutAddlGratuity = Convert.ToDouble(row["TotalCharge"]) - Convert.ToDouble(row["AddlGratuiaty"]);
+                                            party.Status = Convert.ToInt32(row["Status"].ToString());
+                                            party.DriverId = Convert.ToInt32(row["DriverId_Fk"]);
+                                            party.Wait = Convert.ToInt32(row["Wait"]);
+                                            party.WaitingColor = Getwaitingcolor(Convert.ToInt32(row["Wait"]), Convert.ToInt32(row["PartyTypeId_Fk"]), Convert.ToInt32(row["QuotedWait"].ToString() == "" ? "0" : row["QuotedWait"].ToString()), Convert.ToInt32(row["TimeWarn"]));
+                                            party.WaitHours = GetMintsToHours(row["Wait"].ToString());
+                                            party.Direction = row["Direction"].ToString();
+                                            party.PartyId = Convert.ToInt32(row["PartyId_Pk"]);
+                                            party.PaymentOption = Convert.ToInt32(row["Status"].ToString() == "4" ? "999" : row["PaymentOption"].ToString());
+                                            party.Size = Convert.ToInt32(row["Size"]);
+                                            party.ChildCount = Convert.ToInt32(row["ChildCount"]);
+                                            party.AdultCount = Convert.ToInt32(row["AdultCount"]);
+                                            party.DriverStatus = Convert.ToInt32(row["DriverStatus"].ToString() == "" ? "0" : row["DriverStatus"].ToString());
+                                            party.DriverPhone = row["DriverPhone"].ToString();
+                                            party.Res_Hours = row["Res_Hours"].ToString();
+                                            party.Res_Minutes = row["Res_Minutes"].ToString();
+                                            party.SMSProvider = row["SMSProvider"].ToString();
+                                            party.PaymentName = row["Name"].ToString();
+                                            party.RoomNumber = row["RoomNumber"].ToString();
+                                            party.Notes = row["Notes"].ToString();
+                                            party.ExternalNotes = row["ExternalNotes"].ToString();
+                                            party.PartyTypeId = Convert.ToInt32(row["PartyTypeId_Fk"]);
+                                            party.AlternatePhone = row["AlternatePhone"].ToString();
+                                            party.PickedupTime = row["PickedupTime"].ToString();
+                                            party.Reserve_day_format = row["Reserve_day_format"].ToString();
+                                            party.FlightNUmber = row["FlightNUmber"].ToString() == "No FlightNumber" ? "" : row["FlightNUmber"].ToString();
+                                            party.Email = row["Email"].ToString();
+                                            party.navurl = row["navurl"].ToString();
+                                            party.navurl2 = row["navurl2"].ToString();
+                                            party.FlightNumberDeparture = row["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : row["FlightNumberDeparture"].ToString();
 
                                             ////FAFlightER Pick Up 
-                                            if (portconvert.FlightNUmber != "")
+                                            if (party.FlightNUmber != "")
                                             {
-                                                portconvert.PickupAirlineUrl = FlightTrackingUrl + portconvert.navurl + "/" + portconvert.FlightNUmber + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.PickupAirlineUrl = FlightTrackingUrl + party.navurl + "/" + party.FlightNUmber + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.PickupAirlineUrl = "";
+                                                party.PickupAirlineUrl = "";
                                             }
                                             //FAFlightER Drop Off
-                                            if (portconvert.FlightNumberDeparture != "")
+                                            if (party.FlightNumberDeparture != "")
                                             {
-                                                portconvert.DropoffAirlineUrl = FlightTrackingUrl + portconvert.navurl2 + "/" + portconvert.FlightNumberDeparture + "?year=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(portconvert.Booking_Date).ToString("dd");
+                                                party.DropoffAirlineUrl = FlightTrackingUrl + party.navurl2 + "/" + party.FlightNumberDeparture + "?year=" + Convert.ToDateTime(party.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(party.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(party.Booking_Date).ToString("dd");
                                             }
                                             else
                                             {
-                                                portconvert.DropoffAirlineUrl = "";
+                                                party.DropoffAirlineUrl = "";
                                             }
 
-                                            portconvert.CreatedBy = aport["CreatedBy"].ToString();
-                                            portconvert.VIP = aport["VIP"].ToString();
-                                            portconvert.WheelChair = aport["WheelChair"].ToString();
-                                            portconvert.BabySeat = aport["BabySeat"].ToString();
-                                            portconvert.Pet = aport["Pet"].ToString();
-                                            portconvert.ParkingType = Convert.ToBoolean(aport["ParkingType"].ToString() == "" ? 0 : 1);
-                                            portconvert.FromLocLat = aport["FromLocLat"].ToString();
-                                            portconvert.FromLocLong = aport["FromLocLong"].ToString();
-                                            portconvert.ToLocLat = aport["ToLocLat"].ToString();
-                                            portconvert.ToLocLong = aport["ToLocLong"].ToString();
-                                            portconvert.ToLocName = aport["ToLocName"].ToString();
-                                            portconvert.FromLocName = aport["FromLocName"].ToString();
-                                            portconvert.FromLocPhone = aport["FromLocPhone"].ToString();
-                                            portconvert.ToLocPhone = aport["ToLocPhone"].ToString();
-                                            portconvert.FromLocUrl = aport["FromLocUrl"].ToString();
-                                            portconvert.ToLocUrl = aport["ToLocUrl"].ToString();
-                                            portconvert.FromPickupNote = aport["FromPickupNote"].ToString();
-                                            portconvert.FromDropOffNote = aport["FromDropOffNote"].ToString();
-                                            portconvert.ToPickupNote = aport["ToPickupNote"].ToString();
-                                            portconvert.ToDropOffNote = aport["ToDropOffNote"].ToString();
-                                            portconvert.ParkingTypeName = aport["ParkingType"].ToString();
+                                            party.CreatedBy = row["CreatedBy"].ToString();
+                                            party.VIP = row["VIP"].ToString();
+                                            party.WheelChair = row["WheelChair"].ToString();
+                                            party.BabySeat = row["BabySeat"].ToString();
+                                            party.Pet = row["Pet"].ToString();
+                                            party.ParkingType = Convert.ToBoolean(row["ParkingType"].ToString() == "" ? 0 : 1);
+                                            party.FromLocLat = row["FromLocLat"].ToString();
+                                            party.FromLocLong = row["FromLocLong"].ToString();
+                                            party.ToLocLat = row["ToLocLat"].ToString();
+                                            party.ToLocLong = row["ToLocLong"].ToString();
+                                            party.ToLocName = row["ToLocName"].ToString();
+                                            party.FromLocName = row["FromLocName"].ToString();
+                                            party.FromLocPhone = row["FromLocPhone"].ToString();
+                                            party.ToLocPhone = row["ToLocPhone"].ToString();
+                                            party.FromLocUrl = row["FromLocUrl"].ToString();
+                                            party.ToLocUrl = row["ToLocUrl"].ToString();
+                                            party.FromPickupNote = row["FromPickupNote"].ToString();
+                                            party.FromDropOffNote = row["FromDropOffNote"].ToString();
+                                            party.ToPickupNote = row["ToPickupNote"].ToString();
+                                            party.ToDropOffNote = row["ToDropOffNote"].ToString();
+                                            party.ParkingTypeName = row["ParkingType"].ToString();
 
                                             string iconlist = WebConfigurationManager.AppSettings["IconListPath"];
 
-                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(aport["PartyId_Pk"]));
+                                            DataSet dsGetIconList = dal.GetPartyIconList(Convert.ToInt32(row["PartyId_Pk"]));
 
                                             if (dsGetIconList.Tables[0].Rows.Count > 0)
                                             {
@@ -1072,12 +1072,12 @@ namespace DalsaNo
                                                     Iconlistconvert.IconName = dr["Name"].ToString();
                                                     Iconlistconvert.Image = iconlist + dr["Image"].ToString();
                                                     ListIconlist.Add(Iconlistconvert);
-                                                    portconvert.IconList = ListIconlist;
+                                                    party.IconList = ListIconlist;
 
                                                 }
                                             }
-                                            portconvert.PartySMS = Convert.ToBoolean(aport["PartySMS"]);
-                                            partyList.Add(portconvert);
+                                            party.PartySMS = Convert.ToBoolean(row["PartySMS"]);
+                                            partyList.Add(party);
                                             List<Parties> gridDataList = new List<Parties>();
                                             List<LocationFrom> listLocation = new List<LocationFrom>();
                                             string groupText = string.Empty;
@@ -1119,11 +1119,11 @@ namespace DalsaNo
                                     dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                     foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                     {
-                                        PartysCounts portssConvert = new PartysCounts();
-                                        portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                        portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                        portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                        listPartyCounts.Add(portssConvert);
+                                        PartysCounts partyCounts = new PartysCounts();
+                                        partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                        partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                        partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                        listPartyCounts.Add(partyCounts);
                                     }
                                     partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                     partyAddress.PartyAllcounts = countGroup.ToString() + "(" + allSum + ")";
@@ -1155,11 +1155,11 @@ namespace DalsaNo
                                 dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                                 foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                                 {
-                                    PartysCounts portssConvert = new PartysCounts();
-                                    portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                    portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                    portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    listPartyCounts.Add(portssConvert);
+                                    PartysCounts partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                    listPartyCounts.Add(partyCounts);
                                 }
                                 partyAddress.PickupAndDropoffCounts = listPartyCounts;
                                 partyAddress.PartyAllcounts = countGroup.ToString() + "(" + (allSum.ToString() == "" ? "0" : allSum) + ")";
@@ -1192,11 +1192,11 @@ namespace DalsaNo
                             dsGetAssignmentPatitalGroup = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), userId);
                             foreach (DataRow dr in dsGetAssignmentPatitalGroup.Tables["table"].Rows)
                             {
-                                PartysCounts portssConvert = new PartysCounts();
-                                portssConvert.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                portssConvert.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                portssConvert.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                listPartyCounts.Add(portssConvert);
+                                PartysCounts partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                listPartyCounts.Add(partyCounts);
                             }
                             partyAddress.PickupAndDropoffCounts = listPartyCounts;
                             partyAddress.PartyAllcounts = countGroup.ToString() + "(" + (allSum.ToString() == "" ? "0" : allSum) + ")";
@@ -1216,7 +1216,7 @@ namespace DalsaNo
                 string res = ee.Message.ToString();
                 // The error is logged and not rethrown. The caller receives whatever responseBal
                 // held when the failure happened.
-                ExceptionBAL.Exception(ee, transMsg, transXml);
+                ExceptionBAL.Exception(ee, methodName, transXml);
                 errorxml = Helper.ErrorXml(ee.Message, transXml);
             }
             return responseBal;

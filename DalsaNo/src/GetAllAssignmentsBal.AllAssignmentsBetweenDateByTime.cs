@@ -26,8 +26,8 @@ namespace DalsaNo
 
             string serviceString = string.Empty;
             int tripsBtwnDatesByTimeCount = 0;
-            int driverCount = 0;
-            string driverCountSize = string.Empty;
+            int totalCount = 0;
+            string timeGroupSize = string.Empty;
             string size = string.Empty;
             DataSet ds_GetAssignment = new DataSet();
             DataSet ds1 = new DataSet();
@@ -163,7 +163,7 @@ namespace DalsaNo
                                    group grp2 by grp1.Key
                                    into g
                                    select g;
-                                driverCount = ds1.Tables[0].Rows.Count;  //Total Count
+                                totalCount = ds1.Tables[0].Rows.Count;  //Total Count
 
                                 size = dt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString(); ////Total Size
 
@@ -316,8 +316,8 @@ namespace DalsaNo
                                         string Time = item2.Key.ReserveTime.ToString();
                                         List<Parties> _ObjPartiesList = PartiesTimeListObj.Where(j => j.ReserveTime == Time).OrderBy(j => j.Booking_Date).ToList();
                                         tripsBtwnDatesByTimeCount = _ObjPartiesList.Count();
-                                        driverCountSize = _ObjPartiesList.Sum(kk => kk.Size).ToString();
-                                        partyTime.ReservedTime = item2.Key.ReserveTime.ToString() + " " + tripsBtwnDatesByTimeCount.ToString() + "(" + driverCountSize + ")";
+                                        timeGroupSize = _ObjPartiesList.Sum(kk => kk.Size).ToString();
+                                        partyTime.ReservedTime = item2.Key.ReserveTime.ToString() + " " + tripsBtwnDatesByTimeCount.ToString() + "(" + timeGroupSize + ")";
                                         partyTime.Parties = _LocationFromToListObj;
                                         PartyTimeListObj.Add(partyTime);
                                        
@@ -353,7 +353,7 @@ namespace DalsaNo
                                         PickupAndDropoffCounts.Add(PickDroDropDoff);
                                     }
                                     _objData.PickupAndDropoffCounts = PickupAndDropoffCounts;
-                                    _objData.PartyAllcounts = driverCount.ToString() + "(" + size + ")";
+                                    _objData.PartyAllcounts = totalCount.ToString() + "(" + size + ")";
 
                                     Result.data = _objData;
                                     #endregion
@@ -391,7 +391,7 @@ namespace DalsaNo
                                     PickupAndDropoffCounts.Add(PickDroDropDoff);
                                 }
                                 _objData.PickupAndDropoffCounts = PickupAndDropoffCounts;
-                                _objData.PartyAllcounts = driverCount.ToString() + "(" + (size.ToString() == "" ? "0" : size) + ")";
+                                _objData.PartyAllcounts = totalCount.ToString() + "(" + (size.ToString() == "" ? "0" : size) + ")";
                                 Result.data = _objData;
                             }
                         }
@@ -430,7 +430,7 @@ namespace DalsaNo
                             }
                             _objData.PickupAndDropoffCounts = PickupAndDropoffCounts;
 
-                            _objData.PartyAllcounts =driverCount.ToString() + "(" + (size.ToString() == "" ? "0" : size) + ")";
+                            _objData.PartyAllcounts =totalCount.ToString() + "(" + (size.ToString() == "" ? "0" : size) + ")";
                             Result.data = _objData;
                         }
                     }

@@ -19,7 +19,6 @@ namespace DalsaNo
             string name = MethodBase.GetCurrentMethod().Name.Trim();
             string typeName = this.ToString();
             string fullName = this.ToString();
-            string data = this.ToString();
             string errMsg = string.Empty;
             int count = 0;
             int parties = 0;
@@ -28,10 +27,10 @@ namespace DalsaNo
             DataSet mainparty = new DataSet();
             DataSet ds = new DataSet();
             DataSet Duserrule = new DataSet();
-            DataSet rule = new DataSet();
+            DataSet pickupDropoffCounts = new DataSet();
             DataSet messages = new DataSet();
-            List<PartysCounts> _PartysCounts = new List<PartysCounts>(); int mm = 0;
-            AllAssignmentsResult _grouping = new AllAssignmentsResult();
+            List<PartysCounts> _PartysCounts = new List<PartysCounts>();
+            AllAssignmentsResult _result = new AllAssignmentsResult();
             try
             {
                 _seeAssigned = false;
@@ -84,9 +83,9 @@ namespace DalsaNo
                         dss = dal.GetCompanymaster(id);
                         DataTable dt = new DataTable();
                         dt = dss.Tables[0];
-                        object mp = dt.Rows[0]["GMapSetting"];
+                        object gmapSetting = dt.Rows[0]["GMapSetting"];
                         DataView view = mainparty.Tables[0].DefaultView;
-                        string gmapFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + mp.ToString() + "";
+                        string gmapFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + gmapSetting.ToString() + "";
                         if (view != null)
                             view.RowFilter = gmapFilter;
                         if (_seeAssigned == false && _seeUnassigned == false && _seeOthers == false)//checking driver privilages
@@ -139,8 +138,8 @@ namespace DalsaNo
                                 sizestotal = dttable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
                                 string respcode1 = mainparty.Tables["Table1"].Rows[count]["respcode"].ToString();
                                 string description1 = mainparty.Tables["Table1"].Rows[count]["description"].ToString();
-                                _grouping.ResposeCode = respcode1;
-                                _grouping.Description = description1;
+                                _result.ResposeCode = respcode1;
+                                _result.Description = description1;
 
                                 //to filter the distinct,orderby time
                                 var datetimes = ((from dataRow in ds.Tables[0].AsEnumerable()
@@ -292,8 +291,8 @@ namespace DalsaNo
                                         Messages.Add(_messages);
                                     }
                                     partydata.PartyMessageslist = Messages;
-                                    rule = dal.GetPickupAndDropoffCounts(id, Userid);
-                                    foreach (DataRow dr in rule.Tables["table"].Rows)
+                                    pickupDropoffCounts = dal.GetPickupAndDropoffCounts(id, Userid);
+                                    foreach (DataRow dr in pickupDropoffCounts.Tables["table"].Rows)
                                     {
                                         PartysCounts _PartysCounts1 = new PartysCounts();
                                         _PartysCounts1.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
@@ -303,14 +302,14 @@ namespace DalsaNo
                                     }
                                     partydata.PickupAndDropoffCounts = _PartysCounts;
                                     partydata.PartyAllcounts = parties + "(" + sizestotal + ")";
-                                    _grouping.data = partydata;
+                                    _result.data = partydata;
                                 }
                             }
                             else
                             {
                                 #region No Assignments
-                                _grouping.ResposeCode = "117";
-                                _grouping.Description = "No assignments found";
+                                _result.ResposeCode = "117";
+                                _result.Description = "No assignments found";
                                 PartyData partydata = new PartyData();
                                 List<PartyMessages> Messages = new List<PartyMessages>();
                                 messages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
@@ -328,8 +327,8 @@ namespace DalsaNo
                                     Messages.Add(_messages);
                                 }
                                 partydata.PartyMessageslist = Messages;
-                                rule = dal.GetPickupAndDropoffCounts(id, Userid);
-                                foreach (DataRow dr in rule.Tables["table"].Rows)
+                                pickupDropoffCounts = dal.GetPickupAndDropoffCounts(id, Userid);
+                                foreach (DataRow dr in pickupDropoffCounts.Tables["table"].Rows)
                                 {
                                     PartysCounts _PartysCounts1 = new PartysCounts();
                                     _PartysCounts1.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
@@ -340,15 +339,15 @@ namespace DalsaNo
                                 partydata.PickupAndDropoffCounts = _PartysCounts;
 
                                 partydata.PartyAllcounts = parties + "(" + (sizestotal.ToString() == "" ? "0" : sizestotal) + ")";
-                                _grouping.data = partydata;
+                                _result.data = partydata;
                                 #endregion
                             }
                         }
                         else
                         {
                             #region No Assignments
-                            _grouping.ResposeCode = "117";
-                            _grouping.Description = "No assignments found";
+                            _result.ResposeCode = "117";
+                            _result.Description = "No assignments found";
                             PartyData partydata = new PartyData();
                             List<PartyMessages> Messages = new List<PartyMessages>();
                             messages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
@@ -366,8 +365,8 @@ namespace DalsaNo
                                 Messages.Add(_messages);
                             }
                             partydata.PartyMessageslist = Messages;
-                            rule = dal.GetPickupAndDropoffCounts(id, Userid);
-                            foreach (DataRow dr in rule.Tables["table"].Rows)
+                            pickupDropoffCounts = dal.GetPickupAndDropoffCounts(id, Userid);
+                            foreach (DataRow dr in pickupDropoffCounts.Tables["table"].Rows)
                             {
                                 PartysCounts _PartysCounts1 = new PartysCounts();
                                 _PartysCounts1.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
@@ -378,15 +377,15 @@ namespace DalsaNo
                             partydata.PickupAndDropoffCounts = _PartysCounts;
 
                             partydata.PartyAllcounts = parties + "(" + (sizestotal.ToString() == "" ? "0" : sizestotal) + ")";
-                            _grouping.data = partydata;
+                            _result.data = partydata;
                             #endregion
                         }
                     }
                     else
                     {
                         #region No Assignments
-                        _grouping.ResposeCode = "117";
-                        _grouping.Description = "No assignments found";
+                        _result.ResposeCode = "117";
+                        _result.Description = "No assignments found";
                         PartyData partydata = new PartyData();
                         List<PartyMessages> Messages = new List<PartyMessages>();
                         messages = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
@@ -404,8 +403,8 @@ namespace DalsaNo
                             Messages.Add(_messages);
                         }
                         partydata.PartyMessageslist = Messages;
-                        rule = dal.GetPickupAndDropoffCounts(id, Userid);
-                        foreach (DataRow dr in rule.Tables["table"].Rows)
+                        pickupDropoffCounts = dal.GetPickupAndDropoffCounts(id, Userid);
+                        foreach (DataRow dr in pickupDropoffCounts.Tables["table"].Rows)
                         {
                             PartysCounts _PartysCounts1 = new PartysCounts();
                             _PartysCounts1.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
@@ -416,15 +415,15 @@ namespace DalsaNo
                         partydata.PickupAndDropoffCounts = _PartysCounts;
 
                         partydata.PartyAllcounts = parties + "(" + (sizestotal.ToString() == "" ? "0" : sizestotal) + ")";
-                        _grouping.data = partydata;
+                        _result.data = partydata;
                         #endregion
                     }
 
                 }
                 else
                 {
-                    _grouping.ResposeCode = respcode;
-                    _grouping.Description = description;
+                    _result.ResposeCode = respcode;
+                    _result.Description = description;
                 }
             }
             catch (Exception ex)
@@ -432,7 +431,7 @@ namespace DalsaNo
                 ExceptionBAL.Exception(ex, name, typeName);
                 errMsg = Helper.ErrorXml(ex.Message, typeName);
             }
-            return _grouping;
+            return _result;
         }
 
         public ParkingInfoResult GetParkingInfoByBarcode(BarCode data, string companyId, string deviceType, string key, string driverID)
@@ -440,7 +439,6 @@ namespace DalsaNo
             string name = MethodBase.GetCurrentMethod().Name.Trim();
             string typeName = this.ToString();
             string fullName = this.ToString();
-            string errorXML = this.ToString();
             string errMsg = string.Empty;
             DataSet ds = new DataSet();
             int count = 0;
@@ -454,33 +452,33 @@ namespace DalsaNo
                 _result.Description = description;
                 if (respcode == "1")
                 {
-                    ParkingPermit _price = new ParkingPermit();
+                    ParkingPermit _parkingPermit = new ParkingPermit();
 
-                    _price.LastName = ds.Tables["Table"].Rows[count]["LastName"].ToString();
-                    _price.ParkingTypeName = ds.Tables["Table"].Rows[count]["ParkingTypeName"].ToString();
-                    _price.Barcode = ds.Tables["Table"].Rows[count]["Barcode"].ToString();
-                    _price.CheckinDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["FromDate"]).ToString("MM/dd/yyyy");
-                    _price.CheckOutDate = Convert.ToDateTime( ds.Tables["Table"].Rows[count]["ToDate"]).ToString("MM/dd/yyyy");
-                    _price.TagNumber = ds.Tables["Table"].Rows[count]["TagNumber"].ToString();
-                    _price.FolioNo = ds.Tables["Table"].Rows[count]["FolioNo"].ToString();
-                    _price.Make = ds.Tables["Table"].Rows[count]["Make"].ToString();
-                    _price.Color = ds.Tables["Table"].Rows[count]["Color"].ToString();
-                    _price.Notes = ds.Tables["Table"].Rows[count]["Notes"].ToString();
-                    _price.InternalNotes = ds.Tables["Table"].Rows[count]["InternalNotes"].ToString();
-                    _price.Size= Convert.ToInt32(ds.Tables["Table"].Rows[count]["Size"].ToString());
-                    _price.Model = ds.Tables["Table"].Rows[count]["Model"].ToString();
-                    _price.LocationName = ds.Tables["Table"].Rows[count]["LocationName"].ToString();
-                    _price.ParkingSpaceNo = ds.Tables["Table"].Rows[count]["ParkingSpaceNo"].ToString()==null?"": ds.Tables["Table"].Rows[count]["ParkingSpaceNo"].ToString();
-                    _price.ParkingStatus = ds.Tables["Table"].Rows[count]["ParkingStatus"].ToString();
-                    _price.ParkingDays = ds.Tables["Table"].Rows[count]["ParkingDays"].ToString();
-                    _price.PaymentStatus = ds.Tables["Table"].Rows[count]["PaymentOption"].ToString();
-                    _price.Charged = Convert.ToDouble(ds.Tables["Table"].Rows[count]["parkingcost"].ToString());
-                    _price.CreatedBy = ds.Tables["Table"].Rows[count]["CreatedBy"].ToString();
-                    _price.ModifiedBy = ds.Tables["Table"].Rows[count]["ModifiedBy"].ToString();
-                    _price.Phone = ds.Tables["Table"].Rows[count]["Phone"].ToString();
-                    _price.CreatedDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["CreatedDate"]).ToString("MM/dd/yyyy hh:mm tt");
-                    _price.ModifiedDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["ModifiedDate"]).ToString("MM/dd/yyyy hh:mm tt");
-                    _result.data = _price;
+                    _parkingPermit.LastName = ds.Tables["Table"].Rows[count]["LastName"].ToString();
+                    _parkingPermit.ParkingTypeName = ds.Tables["Table"].Rows[count]["ParkingTypeName"].ToString();
+                    _parkingPermit.Barcode = ds.Tables["Table"].Rows[count]["Barcode"].ToString();
+                    _parkingPermit.CheckinDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["FromDate"]).ToString("MM/dd/yyyy");
+                    _parkingPermit.CheckOutDate = Convert.ToDateTime( ds.Tables["Table"].Rows[count]["ToDate"]).ToString("MM/dd/yyyy");
+                    _parkingPermit.TagNumber = ds.Tables["Table"].Rows[count]["TagNumber"].ToString();
+                    _parkingPermit.FolioNo = ds.Tables["Table"].Rows[count]["FolioNo"].ToString();
+                    _parkingPermit.Make = ds.Tables["Table"].Rows[count]["Make"].ToString();
+                    _parkingPermit.Color = ds.Tables["Table"].Rows[count]["Color"].ToString();
+                    _parkingPermit.Notes = ds.Tables["Table"].Rows[count]["Notes"].ToString();
+                    _parkingPermit.InternalNotes = ds.Tables["Table"].Rows[count]["InternalNotes"].ToString();
+                    _parkingPermit.Size= Convert.ToInt32(ds.Tables["Table"].Rows[count]["Size"].ToString());
+                    _parkingPermit.Model = ds.Tables["Table"].Rows[count]["Model"].ToString();
+                    _parkingPermit.LocationName = ds.Tables["Table"].Rows[count]["LocationName"].ToString();
+                    _parkingPermit.ParkingSpaceNo = ds.Tables["Table"].Rows[count]["ParkingSpaceNo"].ToString()==null?"": ds.Tables["Table"].Rows[count]["ParkingSpaceNo"].ToString();
+                    _parkingPermit.ParkingStatus = ds.Tables["Table"].Rows[count]["ParkingStatus"].ToString();
+                    _parkingPermit.ParkingDays = ds.Tables["Table"].Rows[count]["ParkingDays"].ToString();
+                    _parkingPermit.PaymentStatus = ds.Tables["Table"].Rows[count]["PaymentOption"].ToString();
+                    _parkingPermit.Charged = Convert.ToDouble(ds.Tables["Table"].Rows[count]["parkingcost"].ToString());
+                    _parkingPermit.CreatedBy = ds.Tables["Table"].Rows[count]["CreatedBy"].ToString();
+                    _parkingPermit.ModifiedBy = ds.Tables["Table"].Rows[count]["ModifiedBy"].ToString();
+                    _parkingPermit.Phone = ds.Tables["Table"].Rows[count]["Phone"].ToString();
+                    _parkingPermit.CreatedDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["CreatedDate"]).ToString("MM/dd/yyyy hh:mm tt");
+                    _parkingPermit.ModifiedDate = Convert.ToDateTime(ds.Tables["Table"].Rows[count]["ModifiedDate"]).ToString("MM/dd/yyyy hh:mm tt");
+                    _result.data = _parkingPermit;
                 }
             }
             catch (Exception ex)

@@ -21,7 +21,6 @@ namespace DalsaNo
             string _function = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string _filename = this.ToString();
             string _type = this.ToString();
-            string _id = this.ToString();
             string _strErr = string.Empty;
             int Cancelledsize = 0;
             int Cancelledcount = 0;

@@ -32,7 +32,7 @@ namespace DalsaNo
             DataSet dsrules = new DataSet();
             DataSet dspartysms = new DataSet();
             List<PartysCounts> list = new List<PartysCounts>();
-            int editcamount = 0;
+            int rowIndex = 0;
             PartiesResult myResponse = new PartiesResult();
             try
             {
@@ -56,8 +56,8 @@ namespace DalsaNo
                     }
                 }
                 dssetting = dal.CompletedCancelAllPickupsBetweenDates(id, FromDate, ToDate, Key);
-                string responsecodeGMapSetting = dssetting.Tables["Table1"].Rows[editcamount]["respcode"].ToString();
-                string descriptionGMapSetting = dssetting.Tables["Table1"].Rows[editcamount]["description"].ToString();
+                string responsecodeGMapSetting = dssetting.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                string descriptionGMapSetting = dssetting.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                 if (responsecodeGMapSetting == "1")
                 {
                     if (setting == "bydriver")
@@ -117,8 +117,8 @@ namespace DalsaNo
                                     //Getting Total Pickups
                                     size = (from k in dt.AsEnumerable()
                                             select k.Field<Int32>("Size")).Sum().ToString();
-                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[editcamount]["respcode"].ToString();
-                                    string descriptionparties = dssetting.Tables["Table1"].Rows[editcamount]["description"].ToString();
+                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    string descriptionparties = dssetting.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                     myResponse.ResposeCode = responsecodeparties;
                                     myResponse.Description = descriptionparties;
                                     var names = (from dataRow in (dsresult.Tables[0]).AsEnumerable()
@@ -463,8 +463,8 @@ namespace DalsaNo
                                     //Getting Total Pickups
                                     size = (from k in dt.AsEnumerable()
                                             select k.Field<Int32>("Size")).Sum().ToString();
-                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[editcamount]["respcode"].ToString();
-                                    string descriptionparties = dssetting.Tables["Table1"].Rows[editcamount]["description"].ToString();
+                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    string descriptionparties = dssetting.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                     myResponse.ResposeCode = responsecodeparties;
                                     myResponse.Description = descriptionparties;
                                     var names = (from dataRow in (dsresult.Tables[0]).AsEnumerable()
@@ -808,8 +808,8 @@ namespace DalsaNo
                                     //Getting Total Pickups
                                     size = (from k in dt.AsEnumerable()
                                             select k.Field<Int32>("Size")).Sum().ToString();
-                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[editcamount]["respcode"].ToString();
-                                    string descriptionparties = dssetting.Tables["Table1"].Rows[editcamount]["description"].ToString();
+                                    string responsecodeparties = dssetting.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    string descriptionparties = dssetting.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                                     myResponse.ResposeCode = responsecodeparties;
                                     myResponse.Description = descriptionparties;
                                     var names = (from dataRow in (dsresult.Tables[0]).AsEnumerable()

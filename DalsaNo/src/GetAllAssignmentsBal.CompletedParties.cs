@@ -27,8 +27,6 @@ namespace DalsaNo
             // arguments.
             string MethodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string Parameters = this.ToString();
-            string Description = this.ToString();
-            string Responsemessage = this.ToString();
             String _errorMessage = String.Empty;
             int _numberOfCounts = 0;
             int _numberOfLocfrom = 0;
@@ -40,7 +38,7 @@ namespace DalsaNo
             DataSet pickUpDropOffDataTable = new DataSet();
             List<PartysCounts> _datacount = new List<PartysCounts>();
             int _vlaueCheck = 0;
-            string _equalsStringValue = string.Empty;
+            string _totalSize = string.Empty;
 
             PartiesResult _objPartiesResult = new PartiesResult();
             try
@@ -179,10 +177,10 @@ namespace DalsaNo
 
                             if (dataView != null && _dataResult2.Tables[0].Rows.Count > 0)
                             {
-                                DataTable distinctValuesaGeofences = new DataTable();
-                                distinctValuesaGeofences = _dataResult2.Tables[0];
+                                DataTable filteredTable = new DataTable();
+                                filteredTable = _dataResult2.Tables[0];
                                 // filter by driver name
-                                var newDTfilterByJob = (from r in distinctValuesaGeofences.AsEnumerable()
+                                var groupedParties = (from r in filteredTable.AsEnumerable()
                                                         group r by new
                                                         {
                                                             Column1 = r["DriverName"],
@@ -190,13 +188,13 @@ namespace DalsaNo
                                                         } into g
                                                         select g.OrderBy(r => r["Booking_Date"])).ToList();
 
-                                if (newDTfilterByJob.Count > 0)
+                                if (groupedParties.Count > 0)
                                 {
                                     _numberOfLocfrom = _dataResult2.Tables[0].Rows.Count;
                                     // Field<int> requires Size to be a non-null int column. A
                                     // DBNull or a different numeric type throws here and the whole
                                     // call ends in the catch.
-                                    _equalsStringValue = ((from k in distinctValuesaGeofences.AsEnumerable()
+                                    _totalSize = ((from k in filteredTable.AsEnumerable()
                                                            select k.Field<int>("Size"))).Sum().ToString();
                                     // Row 0 of Table1 is read again. It gives the same values as
                                     // respcode_id1, so this inner check repeats the outer one.
@@ -229,7 +227,7 @@ namespace DalsaNo
                                         // Outer loop walks the driver groups, and the inner loop
                                         // walks each group's rows in Booking_Date order. Trips are
                                         // appended to _datalist in that order.
-                                        foreach (var newgroup in newDTfilterByJob)
+                                        foreach (var newgroup in groupedParties)
                                         {
 
                                             foreach (var newcol in ((IEnumerable<System.Data.DataRow>)newgroup).AsEnumerable())
@@ -460,7 +458,7 @@ namespace DalsaNo
                                         // PartyAllcounts is the number of visible trips followed
                                         // by their total Size. For example, 4 trips of sizes 2, 3,
                                         // 1 and 2 give "4(8)".
-                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _equalsStringValue + ")";
+                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _totalSize + ")";
                                         _objPartiesResult.data = _datalocation;
                                     }
                                 }
@@ -499,9 +497,9 @@ namespace DalsaNo
                                         _datacount.Add(_data);
                                     }
                                     _datalocation.PickupAndDropoffCounts = _datacount;
-                                    // _equalsStringValue is still empty on this path, so the
+                                    // _totalSize is still empty on this path, so the
                                     // empty-to-"0" guard makes the text "0(0)".
-                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                     _objPartiesResult.data = _datalocation;
 
                                 }
@@ -542,7 +540,7 @@ namespace DalsaNo
                                     _datacount.Add(_data);
                                 }
                                 _datalocation.PickupAndDropoffCounts = _datacount;
-                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                 _objPartiesResult.data = _datalocation;
                             }
 
@@ -579,7 +577,7 @@ namespace DalsaNo
                                 _datacount.Add(_data);
                             }
                             _datalocation.PickupAndDropoffCounts = _datacount;
-                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                             _objPartiesResult.data = _datalocation;
                         }
 
@@ -664,10 +662,10 @@ namespace DalsaNo
 
                             if (dataView != null && _dataResult2.Tables[0].Rows.Count > 0)
                             {
-                                DataTable distinctValuesaGeofences = new DataTable();
-                                distinctValuesaGeofences = _dataResult2.Tables[0];
+                                DataTable filteredTable = new DataTable();
+                                filteredTable = _dataResult2.Tables[0];
                                 // group by reserve time
-                                var newDTfilterByJob = (from r in distinctValuesaGeofences.AsEnumerable()
+                                var groupedParties = (from r in filteredTable.AsEnumerable()
                                                         group r by new
                                                         {
                                                             // The "bytime" grouping uses ReserveTime, with each
@@ -677,10 +675,10 @@ namespace DalsaNo
                                                         } into g
                                                         select g.OrderBy(r => r["Booking_Date"])).ToList();
 
-                                if (newDTfilterByJob.Count > 0)
+                                if (groupedParties.Count > 0)
                                 {
                                     _numberOfLocfrom = _dataResult2.Tables[0].Rows.Count;
-                                    _equalsStringValue = ((from k in distinctValuesaGeofences.AsEnumerable()
+                                    _totalSize = ((from k in filteredTable.AsEnumerable()
                                                            select k.Field<int>("Size"))).Sum().ToString();
 
                                     String respcode_id = _dataResult.Tables["Table1"].Rows[_vlaueCheck]["respcode"].ToString();
@@ -704,7 +702,7 @@ namespace DalsaNo
 
 
 
-                                        foreach (var newgroup in newDTfilterByJob)
+                                        foreach (var newgroup in groupedParties)
                                         {
 
                                             foreach (var newcol in ((IEnumerable<System.Data.DataRow>)newgroup).AsEnumerable())
@@ -885,7 +883,7 @@ namespace DalsaNo
                                             _datacount.Add(_data);
                                         }
                                         _datalocation.PickupAndDropoffCounts = _datacount;
-                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _equalsStringValue + ")";
+                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _totalSize + ")";
                                         _objPartiesResult.data = _datalocation;
                                     }
                                 }
@@ -920,7 +918,7 @@ namespace DalsaNo
                                         _datacount.Add(_data);
                                     }
                                     _datalocation.PickupAndDropoffCounts = _datacount;
-                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                     _objPartiesResult.data = _datalocation;
 
                                 }
@@ -956,7 +954,7 @@ namespace DalsaNo
                                     _datacount.Add(_data);
                                 }
                                 _datalocation.PickupAndDropoffCounts = _datacount;
-                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                 _objPartiesResult.data = _datalocation;
                             }
 
@@ -993,7 +991,7 @@ namespace DalsaNo
                                 _datacount.Add(_data);
                             }
                             _datalocation.PickupAndDropoffCounts = _datacount;
-                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                             _objPartiesResult.data = _datalocation;
                         }
 
@@ -1082,10 +1080,10 @@ namespace DalsaNo
 
                             if (dataView != null && _dataResult2.Tables[0].Rows.Count > 0)
                             {
-                                DataTable distinctValuesaGeofences = new DataTable();
-                                distinctValuesaGeofences = _dataResult2.Tables[0];
+                                DataTable filteredTable = new DataTable();
+                                filteredTable = _dataResult2.Tables[0];
                                 // group by from-to location
-                                var newDTfilterByJob = (from r in distinctValuesaGeofences.AsEnumerable()
+                                var groupedParties = (from r in filteredTable.AsEnumerable()
                                                         group r by new
                                                         {
                                                             // The route grouping uses LocFromTo, with each
@@ -1095,10 +1093,10 @@ namespace DalsaNo
                                                         } into g
                                                         select g.OrderBy(r => r["Booking_Date"])).ToList();
 
-                                if (newDTfilterByJob.Count > 0)
+                                if (groupedParties.Count > 0)
                                 {
                                     _numberOfLocfrom = _dataResult2.Tables[0].Rows.Count;
-                                    _equalsStringValue = ((from k in distinctValuesaGeofences.AsEnumerable()
+                                    _totalSize = ((from k in filteredTable.AsEnumerable()
                                                            select k.Field<int>("Size"))).Sum().ToString();
 
                                     String respcode_id = _dataResult.Tables["Table1"].Rows[_vlaueCheck]["respcode"].ToString();
@@ -1121,7 +1119,7 @@ namespace DalsaNo
                                         List<PartyMessages> _msgdata = new List<PartyMessages>();
 
 
-                                        foreach (var newgroup in newDTfilterByJob)
+                                        foreach (var newgroup in groupedParties)
                                         {
 
                                             foreach (var newcol in ((IEnumerable<System.Data.DataRow>)newgroup).AsEnumerable())
@@ -1299,7 +1297,7 @@ namespace DalsaNo
                                             _datacount.Add(_data);
                                         }
                                         _datalocation.PickupAndDropoffCounts = _datacount;
-                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _equalsStringValue + ")";
+                                        _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + _totalSize + ")";
                                         _objPartiesResult.data = _datalocation;
                                     }
                                 }
@@ -1336,7 +1334,7 @@ namespace DalsaNo
                                         _datacount.Add(_data);
                                     }
                                     _datalocation.PickupAndDropoffCounts = _datacount;
-                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                    _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                     _objPartiesResult.data = _datalocation;
 
                                 }
@@ -1374,7 +1372,7 @@ namespace DalsaNo
                                     _datacount.Add(_data);
                                 }
                                 _datalocation.PickupAndDropoffCounts = _datacount;
-                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                                _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                                 _objPartiesResult.data = _datalocation;
                             }
 
@@ -1411,7 +1409,7 @@ namespace DalsaNo
                                 _datacount.Add(_data);
                             }
                             _datalocation.PickupAndDropoffCounts = _datacount;
-                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_equalsStringValue.ToString() == "" ? "0" : _equalsStringValue) + ")";
+                            _datalocation.PartyAllcounts = _numberOfLocfrom + "(" + (_totalSize.ToString() == "" ? "0" : _totalSize) + ")";
                             _objPartiesResult.data = _datalocation;
                         }
 

@@ -22,11 +22,11 @@ namespace DalsaNo
         {
             string str = MethodBase.GetCurrentMethod().Name.Trim();
             string functionParameters = ToString();
-            string localpath = string.Empty;
+            string errorXml = string.Empty;
             DataSet dsallparties = new DataSet();
             DataSet dsbuttonmsgs = new DataSet();
             DataSet dsuserRules = new DataSet();
-            DataSet dsPartyCounts = new DataSet();
+            DataSet dsFilteredParties = new DataSet();
             List<PartysCounts> lstPartyCounts = new List<PartysCounts>();
             PartiesResult Result = new PartiesResult();
             try
@@ -106,15 +106,15 @@ namespace DalsaNo
                                 dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
                             if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             // ToTable copies only the rows that pass the filter into a new table,
-                            // which becomes Tables[0] of dsPartyCounts. When the view is null no
+                            // which becomes Tables[0] of dsFilteredParties. When the view is null no
                             // table is added, so the next check must test dataView first or
                             // Tables[0] would throw.
                             if (dataView != null)
-                                dsPartyCounts.Tables.Add(dataView.ToTable());
-                            if (dataView != null && dsPartyCounts.Tables[0].Rows.Count > 0)
+                                dsFilteredParties.Tables.Add(dataView.ToTable());
+                            if (dataView != null && dsFilteredParties.Tables[0].Rows.Count > 0)
                             {
                                 DataTable DataTableGroupBy = new DataTable();
-                                DataTableGroupBy = dsPartyCounts.Tables[0];
+                                DataTableGroupBy = dsFilteredParties.Tables[0];
                                 // Groups appear in the order their first row appears in the table.
                                 // Inside each group, rows are sorted by Booking_Date as objects,
                                 // so the sort follows the column's own type (string order if the
@@ -127,7 +127,7 @@ namespace DalsaNo
                                 {
                                     // Totals count every visible row. For example, 3 rides of
                                     // sizes 2, 4 and 1 give TotalParties 3 and PartySize "7".
-                                    TotalParties = dsPartyCounts.Tables[0].Rows.Count;
+                                    TotalParties = dsFilteredParties.Tables[0].Rows.Count;
                                     // Field<int> needs Size to be an int column with no nulls. A
                                     // DBNull or a different numeric type throws and ends the call
                                     // in the catch block.
@@ -138,7 +138,7 @@ namespace DalsaNo
                                     Result.Description = funchResponseErrorText;
                                     // These are the distinct driver names, sorted, one for each
                                     // output bucket. A null name becomes its own bucket.
-                                    var LocationList = dsPartyCounts.Tables[0].AsEnumerable().Select(dataRow => new
+                                    var LocationList = dsFilteredParties.Tables[0].AsEnumerable().Select(dataRow => new
                                     {
                                         Name = dataRow.Field<string>("DriverName")
                                     }).OrderBy(jj => jj.Name).Distinct().ToList();
@@ -295,16 +295,16 @@ namespace DalsaNo
                                                 // rides in lstparties order. Rides are matched to
                                                 // buckets by DriverName equality.
                                                 List<Parties> source = new List<Parties>();
-                                                List<LocationFrom> serseriesList = new List<LocationFrom>();
+                                                List<LocationFrom> locationFromList = new List<LocationFrom>();
                                                 foreach (var data in LocationList)
                                                 {
                                                     LocationFrom _datalocation = new LocationFrom();
                                                     _datalocation.LocFromTo = data.Name;
                                                     source = ((IEnumerable<Parties>)lstparties).Where(j => j.DriverName == _datalocation.LocFromTo).ToList();
                                                     _datalocation.PartiesList = source;
-                                                    serseriesList.Add(_datalocation);
+                                                    locationFromList.Add(_datalocation);
                                                 }
-                                                partyadd.LocFromTo = serseriesList;
+                                                partyadd.LocFromTo = locationFromList;
                                             }
                                         }
                                         // Button messages are fetched on every path, including the
@@ -477,10 +477,10 @@ namespace DalsaNo
                                 dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
                             if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                             if (dataView != null)
-                                dsPartyCounts.Tables.Add(dataView.ToTable());
-                            if (dataView != null && dsPartyCounts.Tables[0].Rows.Count > 0)
+                                dsFilteredParties.Tables.Add(dataView.ToTable());
+                            if (dataView != null && dsFilteredParties.Tables[0].Rows.Count > 0)
                             {
-                                DataTable DataTableGroupBy = dsPartyCounts.Tables[0];
+                                DataTable DataTableGroupBy = dsFilteredParties.Tables[0];
                                 // Groups are keyed on the ReserveTime value, so the same time
                                 // written two different ways makes two groups.
                                 List<IOrderedEnumerable<DataRow>> list = DataTableGroupBy.AsEnumerable().GroupBy(r => new
@@ -489,13 +489,13 @@ namespace DalsaNo
                                 }).Select(g => g.OrderBy(r => r["Booking_Date"])).ToList();
                                 if (list.Count > 0)
                                 {
-                                    TotalParties = dsPartyCounts.Tables[0].Rows.Count;
+                                    TotalParties = dsFilteredParties.Tables[0].Rows.Count;
                                     PartySize = ((IEnumerable<DataRow>)DataTableGroupBy.AsEnumerable()).Sum(k => k.Field<int>("Size")).ToString();
                                     string funchResponseCode = dsallparties.Tables["Table1"].Rows[0]["respcode"].ToString();
                                     string funchResponseErrorText = dsallparties.Tables["Table1"].Rows[0]["description"].ToString();
                                     Result.ResposeCode = funchResponseCode;
                                     Result.Description = funchResponseErrorText;
-                                    var LocationList = dsPartyCounts.Tables[0].AsEnumerable().Select(dataRow => new
+                                    var LocationList = dsFilteredParties.Tables[0].AsEnumerable().Select(dataRow => new
                                     {
                                         Name = dataRow.Field<string>("ReserveTime")
                                     }).OrderBy(jj => jj.Name).Distinct().ToList();
@@ -617,7 +617,7 @@ namespace DalsaNo
                                                 list_add.PartySMS = new bool?(Convert.ToBoolean(dataRow["PartySMS"]));
                                                 lstparties.Add(list_add);
                                                 List<Parties> source = new List<Parties>();
-                                                List<LocationFrom> serseriesList = new List<LocationFrom>();
+                                                List<LocationFrom> locationFromList = new List<LocationFrom>();
                                                 foreach (var data in LocationList)
                                                 {
                                                     LocationFrom _datalocation = new LocationFrom();
@@ -627,9 +627,9 @@ namespace DalsaNo
                                                     // value used for the bucket names.
                                                     source = ((IEnumerable<Parties>)lstparties).Where(j => j.ReserveTime == _datalocation.LocFromTo).ToList();
                                                     _datalocation.PartiesList = source;
-                                                    serseriesList.Add(_datalocation);
+                                                    locationFromList.Add(_datalocation);
                                                 }
-                                                partyadd.LocFromTo = serseriesList;
+                                                partyadd.LocFromTo = locationFromList;
                                             }
                                         }
                                         dsbuttonmsgs = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
@@ -786,23 +786,23 @@ namespace DalsaNo
                             dataView.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + (-1).ToString();
                         if (dataView != null) dataView.RowFilter = AppendRowFilter(dataView.RowFilter, "Status=6");
                         if (dataView != null)
-                            dsPartyCounts.Tables.Add(dataView.ToTable());
-                        if (dataView != null && dsPartyCounts.Tables[0].Rows.Count > 0)
+                            dsFilteredParties.Tables.Add(dataView.ToTable());
+                        if (dataView != null && dsFilteredParties.Tables[0].Rows.Count > 0)
                         {
-                            DataTable DataTableGroupBy = dsPartyCounts.Tables[0];
+                            DataTable DataTableGroupBy = dsFilteredParties.Tables[0];
                             List<IOrderedEnumerable<DataRow>> list = DataTableGroupBy.AsEnumerable().GroupBy(r => new
                             {
                                 LocFromTo = r["LocFromTo"]
                             }).Select(g => g.OrderBy(r => r["Booking_Date"])).ToList();
                             if (list.Count > 0)
                             {
-                                TotalParties = dsPartyCounts.Tables[0].Rows.Count;
+                                TotalParties = dsFilteredParties.Tables[0].Rows.Count;
                                 PartySize = ((IEnumerable<DataRow>)DataTableGroupBy.AsEnumerable()).Sum(k => k.Field<int>("Size")).ToString();
                                 string funchResponseCode = dsallparties.Tables["Table1"].Rows[0]["respcode"].ToString();
                                 string funchResponseErrorText = dsallparties.Tables["Table1"].Rows[0]["description"].ToString();
                                 Result.ResposeCode = funchResponseCode;
                                 Result.Description = funchResponseErrorText;
-                                var LocationList = dsPartyCounts.Tables[0].AsEnumerable().Select(dataRow => new
+                                var LocationList = dsFilteredParties.Tables[0].AsEnumerable().Select(dataRow => new
                                 {
                                     Name = dataRow.Field<string>("LocFromTo")
                                 }).OrderBy(jj => jj.Name).Distinct().ToList();
@@ -922,7 +922,7 @@ namespace DalsaNo
                                             list_add.PartySMS = new bool?(Convert.ToBoolean(dataRow["PartySMS"]));
                                             lstparties.Add(list_add);
                                             List<Parties> source = new List<Parties>();
-                                            List<LocationFrom> serseriesList = new List<LocationFrom>();
+                                            List<LocationFrom> locationFromList = new List<LocationFrom>();
                                             foreach (var data in LocationList)
                                             {
                                                 LocationFrom _datalocation = new LocationFrom();
@@ -931,9 +931,9 @@ namespace DalsaNo
                                                 // text equality.
                                                 source = ((IEnumerable<Parties>)lstparties).Where(j => j.LocFromTo == _datalocation.LocFromTo).ToList();
                                                 _datalocation.PartiesList = source;
-                                                serseriesList.Add(_datalocation);
+                                                locationFromList.Add(_datalocation);
                                             }
-                                            partyadd.LocFromTo = serseriesList;
+                                            partyadd.LocFromTo = locationFromList;
                                         }
                                     }
                                     dsbuttonmsgs = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
@@ -1081,7 +1081,7 @@ namespace DalsaNo
                 // set, and may have no response code at all if the failure happened before one was
                 // assigned.
                 ExceptionBAL.Exception(ex, str, functionParameters);
-                localpath = Helper.ErrorXml(ex.Message, functionParameters);
+                errorXml = Helper.ErrorXml(ex.Message, functionParameters);
             }
             return Result;
         }

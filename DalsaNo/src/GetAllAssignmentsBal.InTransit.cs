@@ -77,12 +77,12 @@ namespace DalsaNo
                 }
 
             }
-            catch (Exception ss)
+            catch (Exception ex)
             {
                 // Exceptions are logged and swallowed, never rethrown. The caller must treat an
                 // empty ResposeCode as failure.
-                ExceptionBAL.Exception(ss, methodName, className);
-                results = Helper.ErrorXml(ss.Message, className);
+                ExceptionBAL.Exception(ex, methodName, className);
+                results = Helper.ErrorXml(ex.Message, className);
             }
             return objChangeDriverRes;
         }
@@ -136,10 +136,10 @@ namespace DalsaNo
                 CrearePartyHistory(partyId, "Driver Assigned is done by " + modifiedBy + " From " + deviceType + "Mobile", modifiedBy, Convert.ToInt32(companyId));
 
             }
-            catch (Exception ss)
+            catch (Exception ex)
             {
-                ExceptionBAL.Exception(ss, methodName, className);
-                results = Helper.ErrorXml(ss.Message, className);
+                ExceptionBAL.Exception(ex, methodName, className);
+                results = Helper.ErrorXml(ex.Message, className);
             }
             return objChangeDriverRes;
         }
@@ -195,10 +195,10 @@ namespace DalsaNo
                 }
                 
             }
-            catch (Exception ss)
+            catch (Exception ex)
             {
-                ExceptionBAL.Exception(ss, methodName, className);
-                results = Helper.ErrorXml(ss.Message, className);
+                ExceptionBAL.Exception(ex, methodName, className);
+                results = Helper.ErrorXml(ex.Message, className);
             }
             return objChangeDriverRes;
         }

@@ -27,8 +27,7 @@ namespace DalsaNo
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string classname = this.ToString();
             string exceptionclass = this.ToString();
-            string came = this.ToString();
-            string driverid = string.Empty;
+            string errorXml = string.Empty;
             DataSet ds111 = new DataSet();
             DataSet dv = new DataSet();
             List<PartysCounts> modelpc = new List<PartysCounts>();
@@ -82,7 +81,7 @@ namespace DalsaNo
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, methodName, classname);
-                driverid = Helper.ErrorXml(ex.Message, classname);
+                errorXml = Helper.ErrorXml(ex.Message, classname);
                 return model;
             }
         }
@@ -98,14 +97,11 @@ namespace DalsaNo
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string classname = this.ToString();
             string exceptionclass = this.ToString();
-            string came = this.ToString();
-            string driverid = this.ToString();
-            string query = string.Empty, query1 = string.Empty, query2 = string.Empty;
+            string errorXml = string.Empty, query1 = string.Empty, query2 = string.Empty;
             DataSet ds11 = new DataSet();
             DataSet ds12 = new DataSet();
             DataSet ds13 = new DataSet();
             DataSet ds111 = new DataSet();
-            DataSet deafcmpny = new DataSet();
             List<Reservation> model11 = new List<Reservation>();
             int index = 0;
 
@@ -123,11 +119,11 @@ namespace DalsaNo
                     {
 
                         DataSet dscompany = dal.GetCompanymaster(id);
-                        DataTable casetable = new DataTable();
-                        casetable = dscompany.Tables[0];
+                        DataTable companyTable = new DataTable();
+                        companyTable = dscompany.Tables[0];
                         // The GMap setting is read here but not applied to the reservation list;
                         // GetCompanymaster must still return at least one row or Rows[0] throws.
-                        var gmapsetting = casetable.Rows[0]["GMapSetting"];
+                        var gmapsetting = companyTable.Rows[0]["GMapSetting"];
 
 
                         DataView x = ds11.Tables[0].DefaultView;
@@ -271,7 +267,7 @@ namespace DalsaNo
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, methodName, classname);
-                query = Helper.ErrorXml(ex.Message, classname);
+                errorXml = Helper.ErrorXml(ex.Message, classname);
                 model = new ReservationResult();
                 return model;
             }
@@ -290,14 +286,11 @@ namespace DalsaNo
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string classname = this.ToString();
             string exceptionclass = this.ToString();
-            string came = this.ToString();
-            string driverid = this.ToString();
-            string query = string.Empty, query1 = string.Empty, query2 = string.Empty;
+            string errorXml = string.Empty, query1 = string.Empty, query2 = string.Empty;
             DataSet ds11 = new DataSet();
             DataSet ds12 = new DataSet();
             DataSet ds13 = new DataSet();
             DataSet ds111 = new DataSet();
-            DataSet deafcmpny = new DataSet();
             List<DeskParties> model11 = new List<DeskParties>();
             int index = 0;
 
@@ -353,9 +346,9 @@ namespace DalsaNo
                     {
 
                         DataSet dscompany = dal.GetCompanymaster(id);
-                        DataTable casetable = new DataTable();
-                        casetable = dscompany.Tables[0];
-                        var gmapsetting = casetable.Rows[0]["GMapSetting"];
+                        DataTable companyTable = new DataTable();
+                        companyTable = dscompany.Tables[0];
+                        var gmapsetting = companyTable.Rows[0]["GMapSetting"];
 
 
                         DataView x = ds11.Tables[0].DefaultView;
@@ -511,7 +504,7 @@ namespace DalsaNo
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, methodName, classname);
-                query = Helper.ErrorXml(ex.Message, classname);
+                errorXml = Helper.ErrorXml(ex.Message, classname);
                 model = new DashboardResult();
                 return model;
             }

@@ -32,8 +32,8 @@ namespace DalsaNo
             DataSet ruleds = new DataSet();
             DataSet datasdSet = new DataSet();
             DataSet ptsms = new DataSet();
-            List<PartysCounts> su = new List<PartysCounts>();
-            int arr = 0;
+            List<PartysCounts> pickupAndDropoffCounts = new List<PartysCounts>();
+            int rowIndex = 0;
 
             PartiesResult response = new PartiesResult();
             try
@@ -76,12 +76,12 @@ namespace DalsaNo
                 }
 
                 // The party rows come back in the first table and the outcome code in "Table1".
-                // Only the first row of "Table1" (arr stays 0) is read.
+                // Only the first row of "Table1" (rowIndex stays 0) is read.
                 dataSdetForGetAllWillCalls = dal.GetAllWillCalls(id, Key);
 
                 // If "Table1" is missing or has no rows, this throws and the catch returns an
                 // empty response.
-                string respcode = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["respcode"].ToString(); string description = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["description"].ToString();
+                string respcode = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["respcode"].ToString(); string description = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
 
                 // Any code other than "1" is passed straight back with its description, and no
@@ -180,8 +180,8 @@ namespace DalsaNo
                                     // or a different type throws.
                                     PartySize = dt1.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
-                                    string respcode1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["respcode"].ToString();
-                                    string description1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["description"].ToString();
+                                    string respcode1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    string description1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                                     response.ResposeCode = respcode1;
                                     response.Description = description1;
@@ -356,15 +356,15 @@ namespace DalsaNo
                                         // layer gives the result, or this throws.
                                         foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                        {
-                                            PartyMessages partyt123 = new PartyMessages();
-                                            partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                            partyt123.Message = dr["Message"].ToString();
-                                            partyt123.Code = dr["Code"].ToString();
-                                            partyt123.MessageType = dr["MessageType"].ToString();
-                                            partyt123.Status = dr["Status"].ToString();
-                                            partyt123.ButtonText = dr["ButtonText"].ToString();
-                                            partyt123.TypeId = dr["TypeId"].ToString();
-                                            _PartyMessageslist.Add(partyt123);
+                                            PartyMessages partyMessage = new PartyMessages();
+                                            partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                            partyMessage.Message = dr["Message"].ToString();
+                                            partyMessage.Code = dr["Code"].ToString();
+                                            partyMessage.MessageType = dr["MessageType"].ToString();
+                                            partyMessage.Status = dr["Status"].ToString();
+                                            partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                            partyMessage.TypeId = dr["TypeId"].ToString();
+                                            _PartyMessageslist.Add(partyMessage);
                                        }
                                         pm.PartyMessageslist = _PartyMessageslist;
 
@@ -377,9 +377,9 @@ namespace DalsaNo
                                             pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                             pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                             pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                            su.Add(pc);
+                                            pickupAndDropoffCounts.Add(pc);
                                         }
-                                        pm.PickupAndDropoffCounts = su;
+                                        pm.PickupAndDropoffCounts = pickupAndDropoffCounts;
                                         // PartySize is always set on this path, so no empty check
                                         // is needed here.
                                         pm.PartyAllcounts = PartyCount.ToString() + "(" + PartySize + ")";
@@ -396,15 +396,15 @@ namespace DalsaNo
                                     dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                                     foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                     {
-                                        PartyMessages partyt123 = new PartyMessages();
-                                        partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                        partyt123.Message = dr["Message"].ToString();
-                                        partyt123.Code = dr["Code"].ToString();
-                                        partyt123.MessageType = dr["MessageType"].ToString();
-                                        partyt123.Status = dr["Status"].ToString();
-                                        partyt123.ButtonText = dr["ButtonText"].ToString();
-                                        partyt123.TypeId = dr["TypeId"].ToString();
-                                        _PartyMessageslist.Add(partyt123);
+                                        PartyMessages partyMessage = new PartyMessages();
+                                        partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                        partyMessage.Message = dr["Message"].ToString();
+                                        partyMessage.Code = dr["Code"].ToString();
+                                        partyMessage.MessageType = dr["MessageType"].ToString();
+                                        partyMessage.Status = dr["Status"].ToString();
+                                        partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                        partyMessage.TypeId = dr["TypeId"].ToString();
+                                        _PartyMessageslist.Add(partyMessage);
                                     }
                                     pm1.PartyMessageslist = _PartyMessageslist;
                                     ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -414,9 +414,9 @@ namespace DalsaNo
                                         pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                         pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                         pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                        su.Add(pc);
+                                        pickupAndDropoffCounts.Add(pc);
                                     }
-                                    pm1.PickupAndDropoffCounts = su;
+                                    pm1.PickupAndDropoffCounts = pickupAndDropoffCounts;
 
                                     // PartySize is empty here unless it was set earlier, so an
                                     // empty value is shown as "0". Example: "0(0)".
@@ -434,15 +434,15 @@ namespace DalsaNo
                                 dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                                 foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                 {
-                                    PartyMessages partyt123 = new PartyMessages();
-                                    partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                    partyt123.Message = dr["Message"].ToString();
-                                    partyt123.Code = dr["Code"].ToString();
-                                    partyt123.MessageType = dr["MessageType"].ToString();
-                                    partyt123.Status = dr["Status"].ToString();
-                                    partyt123.ButtonText = dr["ButtonText"].ToString();
-                                    partyt123.TypeId = dr["TypeId"].ToString();
-                                    _PartyMessageslist.Add(partyt123);
+                                    PartyMessages partyMessage = new PartyMessages();
+                                    partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                    partyMessage.Message = dr["Message"].ToString();
+                                    partyMessage.Code = dr["Code"].ToString();
+                                    partyMessage.MessageType = dr["MessageType"].ToString();
+                                    partyMessage.Status = dr["Status"].ToString();
+                                    partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                    partyMessage.TypeId = dr["TypeId"].ToString();
+                                    _PartyMessageslist.Add(partyMessage);
                                 }
                                 pm2.PartyMessageslist = _PartyMessageslist;
                                 ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -452,9 +452,9 @@ namespace DalsaNo
                                     pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                     pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                     pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    su.Add(pc);
+                                    pickupAndDropoffCounts.Add(pc);
                                 }
-                                pm2.PickupAndDropoffCounts = su;
+                                pm2.PickupAndDropoffCounts = pickupAndDropoffCounts;
                                 pm2.PartyAllcounts = PartyCount.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
                                 response.data = pm2;
                             }
@@ -469,15 +469,15 @@ namespace DalsaNo
                             dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                             foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                             {
-                                PartyMessages partyt123 = new PartyMessages();
-                                partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                partyt123.Message = dr["Message"].ToString();
-                                partyt123.Code = dr["Code"].ToString();
-                                partyt123.MessageType = dr["MessageType"].ToString();
-                                partyt123.Status = dr["Status"].ToString();
-                                partyt123.ButtonText = dr["ButtonText"].ToString();
-                                partyt123.TypeId = dr["TypeId"].ToString();
-                                _PartyMessageslist.Add(partyt123);
+                                PartyMessages partyMessage = new PartyMessages();
+                                partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                partyMessage.Message = dr["Message"].ToString();
+                                partyMessage.Code = dr["Code"].ToString();
+                                partyMessage.MessageType = dr["MessageType"].ToString();
+                                partyMessage.Status = dr["Status"].ToString();
+                                partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                partyMessage.TypeId = dr["TypeId"].ToString();
+                                _PartyMessageslist.Add(partyMessage);
                             }
                             pm3.PartyMessageslist = _PartyMessageslist;
                             ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -487,9 +487,9 @@ namespace DalsaNo
                                 pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                 pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                 pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                su.Add(pc);
+                                pickupAndDropoffCounts.Add(pc);
                             }
-                            pm3.PickupAndDropoffCounts = su;
+                            pm3.PickupAndDropoffCounts = pickupAndDropoffCounts;
                             pm3.PartyAllcounts = PartyCount.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
                             response.data = pm3;
                         }
@@ -558,8 +558,8 @@ namespace DalsaNo
                                     PartyCount = datasdSet.Tables[0].Rows.Count;
                                     PartySize = dt1.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
-                                    string respcode1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["respcode"].ToString();
-                                    string description1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[arr]["description"].ToString();
+                                    string respcode1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                                    string description1 = dataSdetForGetAllWillCalls.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                                     response.ResposeCode = respcode1;
                                     response.Description = description1;
@@ -689,15 +689,15 @@ namespace DalsaNo
                                         dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                                         foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                         {
-                                            PartyMessages partyt123 = new PartyMessages();
-                                            partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                            partyt123.Message = dr["Message"].ToString();
-                                            partyt123.Code = dr["Code"].ToString();
-                                            partyt123.MessageType = dr["MessageType"].ToString();
-                                            partyt123.Status = dr["Status"].ToString();
-                                            partyt123.ButtonText = dr["ButtonText"].ToString();
-                                            partyt123.TypeId = dr["TypeId"].ToString();
-                                            _PartyMessageslist.Add(partyt123);
+                                            PartyMessages partyMessage = new PartyMessages();
+                                            partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                            partyMessage.Message = dr["Message"].ToString();
+                                            partyMessage.Code = dr["Code"].ToString();
+                                            partyMessage.MessageType = dr["MessageType"].ToString();
+                                            partyMessage.Status = dr["Status"].ToString();
+                                            partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                            partyMessage.TypeId = dr["TypeId"].ToString();
+                                            _PartyMessageslist.Add(partyMessage);
                                         }
                                        
                                         pm.PartyMessageslist = _PartyMessageslist;
@@ -709,9 +709,9 @@ namespace DalsaNo
                                             pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                             pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                             pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                            su.Add(pc);
+                                            pickupAndDropoffCounts.Add(pc);
                                         }
-                                        pm.PickupAndDropoffCounts = su;
+                                        pm.PickupAndDropoffCounts = pickupAndDropoffCounts;
                                         pm.PartyAllcounts = PartyCount.ToString() + "(" + PartySize + ")";
                                         response.data = pm;
                                     }
@@ -724,15 +724,15 @@ namespace DalsaNo
                                     dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                                     foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                     {
-                                        PartyMessages partyt123 = new PartyMessages();
-                                        partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                        partyt123.Message = dr["Message"].ToString();
-                                        partyt123.Code = dr["Code"].ToString();
-                                        partyt123.MessageType = dr["MessageType"].ToString();
-                                        partyt123.Status = dr["Status"].ToString();
-                                        partyt123.ButtonText = dr["ButtonText"].ToString();
-                                        partyt123.TypeId = dr["TypeId"].ToString();
-                                        _PartyMessageslist.Add(partyt123);
+                                        PartyMessages partyMessage = new PartyMessages();
+                                        partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                        partyMessage.Message = dr["Message"].ToString();
+                                        partyMessage.Code = dr["Code"].ToString();
+                                        partyMessage.MessageType = dr["MessageType"].ToString();
+                                        partyMessage.Status = dr["Status"].ToString();
+                                        partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                        partyMessage.TypeId = dr["TypeId"].ToString();
+                                        _PartyMessageslist.Add(partyMessage);
                                     }
                                     pm1.PartyMessageslist = _PartyMessageslist;
                                     ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -742,9 +742,9 @@ namespace DalsaNo
                                         pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                         pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                         pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                        su.Add(pc);
+                                        pickupAndDropoffCounts.Add(pc);
                                     }
-                                    pm1.PickupAndDropoffCounts = su;
+                                    pm1.PickupAndDropoffCounts = pickupAndDropoffCounts;
                                     pm1.PartyAllcounts = PartyCount.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
                                     response.data = pm1;
                                 }
@@ -757,15 +757,15 @@ namespace DalsaNo
                                 dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                                 foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                                 {
-                                    PartyMessages partyt123 = new PartyMessages();
-                                    partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                    partyt123.Message = dr["Message"].ToString();
-                                    partyt123.Code = dr["Code"].ToString();
-                                    partyt123.MessageType = dr["MessageType"].ToString();
-                                    partyt123.Status = dr["Status"].ToString();
-                                    partyt123.ButtonText = dr["ButtonText"].ToString();
-                                    partyt123.TypeId = dr["TypeId"].ToString();
-                                    _PartyMessageslist.Add(partyt123);
+                                    PartyMessages partyMessage = new PartyMessages();
+                                    partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                    partyMessage.Message = dr["Message"].ToString();
+                                    partyMessage.Code = dr["Code"].ToString();
+                                    partyMessage.MessageType = dr["MessageType"].ToString();
+                                    partyMessage.Status = dr["Status"].ToString();
+                                    partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                    partyMessage.TypeId = dr["TypeId"].ToString();
+                                    _PartyMessageslist.Add(partyMessage);
                                 }
                                 pm2.PartyMessageslist = _PartyMessageslist;
                                 ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -775,9 +775,9 @@ namespace DalsaNo
                                     pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                     pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                     pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    su.Add(pc);
+                                    pickupAndDropoffCounts.Add(pc);
                                 }
-                                pm2.PickupAndDropoffCounts = su;
+                                pm2.PickupAndDropoffCounts = pickupAndDropoffCounts;
                                  pm2.PartyAllcounts = PartyCount.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
                                 response.data = pm2;
                             }
@@ -790,15 +790,15 @@ namespace DalsaNo
                             dataSdetForGetAllWillCalls = dal.GetPartyMessages(id.ToString(), "123456", "0", "BUTTON");
                             foreach (DataRow dr in dataSdetForGetAllWillCalls.Tables["table"].Rows)
                             {
-                                PartyMessages partyt123 = new PartyMessages();
-                                partyt123.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                partyt123.Message = dr["Message"].ToString();
-                                partyt123.Code = dr["Code"].ToString();
-                                partyt123.MessageType = dr["MessageType"].ToString();
-                                partyt123.Status = dr["Status"].ToString();
-                                partyt123.ButtonText = dr["ButtonText"].ToString();
-                                partyt123.TypeId = dr["TypeId"].ToString();
-                                _PartyMessageslist.Add(partyt123);
+                                PartyMessages partyMessage = new PartyMessages();
+                                partyMessage.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                partyMessage.Message = dr["Message"].ToString();
+                                partyMessage.Code = dr["Code"].ToString();
+                                partyMessage.MessageType = dr["MessageType"].ToString();
+                                partyMessage.Status = dr["Status"].ToString();
+                                partyMessage.ButtonText = dr["ButtonText"].ToString();
+                                partyMessage.TypeId = dr["TypeId"].ToString();
+                                _PartyMessageslist.Add(partyMessage);
                             }
                             pm3.PartyMessageslist = _PartyMessageslist;
                             ptsms = dal.GetPickupAndDropoffCounts(id, userId);
@@ -808,9 +808,9 @@ namespace DalsaNo
                                 pc.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
                                 pc.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
                                 pc.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                su.Add(pc);
+                                pickupAndDropoffCounts.Add(pc);
                             }
-                            pm3.PickupAndDropoffCounts = su;
+                            pm3.PickupAndDropoffCounts = pickupAndDropoffCounts;
                             pm3.PartyAllcounts = PartyCount.ToString() + "(" + (PartySize.ToString() == "" ? "0" : PartySize) + ")";
                             response.data = pm3;
                         }
