@@ -22,22 +22,20 @@ namespace DalsaNo
         public PartiesResults AllAssignmentsBetweenDateByTimeOne(string FromDate, string ToDate, string FromId, string ToId, string CompanyId, string userId, string Type, string DeviceType, string filterQry, string Key)
         {
             string methodName = MethodBase.GetCurrentMethod().Name.Trim();
-            string data = ToString();
-            string lofFromText = ToString();
-            string lofToText = ToString();
-            string fList = string.Empty;
+            string className = ToString();
+            string errorXml = string.Empty;
             int loc_count = 0;
             int res_count = 0;
             string loc_size = string.Empty;
-            string assigned_count = string.Empty;
+            string totalSize = string.Empty;
 
             DataSet dsd = new DataSet();
             DataSet dss = new DataSet();
             DataSet ds = new DataSet();
-            DataSet dscount = new DataSet();
-            DataSet driversList = new DataSet();
+            DataSet dsUserRules = new DataSet();
+            DataSet dsCounts = new DataSet();
 
-            List<PartysCounts> regionList = new List<PartysCounts>();
+            List<PartysCounts> countsList = new List<PartysCounts>();
             string res_count2 = string.Empty;
             PartiesResults dataResult = new PartiesResults();
             bool _seeAssigned = false;
@@ -45,10 +43,10 @@ namespace DalsaNo
             bool _seeOthers = false;
             try
             {
-                dscount = Userdal.GetUserRuleAccess(Convert.ToInt32(userId));
-                if (dscount != null)
+                dsUserRules = Userdal.GetUserRuleAccess(Convert.ToInt32(userId));
+                if (dsUserRules != null)
                 {
-                    foreach (DataRow dr in dscount.Tables[0].Rows)
+                    foreach (DataRow dr in dsUserRules.Tables[0].Rows)
                     {
                         if (Convert.ToInt32(dr["RuleId_Fk"]) == (int)UserRules.SeeAssigned)
                         {
@@ -89,72 +87,72 @@ namespace DalsaNo
                     object GMapSetting = dt1.Rows[0]["GMapSetting"];
                     if (dsd.Tables[0].Rows.Count > 0)
                     {
-                        DataView dvPhone = dsd.Tables[0].DefaultView;
+                        DataView dvAssignments = dsd.Tables[0].DefaultView;
                         if (FromId != "" && ToId != "")
                         {
-                            dvPhone.RowFilter = "[LocFrom] LIKE '%" + EscapeRowFilterValue(FromId) + "%' and [LocTo] LIKE '%" + EscapeRowFilterValue(ToId) + "%'";
+                            dvAssignments.RowFilter = "[LocFrom] LIKE '%" + EscapeRowFilterValue(FromId) + "%' and [LocTo] LIKE '%" + EscapeRowFilterValue(ToId) + "%'";
                         }
                         else if (FromId != "" & ToId == "")
                         {
-                            dvPhone.RowFilter = "[LocFrom] LIKE '%" + EscapeRowFilterValue(FromId) + "%'";
+                            dvAssignments.RowFilter = "[LocFrom] LIKE '%" + EscapeRowFilterValue(FromId) + "%'";
                         }
                         else if (FromId == "" && ToId != "")
                         {
-                            dvPhone.RowFilter = "[LocTo] LIKE '%" + EscapeRowFilterValue(ToId) + "%'";
+                            dvAssignments.RowFilter = "[LocTo] LIKE '%" + EscapeRowFilterValue(ToId) + "%'";
                         }
-                        if (dvPhone != null)
+                        if (dvAssignments != null)
                             if (!_seeAssigned && !_seeUnassigned && !_seeOthers)
                             {
-                                dvPhone = null;
+                                dvAssignments = null;
                             }
                             else if (!_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk<>" + userId + " and DriverId_Fk<>-1";
+                                dvAssignments.RowFilter = "DriverId_Fk<>" + userId + " and DriverId_Fk<>-1";
                             }
                             else if (!_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk=-1";
+                                dvAssignments.RowFilter = "DriverId_Fk=-1";
                             }
                             else if (!_seeAssigned && _seeUnassigned && _seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk<>" + userId;
+                                dvAssignments.RowFilter = "DriverId_Fk<>" + userId;
                             }
                             else if (_seeAssigned && !_seeUnassigned && !_seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk=" + userId;
+                                dvAssignments.RowFilter = "DriverId_Fk=" + userId;
                             }
                             else if (_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk<>-1";
+                                dvAssignments.RowFilter = "DriverId_Fk<>-1";
                             }
                             else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dvPhone.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
+                                dvAssignments.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                             }
-                        if (dvPhone != null)
+                        if (dvAssignments != null)
                         {
-                            dvPhone.Sort = "Booking_Date ASC";
+                            dvAssignments.Sort = "Booking_Date ASC";
                             if (FromId != "" && ToId != "")
                             {
-                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%' and LocTo like '%" + EscapeRowFilterValue(ToId) + "%'");
+                                dvAssignments.RowFilter = AppendRowFilter(dvAssignments.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%' and LocTo like '%" + EscapeRowFilterValue(ToId) + "%'");
                             }
                             else if (FromId != "" & ToId == "")
                             {
-                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%'");
+                                dvAssignments.RowFilter = AppendRowFilter(dvAssignments.RowFilter, "LocFrom LIKE '%" + EscapeRowFilterValue(FromId) + "%'");
                             }
                             else if (FromId == "" && ToId != "")
                             {
-                                dvPhone.RowFilter = AppendRowFilter(dvPhone.RowFilter, "LocTo LIKE '%" + EscapeRowFilterValue(ToId) + "%'");
+                                dvAssignments.RowFilter = AppendRowFilter(dvAssignments.RowFilter, "LocTo LIKE '%" + EscapeRowFilterValue(ToId) + "%'");
                             }
-                            dss.Tables.Add(dvPhone.ToTable());
+                            dss.Tables.Add(dvAssignments.ToTable());
                         }
-                        if (dvPhone != null && dss.Tables[0].Rows.Count > 0)
+                        if (dvAssignments != null && dss.Tables[0].Rows.Count > 0)
                         {
                             var dateTable = new DataTable();
                             dateTable = dss.Tables[0];
                             var grouped = dateTable.AsEnumerable().GroupBy(r => new { ReserveTime = r["ReserveTime"] }).Select(g => g.OrderBy(r => r["Booking_Date"])).ToList();
                             res_count = dss.Tables[0].Rows.Count;
-                            assigned_count = dateTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
+                            totalSize = dateTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
                             string res = dsd.Tables["Table1"].Rows[0]["respcode"].ToString();
                             string description1 = dsd.Tables["Table1"].Rows[0]["description"].ToString();
                             dataResult.ResposeCode = res;
@@ -274,11 +272,11 @@ namespace DalsaNo
                                         {
                                             foreach (DataRow dr1 in ds.Tables[0].Rows)
                                             {
-                                                ShuttleQEntities.IconList _database = new ShuttleQEntities.IconList();
-                                                _database.IconList_PK = Convert.ToInt32(dr1["IconList_PK"].ToString());
-                                                _database.IconName = dr1["Name"].ToString();
-                                                _database.Image = iconlistpath + dr1["Image"].ToString();
-                                                iconList.Add(_database);
+                                                ShuttleQEntities.IconList icon = new ShuttleQEntities.IconList();
+                                                icon.IconList_PK = Convert.ToInt32(dr1["IconList_PK"].ToString());
+                                                icon.IconName = dr1["Name"].ToString();
+                                                icon.Image = iconlistpath + dr1["Image"].ToString();
+                                                iconList.Add(icon);
                                                 Party.IconList = iconList;
                                             }
                                         }
@@ -333,30 +331,30 @@ namespace DalsaNo
 
                                 foreach (DataRow dr in ds.Tables["table"].Rows)
                                 {
-                                    PartyMessages _database = new PartyMessages();
-                                    _database.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                    _database.Message = dr["Message"].ToString();
-                                    _database.Code = dr["Code"].ToString();
-                                    _database.MessageType = dr["MessageType"].ToString();
-                                    _database.Status = dr["Status"].ToString();
-                                    _database.ButtonText = dr["ButtonText"].ToString();
-                                    _database.TypeId = dr["TypeId"].ToString();
-                                    messages.Add(_database);
+                                    PartyMessages message = new PartyMessages();
+                                    message.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                    message.Message = dr["Message"].ToString();
+                                    message.Code = dr["Code"].ToString();
+                                    message.MessageType = dr["MessageType"].ToString();
+                                    message.Status = dr["Status"].ToString();
+                                    message.ButtonText = dr["ButtonText"].ToString();
+                                    message.TypeId = dr["TypeId"].ToString();
+                                    messages.Add(message);
                                 }
                                 finaldata.PartyMessageslist = messages;
 
 
-                                driversList = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
-                                foreach (DataRow dr in driversList.Tables["table"].Rows)
+                                dsCounts = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
+                                foreach (DataRow dr in dsCounts.Tables["table"].Rows)
                                 {
-                                    PartysCounts _parties = new PartysCounts();
-                                    _parties.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                    _parties.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                    _parties.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                    regionList.Add(_parties);
+                                    PartysCounts partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                    countsList.Add(partyCounts);
                                 }
-                                finaldata.PickupAndDropoffCounts = regionList;
-                                finaldata.PartyAllcounts = res_count.ToString() + "(" + assigned_count + ")";
+                                finaldata.PickupAndDropoffCounts = countsList;
+                                finaldata.PartyAllcounts = res_count.ToString() + "(" + totalSize + ")";
                                 dataResult.data = finaldata;
                             }
                         }
@@ -370,31 +368,31 @@ namespace DalsaNo
 
                             foreach (DataRow dr in ds.Tables["table"].Rows)
                             {
-                                PartyMessages _database = new PartyMessages();
-                                _database.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                                _database.Message = dr["Message"].ToString();
-                                _database.Code = dr["Code"].ToString();
-                                _database.MessageType = dr["MessageType"].ToString();
-                                _database.Status = dr["Status"].ToString();
-                                _database.ButtonText = dr["ButtonText"].ToString();
-                                _database.TypeId = dr["TypeId"].ToString();
-                                messages.Add(_database);
+                                PartyMessages message = new PartyMessages();
+                                message.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                                message.Message = dr["Message"].ToString();
+                                message.Code = dr["Code"].ToString();
+                                message.MessageType = dr["MessageType"].ToString();
+                                message.Status = dr["Status"].ToString();
+                                message.ButtonText = dr["ButtonText"].ToString();
+                                message.TypeId = dr["TypeId"].ToString();
+                                messages.Add(message);
                             }
                             finaldata.PartyMessageslist = messages;
 
 
-                            driversList = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
-                            foreach (DataRow dr in driversList.Tables["table"].Rows)
+                            dsCounts = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
+                            foreach (DataRow dr in dsCounts.Tables["table"].Rows)
                             {
-                                PartysCounts _parties = new PartysCounts();
-                                _parties.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                                _parties.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                                _parties.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                                regionList.Add(_parties);
+                                PartysCounts partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                                countsList.Add(partyCounts);
                             }
-                            finaldata.PickupAndDropoffCounts = regionList;
+                            finaldata.PickupAndDropoffCounts = countsList;
 
-                            finaldata.PartyAllcounts = res_count + "(" + (assigned_count.ToString() == "" ? "0" : assigned_count) + ")";
+                            finaldata.PartyAllcounts = res_count + "(" + (totalSize.ToString() == "" ? "0" : totalSize) + ")";
                             dataResult.data = finaldata;
                         }
                     }
@@ -408,39 +406,39 @@ namespace DalsaNo
 
                         foreach (DataRow dr in ds.Tables["table"].Rows)
                         {
-                            PartyMessages _database = new PartyMessages();
-                            _database.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
-                            _database.Message = dr["Message"].ToString();
-                            _database.Code = dr["Code"].ToString();
-                            _database.MessageType = dr["MessageType"].ToString();
-                            _database.Status = dr["Status"].ToString();
-                            _database.ButtonText = dr["ButtonText"].ToString();
-                            _database.TypeId = dr["TypeId"].ToString();
-                            messages.Add(_database);
+                            PartyMessages message = new PartyMessages();
+                            message.ButtonMessageId = dr["ButtonMessageId_Pk"].ToString();
+                            message.Message = dr["Message"].ToString();
+                            message.Code = dr["Code"].ToString();
+                            message.MessageType = dr["MessageType"].ToString();
+                            message.Status = dr["Status"].ToString();
+                            message.ButtonText = dr["ButtonText"].ToString();
+                            message.TypeId = dr["TypeId"].ToString();
+                            messages.Add(message);
                         }
                         finaldata.PartyMessageslist = messages;
 
 
-                        driversList = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
-                        foreach (DataRow dr in driversList.Tables["table"].Rows)
+                        dsCounts = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), userId);
+                        foreach (DataRow dr in dsCounts.Tables["table"].Rows)
                         {
-                            PartysCounts _parties = new PartysCounts();
-                            _parties.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
-                            _parties.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
-                            _parties.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
-                            regionList.Add(_parties);
+                            PartysCounts partyCounts = new PartysCounts();
+                            partyCounts.MyDropOff = dr["mydropoffcounts"].ToString() + "(" + dr["mydropoffsize"].ToString() + ")";
+                            partyCounts.MyPickUp = dr["mypickupcounts"].ToString() + "(" + dr["mypickupfsize"].ToString() + ")";
+                            partyCounts.Gmap = dr["mygmapcounts"].ToString() + "(" + dr["mygmapsize"].ToString() + ")";
+                            countsList.Add(partyCounts);
                         }
-                        finaldata.PickupAndDropoffCounts = regionList;
+                        finaldata.PickupAndDropoffCounts = countsList;
 
-                        finaldata.PartyAllcounts = res_count + "(" + (assigned_count.ToString() == "" ? "0" : assigned_count) + ")";
+                        finaldata.PartyAllcounts = res_count + "(" + (totalSize.ToString() == "" ? "0" : totalSize) + ")";
                         dataResult.data = finaldata;
                     }
                 }
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName: methodName, addParam: data);
-                fList = Helper.ErrorXml(ex.Message, data);
+                ExceptionBAL.Exception(ex, methodName: methodName, addParam: className);
+                errorXml = Helper.ErrorXml(ex.Message, className);
 
             }
             return dataResult;

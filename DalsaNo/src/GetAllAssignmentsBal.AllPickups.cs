@@ -14,30 +14,28 @@ namespace DalsaNo
         /// <summary>
         /// Builds the pickup list for one company. Setting "bydriver" groups trips by DriverName,
         /// "bytime" by ReserveTime, and any other value (null included) by LocFromTo. Any exception
-        /// is logged and swallowed, so the caller gets back whatever deList held when the failure
+        /// is logged and swallowed, so the caller gets back whatever result held when the failure
         /// happened, possibly with no data.
         /// </summary>
         public ShuttleQEntities.PartiesResult GetAllPickups(string companyId, string UserId, string deviceType, string setting ,string key)
         {
 
-            // Only the operation name and ApiVersion are used after this, by the exception
+            // Only the operation name and className are used after this, by the exception
             // handler. Both are captured before the try block so the catch can use them.
             string OpName = MethodBase.GetCurrentMethod().Name.Trim();
-            string ApiVersion = this.ToString();
-            string Cmpkey = this.ToString();
-            string Cmpsize = this.ToString();
+            string className = this.ToString();
             string strResult = string.Empty;
             int PartyCount = 0;
-            string Cmpcount = string.Empty;
+            string bucketSize = string.Empty;
             int PickLocCount = 0;
-            string d2dpsize = string.Empty;
+            string totalSize = string.Empty;
             DataSet ds = new DataSet();
             DataSet ds2 = new DataSet();
             DataSet ds3 = new DataSet();
             DataSet ds4 = new DataSet();
             List<ShuttleQEntities.PartysCounts> myDropOffCount = new List<ShuttleQEntities.PartysCounts>();
-            int smsCount = 0;
-            ShuttleQEntities.PartiesResult deList = new ShuttleQEntities.PartiesResult();
+            int rowIndex = 0;
+            ShuttleQEntities.PartiesResult result = new ShuttleQEntities.PartiesResult();
 
             try
             {
@@ -62,26 +60,26 @@ namespace DalsaNo
                         // The groups only set the order in which trips are visited, ordered by
                         // PartyId_Pk inside each group. The grouping that is returned is built
                         // separately from distinctLocFromTo further down.
-                        var GroupByCardNo = from r in dataTable.AsEnumerable()
+                        var tripGroupsQuery = from r in dataTable.AsEnumerable()
                                             group r by new { DriverName = r["DriverName"] } into g
                                             select g.OrderBy(r => r["PartyId_Pk"]);
 
-                        var resultCardList = GroupByCardNo.ToList();
-                        // PickLocCount counts every trip row, and d2dpsize sums the Size column
+                        var tripGroups = tripGroupsQuery.ToList();
+                        // PickLocCount counts every trip row, and totalSize sums the Size column
                         // over the same rows. With three trips of sizes 2, 1 and 4, PartyAllcounts
                         // becomes "3(7)".
                         PickLocCount = ds.Tables[0].Rows.Count;
                         // Field<int> needs Size to be a non-null Int32 column. A DBNull or a
                         // column of another numeric type throws InvalidCastException here, before
                         // any row is mapped.
-                        d2dpsize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                        // smsCount is never changed from 0, so this always reads the first row of
+                        totalSize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
+                        // rowIndex is never changed from 0, so this always reads the first row of
                         // Table1.
-                        string code1 = ds.Tables["Table1"].Rows[smsCount]["respcode"].ToString();
-                        string Message1 = ds.Tables["Table1"].Rows[smsCount]["description"].ToString();
+                        string code1 = ds.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                        string Message1 = ds.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
-                        deList.ResposeCode = code1;
-                        deList.Description = Message1;
+                        result.ResposeCode = code1;
+                        result.Description = Message1;
 
 
                         // These are the distinct driver names, and each one becomes a bucket in
@@ -90,27 +88,27 @@ namespace DalsaNo
                         var distinctLocFromTo = (from dataRow in ds.Tables[0].AsEnumerable() select new { Name = dataRow.Field<string>("DriverName") }).Distinct().ToList();
 
                         // Only respcode "1" fills in trips, buttons and counts. Any other code
-                        // leaves deList.data unset, and the caller sees only the code and
+                        // leaves result.data unset, and the caller sees only the code and
                         // description from Table1.
                         if (code1 == "1")
                         {                       
-                            List<ShuttleQEntities.Parties> _dLocation = new List<ShuttleQEntities.Parties>();
+                            List<ShuttleQEntities.Parties> tripList = new List<ShuttleQEntities.Parties>();
                             ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                             List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
 
 
-                            // Each trip is mapped, added to _dLocation, and then every bucket is
-                            // rebuilt from the full _dLocation list. The buckets from the last
+                            // Each trip is mapped, added to tripList, and then every bucket is
+                            // rebuilt from the full tripList list. The buckets from the last
                             // trip therefore hold all trips. Partial buckets from earlier trips
                             // are replaced, not merged.
-                            foreach (var item in resultCardList)
+                            foreach (var item in tripGroups)
                             {
                                 foreach (var item1 in item.AsEnumerable())
                                 {
                                     // The value itself is not used. The parse makes a Booking_Date
                                     // that cannot be read as a date throw here, before the URL
                                     // code below parses the same value again.
-                                    var PickLoc = Convert.ToDateTime(item1["Booking_Date"].ToString());
+                                    var bookingDate = Convert.ToDateTime(item1["Booking_Date"].ToString());
                                     ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
                                     List<ShuttleQEntities.IconList> _data2 = new List<ShuttleQEntities.IconList>();
                                     _data.Booking_Date = item1["Booking_Date"].ToString();
@@ -251,14 +249,14 @@ namespace DalsaNo
                                     string iconPath = System.Web.Configuration.WebConfigurationManager.AppSettings["IconListPath"];
                                     // This makes one database round trip per trip to load its
                                     // icons.
-                                    DataSet _IconListPath = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
+                                    DataSet dsIconList = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
 
                                     // When a trip has no icon rows, IconList is left unassigned
                                     // rather than set to an empty list.
-                                    if (_IconListPath.Tables[0].Rows.Count > 0)
+                                    if (dsIconList.Tables[0].Rows.Count > 0)
                                     {
 
-                                        foreach (DataRow _dr in _IconListPath.Tables[0].Rows)
+                                        foreach (DataRow _dr in dsIconList.Tables[0].Rows)
                                         {
                                             ShuttleQEntities.IconList obj = new ShuttleQEntities.IconList();
                                             obj.IconList_PK = Convert.ToInt32(_dr["IconList_PK"].ToString());
@@ -278,30 +276,29 @@ namespace DalsaNo
                                     // here throws.
                                     _data.PartySMS = Convert.ToBoolean(item1["PartySMS"]);
 
-                                    _dLocation.Add(_data);                               
+                                    tripList.Add(_data);                               
 
                                     List<ShuttleQEntities.Parties> PartyList = new List<ShuttleQEntities.Parties>();
                                     List<ShuttleQEntities.LocationFrom> LocationFromList = new List<ShuttleQEntities.LocationFrom>();
-                                    string _rs = string.Empty;
 
                                     // Each bucket takes the trips whose DriverName equals the
                                     // bucket name. Buckets keep the order of first appearance in
-                                    // table 0, and trips inside a bucket follow _dLocation order.
-                                    foreach (var _PList in distinctLocFromTo)
+                                    // table 0, and trips inside a bucket follow tripList order.
+                                    foreach (var bucketKey in distinctLocFromTo)
                                     {
                                         ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
-                                        _datalocation.LocFromTo = _PList.Name;
-                                        PartyList = _dLocation.Where(j => j.DriverName == (_datalocation.LocFromTo ?? "")).ToList<ShuttleQEntities.Parties>();
-                                        // PartyCount and Cmpcount are overwritten for every
+                                        _datalocation.LocFromTo = bucketKey.Name;
+                                        PartyList = tripList.Where(j => j.DriverName == (_datalocation.LocFromTo ?? "")).ToList<ShuttleQEntities.Parties>();
+                                        // PartyCount and bucketSize are overwritten for every
                                         // bucket, so after the loop they reflect only the last
                                         // bucket.
                                         PartyCount = PartyList.Count();
-                                        Cmpcount = PartyList.Sum(kk => kk.Size).ToString();
+                                        bucketSize = PartyList.Sum(kk => kk.Size).ToString();
                                         _datalocation.PartiesList = PartyList;
                                         LocationFromList.Add(_datalocation);
                                     }
                                     partyObj.LocFromTo = LocationFromList;
-                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
+                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
                                 }
                             }
 
@@ -311,20 +308,20 @@ namespace DalsaNo
 
                             foreach (DataRow _dr in ds2.Tables["table"].Rows)
                             {
-                                ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                                _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                                _MessagesLocation.Message = _dr["Message"].ToString();
-                                _MessagesLocation.Code = _dr["Code"].ToString();
-                                _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                                _MessagesLocation.Status = _dr["Status"].ToString();
-                                _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                                _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                                _dMessages.Add(_MessagesLocation);
+                                ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                                buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                                buttonMessage.Message = _dr["Message"].ToString();
+                                buttonMessage.Code = _dr["Code"].ToString();
+                                buttonMessage.MessageType = _dr["MessageType"].ToString();
+                                buttonMessage.Status = _dr["Status"].ToString();
+                                buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                                buttonMessage.TypeId = _dr["TypeId"].ToString();
+                                _dMessages.Add(buttonMessage);
                             }
                             partyObj.PartyMessageslist = _dMessages;
 
                             // companyId must parse as an Int32. A non-numeric id throws here after
-                            // the trips are already mapped, and deList keeps the response code but
+                            // the trips are already mapped, and result keeps the response code but
                             // gets no data.
                             ds3 = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), UserId);
 
@@ -342,8 +339,8 @@ namespace DalsaNo
                             partyObj.PickupAndDropoffCounts = myDropOffCount;
                             // This sets the same "rows(total size)" string again, so it holds even
                             // if the trip loop made no assignment.
-                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
-                            deList.data = partyObj;
+                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
+                            result.data = partyObj;
                         }
 
                     }
@@ -351,22 +348,22 @@ namespace DalsaNo
                     {
                         // "117" marks an empty trip list. The buttons and counts are still
                         // returned so the client can render its toolbar.
-                        deList.ResposeCode = "117";
-                        deList.Description = "No records found";
+                        result.ResposeCode = "117";
+                        result.Description = "No records found";
                         ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                         List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
                         ds2 = dal.GetPartyMessages(companyId.ToString(), "123456", "0", "BUTTON");
                         foreach (DataRow _dr in ds2.Tables["table"].Rows)
                         {
-                            ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                            _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                            _MessagesLocation.Message = _dr["Message"].ToString();
-                            _MessagesLocation.Code = _dr["Code"].ToString();
-                            _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                            _MessagesLocation.Status = _dr["Status"].ToString();
-                            _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                            _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                            _dMessages.Add(_MessagesLocation);
+                            ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                            buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                            buttonMessage.Message = _dr["Message"].ToString();
+                            buttonMessage.Code = _dr["Code"].ToString();
+                            buttonMessage.MessageType = _dr["MessageType"].ToString();
+                            buttonMessage.Status = _dr["Status"].ToString();
+                            buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                            buttonMessage.TypeId = _dr["TypeId"].ToString();
+                            _dMessages.Add(buttonMessage);
                         }
                         partyObj.PartyMessageslist = _dMessages;
                         ds3 = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), UserId);
@@ -380,9 +377,9 @@ namespace DalsaNo
                             myDropOffCount.Add(item);
                         }
                         partyObj.PickupAndDropoffCounts = myDropOffCount;
-                        // d2dpsize is still empty on this path, so the total reads "0(0)".
-                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((d2dpsize.ToString() == "") ? "0" : d2dpsize) + ")";
-                        deList.data = partyObj;
+                        // totalSize is still empty on this path, so the total reads "0(0)".
+                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((totalSize.ToString() == "") ? "0" : totalSize) + ")";
+                        result.data = partyObj;
                     }
                 }
                 else if (setting == "bytime")
@@ -395,18 +392,18 @@ namespace DalsaNo
                         DataTable dataTable = new DataTable();
                         dataTable = ds.Tables[0];
 
-                        var GroupByCardNo = from r in dataTable.AsEnumerable()
+                        var tripGroupsQuery = from r in dataTable.AsEnumerable()
                                             group r by new { ReserveTime = r["ReserveTime"] } into g
                                             select g.OrderBy(r => r["PartyId_Pk"]);
 
-                        var resultCardList = GroupByCardNo.ToList();
+                        var tripGroups = tripGroupsQuery.ToList();
                         PickLocCount = ds.Tables[0].Rows.Count;
-                        d2dpsize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                        string code1 = ds.Tables["Table1"].Rows[smsCount]["respcode"].ToString();
-                        string Message1 = ds.Tables["Table1"].Rows[smsCount]["description"].ToString();
+                        totalSize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
+                        string code1 = ds.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                        string Message1 = ds.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
-                        deList.ResposeCode = code1;
-                        deList.Description = Message1;
+                        result.ResposeCode = code1;
+                        result.Description = Message1;
                         // The buckets key on the ReserveTime text exactly as the database returns
                         // it. Two spellings of the same time give separate buckets.
                         var distinctLocFromTo = (from dataRow in ds.Tables[0].AsEnumerable() select new { Name = dataRow.Field<string>("ReserveTime") }).Distinct().ToList();
@@ -416,16 +413,16 @@ namespace DalsaNo
                         if (code1 == "1")
                         {
 
-                            List<ShuttleQEntities.Parties> _dLocation = new List<ShuttleQEntities.Parties>();
+                            List<ShuttleQEntities.Parties> tripList = new List<ShuttleQEntities.Parties>();
                             ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                             List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
 
 
-                            foreach (var item in resultCardList)
+                            foreach (var item in tripGroups)
                             {
                                 foreach (var item1 in item.AsEnumerable())
                                 {
-                                    var PickLoc = Convert.ToDateTime(item1["Booking_Date"].ToString());
+                                    var bookingDate = Convert.ToDateTime(item1["Booking_Date"].ToString());
                                     ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
                                     List<ShuttleQEntities.IconList> _data2 = new List<ShuttleQEntities.IconList>();
                                     _data.Booking_Date = item1["Booking_Date"].ToString();
@@ -532,13 +529,13 @@ namespace DalsaNo
 
 
                                     string iconPath = System.Web.Configuration.WebConfigurationManager.AppSettings["IconListPath"];
-                                    DataSet _IconListPath = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
+                                    DataSet dsIconList = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
 
                                     // When there are no icon rows, IconList is left unassigned.
-                                    if (_IconListPath.Tables[0].Rows.Count > 0)
+                                    if (dsIconList.Tables[0].Rows.Count > 0)
                                     {
 
-                                        foreach (DataRow _dr in _IconListPath.Tables[0].Rows)
+                                        foreach (DataRow _dr in dsIconList.Tables[0].Rows)
                                         {
                                             ShuttleQEntities.IconList obj = new ShuttleQEntities.IconList();
                                             obj.IconList_PK = Convert.ToInt32(_dr["IconList_PK"].ToString());
@@ -552,32 +549,31 @@ namespace DalsaNo
 
                                     _data.PartySMS = Convert.ToBoolean(item1["PartySMS"]);
 
-                                    _dLocation.Add(_data);
+                                    tripList.Add(_data);
 
                                     List<ShuttleQEntities.Parties> PartyList = new List<ShuttleQEntities.Parties>();
                                     List<ShuttleQEntities.LocationFrom> LocationFromList = new List<ShuttleQEntities.LocationFrom>();
-                                    string _rs = string.Empty;
 
                                     // All buckets are rebuilt after each trip, so the final
                                     // buckets hold every trip.
-                                    foreach (var _PList in distinctLocFromTo)
+                                    foreach (var bucketKey in distinctLocFromTo)
                                     {
                                         ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
 
-                                        _datalocation.LocFromTo = _PList.Name;
+                                        _datalocation.LocFromTo = bucketKey.Name;
 
                                         // Matching is by exact string equality on ReserveTime.
-                                        PartyList = _dLocation.Where(j => j.ReserveTime == _datalocation.LocFromTo).ToList<ShuttleQEntities.Parties>();
+                                        PartyList = tripList.Where(j => j.ReserveTime == _datalocation.LocFromTo).ToList<ShuttleQEntities.Parties>();
 
                                         PartyCount = PartyList.Count();
-                                        Cmpcount = PartyList.Sum(kk => kk.Size).ToString();
+                                        bucketSize = PartyList.Sum(kk => kk.Size).ToString();
                                         _datalocation.PartiesList = PartyList;
 
                                         LocationFromList.Add(_datalocation);
 
                                     }
                                     partyObj.LocFromTo = LocationFromList;
-                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
+                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
                                 }
                             }
 
@@ -585,15 +581,15 @@ namespace DalsaNo
 
                             foreach (DataRow _dr in ds2.Tables["table"].Rows)
                             {
-                                ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                                _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                                _MessagesLocation.Message = _dr["Message"].ToString();
-                                _MessagesLocation.Code = _dr["Code"].ToString();
-                                _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                                _MessagesLocation.Status = _dr["Status"].ToString();
-                                _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                                _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                                _dMessages.Add(_MessagesLocation);
+                                ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                                buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                                buttonMessage.Message = _dr["Message"].ToString();
+                                buttonMessage.Code = _dr["Code"].ToString();
+                                buttonMessage.MessageType = _dr["MessageType"].ToString();
+                                buttonMessage.Status = _dr["Status"].ToString();
+                                buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                                buttonMessage.TypeId = _dr["TypeId"].ToString();
+                                _dMessages.Add(buttonMessage);
                             }
                             partyObj.PartyMessageslist = _dMessages;
 
@@ -609,8 +605,8 @@ namespace DalsaNo
                             }
 
                             partyObj.PickupAndDropoffCounts = myDropOffCount;
-                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
-                            deList.data = partyObj;
+                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
+                            result.data = partyObj;
                         }
 
                     }
@@ -618,22 +614,22 @@ namespace DalsaNo
                     {
                         // For an empty trip list, the buttons and counts are still returned, and
                         // the total reads "0(0)".
-                        deList.ResposeCode = "117";
-                        deList.Description = "No records found";
+                        result.ResposeCode = "117";
+                        result.Description = "No records found";
                         ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                         List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
                         ds2 = dal.GetPartyMessages(companyId.ToString(), "123456", "0", "BUTTON");
                         foreach (DataRow _dr in ds2.Tables["table"].Rows)
                         {
-                            ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                            _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                            _MessagesLocation.Message = _dr["Message"].ToString();
-                            _MessagesLocation.Code = _dr["Code"].ToString();
-                            _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                            _MessagesLocation.Status = _dr["Status"].ToString();
-                            _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                            _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                            _dMessages.Add(_MessagesLocation);
+                            ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                            buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                            buttonMessage.Message = _dr["Message"].ToString();
+                            buttonMessage.Code = _dr["Code"].ToString();
+                            buttonMessage.MessageType = _dr["MessageType"].ToString();
+                            buttonMessage.Status = _dr["Status"].ToString();
+                            buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                            buttonMessage.TypeId = _dr["TypeId"].ToString();
+                            _dMessages.Add(buttonMessage);
                         }
                         partyObj.PartyMessageslist = _dMessages;
                         ds3 = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), UserId);
@@ -647,8 +643,8 @@ namespace DalsaNo
                             myDropOffCount.Add(item);
                         }
                         partyObj.PickupAndDropoffCounts = myDropOffCount;
-                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((d2dpsize.ToString() == "") ? "0" : d2dpsize) + ")";
-                        deList.data = partyObj;
+                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((totalSize.ToString() == "") ? "0" : totalSize) + ")";
+                        result.data = partyObj;
                     }
                 }
                 else
@@ -660,18 +656,18 @@ namespace DalsaNo
                         DataTable dataTable = new DataTable();
                         dataTable = ds.Tables[0];
 
-                        var GroupByCardNo = from r in dataTable.AsEnumerable()
+                        var tripGroupsQuery = from r in dataTable.AsEnumerable()
                                             group r by new { LocFromTo = r["LocFromTo"] } into g
                                             select g.OrderBy(r => r["PartyId_Pk"]);
 
-                        var resultCardList = GroupByCardNo.ToList();
+                        var tripGroups = tripGroupsQuery.ToList();
                         PickLocCount = ds.Tables[0].Rows.Count;
-                        d2dpsize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
-                        string code1 = ds.Tables["Table1"].Rows[smsCount]["respcode"].ToString();
-                        string Message1 = ds.Tables["Table1"].Rows[smsCount]["description"].ToString();
+                        totalSize = dataTable.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
+                        string code1 = ds.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                        string Message1 = ds.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
-                        deList.ResposeCode = code1;
-                        deList.Description = Message1;
+                        result.ResposeCode = code1;
+                        result.Description = Message1;
                         // Routes become buckets in the order they first appear. Exact LocFromTo
                         // text decides membership.
                         var distinctLocFromTo = (from dataRow in ds.Tables[0].AsEnumerable() select new { Name = dataRow.Field<string>("LocFromTo") }).Distinct().ToList();
@@ -680,16 +676,16 @@ namespace DalsaNo
                         if (code1 == "1")
                         {
 
-                            List<ShuttleQEntities.Parties> _dLocation = new List<ShuttleQEntities.Parties>();
+                            List<ShuttleQEntities.Parties> tripList = new List<ShuttleQEntities.Parties>();
                             ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                             List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
 
 
-                            foreach (var item in resultCardList)
+                            foreach (var item in tripGroups)
                             {
                                 foreach (var item1 in item.AsEnumerable())
                                 {
-                                    var PickLoc = Convert.ToDateTime(item1["Booking_Date"].ToString());
+                                    var bookingDate = Convert.ToDateTime(item1["Booking_Date"].ToString());
                                     ShuttleQEntities.Parties _data = new ShuttleQEntities.Parties();
                                     List<ShuttleQEntities.IconList> _data2 = new List<ShuttleQEntities.IconList>();
                                     _data.Booking_Date = item1["Booking_Date"].ToString();
@@ -798,13 +794,13 @@ namespace DalsaNo
 
 
                                     string iconPath = System.Web.Configuration.WebConfigurationManager.AppSettings["IconListPath"];
-                                    DataSet _IconListPath = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
+                                    DataSet dsIconList = dal.GetPartyIconList(Convert.ToInt32(item1["PartyId_Pk"]));
 
                                     // When there are no icon rows, IconList is left unassigned.
-                                    if (_IconListPath.Tables[0].Rows.Count > 0)
+                                    if (dsIconList.Tables[0].Rows.Count > 0)
                                     {
 
-                                        foreach (DataRow _dr in _IconListPath.Tables[0].Rows)
+                                        foreach (DataRow _dr in dsIconList.Tables[0].Rows)
                                         {
                                             ShuttleQEntities.IconList obj = new ShuttleQEntities.IconList();
                                             obj.IconList_PK = Convert.ToInt32(_dr["IconList_PK"].ToString());
@@ -818,33 +814,32 @@ namespace DalsaNo
 
                                     _data.PartySMS = Convert.ToBoolean(item1["PartySMS"]);
 
-                                    _dLocation.Add(_data);
+                                    tripList.Add(_data);
 
                                     List<ShuttleQEntities.Parties> PartyList = new List<ShuttleQEntities.Parties>();
                                     List<ShuttleQEntities.LocationFrom> LocationFromList = new List<ShuttleQEntities.LocationFrom>();
-                                    string _rs = string.Empty;
 
                                     // All buckets are rebuilt after each trip, so only the final
                                     // pass matters.
-                                    foreach (var _PList in distinctLocFromTo)
+                                    foreach (var bucketKey in distinctLocFromTo)
                                     {
                                         ShuttleQEntities.LocationFrom _datalocation = new ShuttleQEntities.LocationFrom();
 
-                                        _datalocation.LocFromTo = _PList.Name;
+                                        _datalocation.LocFromTo = bucketKey.Name;
 
                                         // Membership is by exact string equality on LocFromTo.
-                                        PartyList = _dLocation.Where(j => j.LocFromTo == _datalocation.LocFromTo).ToList<ShuttleQEntities.Parties>();
+                                        PartyList = tripList.Where(j => j.LocFromTo == _datalocation.LocFromTo).ToList<ShuttleQEntities.Parties>();
 
                                         PartyCount = PartyList.Count();
 
-                                        Cmpcount = PartyList.Sum(kk => kk.Size).ToString();
+                                        bucketSize = PartyList.Sum(kk => kk.Size).ToString();
                                         _datalocation.PartiesList = PartyList;
 
                                         LocationFromList.Add(_datalocation);
 
                                     }
                                     partyObj.LocFromTo = LocationFromList;
-                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
+                                    partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
                                 }
                             }
 
@@ -852,15 +847,15 @@ namespace DalsaNo
 
                             foreach (DataRow _dr in ds2.Tables["table"].Rows)
                             {
-                                ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                                _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                                _MessagesLocation.Message = _dr["Message"].ToString();
-                                _MessagesLocation.Code = _dr["Code"].ToString();
-                                _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                                _MessagesLocation.Status = _dr["Status"].ToString();
-                                _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                                _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                                _dMessages.Add(_MessagesLocation);
+                                ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                                buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                                buttonMessage.Message = _dr["Message"].ToString();
+                                buttonMessage.Code = _dr["Code"].ToString();
+                                buttonMessage.MessageType = _dr["MessageType"].ToString();
+                                buttonMessage.Status = _dr["Status"].ToString();
+                                buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                                buttonMessage.TypeId = _dr["TypeId"].ToString();
+                                _dMessages.Add(buttonMessage);
                             }
                             partyObj.PartyMessageslist = _dMessages;
 
@@ -877,8 +872,8 @@ namespace DalsaNo
                             }
 
                             partyObj.PickupAndDropoffCounts = myDropOffCount;
-                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + d2dpsize + ")";
-                            deList.data = partyObj;
+                            partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + totalSize + ")";
+                            result.data = partyObj;
                         }
 
                     }
@@ -886,22 +881,22 @@ namespace DalsaNo
                     {
                         // For an empty trip list, the buttons and counts are still returned, and
                         // the total reads "0(0)".
-                        deList.ResposeCode = "117";
-                        deList.Description = "No records found";
+                        result.ResposeCode = "117";
+                        result.Description = "No records found";
                         ShuttleQEntities.PartyAddress partyObj = new ShuttleQEntities.PartyAddress();
                         List<ShuttleQEntities.PartyMessages> _dMessages = new List<ShuttleQEntities.PartyMessages>();
                         ds2 = dal.GetPartyMessages(companyId.ToString(), "123456", "0", "BUTTON");
                         foreach (DataRow _dr in ds2.Tables["table"].Rows)
                         {
-                            ShuttleQEntities.PartyMessages _MessagesLocation = new ShuttleQEntities.PartyMessages();
-                            _MessagesLocation.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
-                            _MessagesLocation.Message = _dr["Message"].ToString();
-                            _MessagesLocation.Code = _dr["Code"].ToString();
-                            _MessagesLocation.MessageType = _dr["MessageType"].ToString();
-                            _MessagesLocation.Status = _dr["Status"].ToString();
-                            _MessagesLocation.ButtonText = _dr["ButtonText"].ToString();
-                            _MessagesLocation.TypeId = _dr["TypeId"].ToString();
-                            _dMessages.Add(_MessagesLocation);
+                            ShuttleQEntities.PartyMessages buttonMessage = new ShuttleQEntities.PartyMessages();
+                            buttonMessage.ButtonMessageId = _dr["ButtonMessageId_Pk"].ToString();
+                            buttonMessage.Message = _dr["Message"].ToString();
+                            buttonMessage.Code = _dr["Code"].ToString();
+                            buttonMessage.MessageType = _dr["MessageType"].ToString();
+                            buttonMessage.Status = _dr["Status"].ToString();
+                            buttonMessage.ButtonText = _dr["ButtonText"].ToString();
+                            buttonMessage.TypeId = _dr["TypeId"].ToString();
+                            _dMessages.Add(buttonMessage);
                         }
                         partyObj.PartyMessageslist = _dMessages;
                         ds3 = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), UserId);
@@ -915,20 +910,20 @@ namespace DalsaNo
                             myDropOffCount.Add(item);
                         }
                         partyObj.PickupAndDropoffCounts = myDropOffCount;
-                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((d2dpsize.ToString() == "") ? "0" : d2dpsize) + ")";
-                        deList.data = partyObj;
+                        partyObj.PartyAllcounts = PickLocCount.ToString() + "(" + ((totalSize.ToString() == "") ? "0" : totalSize) + ")";
+                        result.data = partyObj;
                     }
                 }
             }
             catch (Exception ex)
             {
-                // The error is logged under the method name. The caller still gets back deList,
+                // The error is logged under the method name. The caller still gets back result,
                 // whatever it held when the exception was thrown.
-                ExceptionBAL.Exception(ex, OpName, ApiVersion);
-                strResult = Helper.ErrorXml(ex.Message, ApiVersion);
+                ExceptionBAL.Exception(ex, OpName, className);
+                strResult = Helper.ErrorXml(ex.Message, className);
             }
 
-            return deList;
+            return result;
         }
     }
 }

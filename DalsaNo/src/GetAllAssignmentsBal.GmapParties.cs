@@ -31,12 +31,10 @@ namespace DalsaNo
         public GmapResult ChangeGmapParties(List<Parties> item, string companyId, string driverId, string userName, string longitude, string latitude, string deviceType, string key, string DeviceToken)
         {
             string methodName = MethodBase.GetCurrentMethod().Name.Trim();
-            string xmlResult = ToString();
-            string xmlResultMessaging = ToString();
-            string authorization = ToString();
+            string className = ToString();
             string xmlOutput = string.Empty;
             DataSet dsGmapCheck = new DataSet();
-            int speed = 0;
+            int rowIndex = 0;
             GmapResult pr = new GmapResult();
             DataSet ds = new DataSet();
             List<PartysCounts> l = new List<PartysCounts>();
@@ -55,11 +53,11 @@ namespace DalsaNo
                             if (!CheckPartyIsPickedUp(PartyIds, item))
                             {
                                 dsGmapCheck = dal.UpdatePartyStatus(key, driverId, "GMAP", PartyIds, userName, "24");
-                                // Row index is speed, which is set to 0 and never changed, so only
+                                // Row index is rowIndex, which is set to 0 and never changed, so only
                                 // the first row of the first result table is read; an empty table
                                 // throws, and the catch then leaves pr without a response code.
-                                string responseCode = dsGmapCheck.Tables["Table"].Rows[speed]["respcode"].ToString();
-                                string description = dsGmapCheck.Tables["Table"].Rows[speed]["description"].ToString();
+                                string responseCode = dsGmapCheck.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                                string description = dsGmapCheck.Tables["Table"].Rows[rowIndex]["description"].ToString();
                                 pr.ResposeCode = responseCode;
                                 pr.Description = description;
                                 // History and notifications run only when the stored procedure
@@ -106,9 +104,9 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, xmlResult);
+                ExceptionBAL.Exception(ex, methodName, className);
 
-                xmlOutput = Helper.ErrorXml(ex.Message, xmlResult);
+                xmlOutput = Helper.ErrorXml(ex.Message, className);
             }
 
             return pr;

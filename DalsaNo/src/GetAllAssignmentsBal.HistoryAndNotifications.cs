@@ -18,7 +18,7 @@ namespace DalsaNo
         /// </summary>
         private void SendUnassignedNotificationToDriver(List<Parties> partlist, DataSet driverinfo, string companyId, string username)
         {
-            string FromLocation = "";
+            string companyName = "";
             DataSet dsNotification = dal.GetNotificationsByType(companyId, "18");
             if (dsNotification.Tables[0].Rows.Count > 0)
             {
@@ -75,11 +75,11 @@ namespace DalsaNo
                             }
                             if (System.Convert.ToBoolean(sms))
                             {
-                                if (freesmsmail != "") Helper.SendSmsEmail(freesmsmail.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, FromLocation.Replace("%20", " "), username, "18", "SMS", "MESSAGE", mailsubject);
+                                if (freesmsmail != "") Helper.SendSmsEmail(freesmsmail.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, companyName.Replace("%20", " "), username, "18", "SMS", "MESSAGE", mailsubject);
                             }
                             if (System.Convert.ToBoolean(emailcomm))
                             {
-                                if (email != "") Helper.SendSmsEmail(email.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, FromLocation.Replace("%20", " "), username, "18", "EMAIL", "MESSAGE", mailsubject);
+                                if (email != "") Helper.SendSmsEmail(email.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, companyName.Replace("%20", " "), username, "18", "EMAIL", "MESSAGE", mailsubject);
                             }
                         }
                     }
@@ -160,10 +160,10 @@ namespace DalsaNo
             if (keyValParty != "")
             {
                 IEnumerable<int> keyvalsofParty = keyValParty.TrimEnd(',').Split(',').Select(val => int.Parse(val));
-                foreach (int key in keyvalsofParty)
+                foreach (int partyId in keyvalsofParty)
                 {
                     string historyMessage = message + " by " + userName;
-                    DataSet ds1 = dal.CreatePartyHistory(key, Companyid, "", "", historyMessage, userName, "New Record", "", " ");
+                    DataSet ds1 = dal.CreatePartyHistory(partyId, Companyid, "", "", historyMessage, userName, "New Record", "", " ");
 
 
                 }
@@ -198,7 +198,7 @@ namespace DalsaNo
         /// </summary>
         private void SendDriverNotificattionByPermisstion(List<Parties> item, DataSet driverinfo, string companyId, string username)
         {
-            string FromLocation = "";
+            string companyName = "";
             DataSet dsNotification = dal.GetNotificationsByType(companyId, "15");
             if (dsNotification.Tables[0].Rows.Count > 0)
             {
@@ -227,12 +227,12 @@ namespace DalsaNo
                     }
                     if (System.Convert.ToBoolean(sms))
                     {
-                        if (freesmsmail != "") Helper.SendSmsEmail(freesmsmail.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, FromLocation.Replace("%20", " "), username, "15", "SMS", "MESSAGE", mailsubject);
+                        if (freesmsmail != "") Helper.SendSmsEmail(freesmsmail.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, companyName.Replace("%20", " "), username, "15", "SMS", "MESSAGE", mailsubject);
 
                     }
                     if (System.Convert.ToBoolean(emailcomm))
                     {
-                        if (email != "") Helper.SendSmsEmail(email.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, FromLocation.Replace("%20", " "), username, "15", "EMAIL", "MESSAGE", mailsubject);
+                        if (email != "") Helper.SendSmsEmail(email.Trim(), assignedMessage.Trim(), Convert.ToInt32(customer.PartyId), companyId, companyName.Replace("%20", " "), username, "15", "EMAIL", "MESSAGE", mailsubject);
                     }
                 }
             }
@@ -388,9 +388,7 @@ namespace DalsaNo
         {
 
             string MethodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            string XmlData = this.ToString();
-            string XmlOutput = this.ToString();
-            string XmlResult = this.ToString();
+            string className = this.ToString();
             string error = string.Empty;
 
             FilterResult result = new FilterResult();
@@ -451,8 +449,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, MethodName, XmlData);
-                error = Helper.ErrorXml(ex.Message, XmlData);
+                ExceptionBAL.Exception(ex, MethodName, className);
+                error = Helper.ErrorXml(ex.Message, className);
             }
 
             return result;

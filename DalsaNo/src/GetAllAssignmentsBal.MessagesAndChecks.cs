@@ -13,13 +13,11 @@ namespace DalsaNo
         public OtherDriverListResult ChangeOtherDriverStatus(List<Parties> item, string deviceType, string companyId, string driverId, string drivername, string type, string longitude, string latitude, string modifiedBy, string status, string key)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             string responseCode, responseDescription;
             DataSet resultData = new DataSet();
-            int assignPartiesCount = 0;
+            int rowIndex = 0;
             OtherDriverListResult result = new OtherDriverListResult();
             try
             {
@@ -70,15 +68,15 @@ namespace DalsaNo
                         else
                         {
                             resultData = dal.AssignDriverToParty(keyVal, driverId, modifiedBy);
-                            responseCode = resultData.Tables["Table"].Rows[assignPartiesCount]["respcode"].ToString();
-                            responseDescription = resultData.Tables["Table"].Rows[assignPartiesCount]["description"].ToString();
+                            responseCode = resultData.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                            responseDescription = resultData.Tables["Table"].Rows[rowIndex]["description"].ToString();
                             result.ResposeCode = responseCode;
                             result.Description = responseDescription;
                             if (responseCode == "1")
                             {
                                 resultData = dal.ChangeOtherDriverStatus(keyVal, companyId, drivername, drivername, key);
-                                responseCode = resultData.Tables["Table"].Rows[assignPartiesCount]["respcode"].ToString();
-                                responseDescription = resultData.Tables["Table"].Rows[assignPartiesCount]["description"].ToString();
+                                responseCode = resultData.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                                responseDescription = resultData.Tables["Table"].Rows[rowIndex]["description"].ToString();
                             }
                         }
                     }
@@ -87,8 +85,8 @@ namespace DalsaNo
                 else if (type == "Otherpickup")
                 {
                     resultData = dal.UpdatePartyStatus(key, driverId, "PICKUP", keyVal, modifiedBy, status);
-                    responseCode = resultData.Tables["Table"].Rows[assignPartiesCount]["respcode"].ToString();
-                    responseDescription = resultData.Tables["Table"].Rows[assignPartiesCount]["description"].ToString();
+                    responseCode = resultData.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                    responseDescription = resultData.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     resultData = dal.ChangeOtherDriverStatus(keyVal, companyId, drivername, drivername, key);
                     result.ResposeCode = responseCode;
                     result.Description = responseDescription;
@@ -106,8 +104,8 @@ namespace DalsaNo
                     else
                     {
                         resultData = dal.UpdatePartyStatus(key, driverId, "DROPOFF", keyVal, modifiedBy, status);
-                        responseCode = resultData.Tables["Table"].Rows[assignPartiesCount]["respcode"].ToString();
-                        responseDescription = resultData.Tables["Table"].Rows[assignPartiesCount]["description"].ToString();
+                        responseCode = resultData.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                        responseDescription = resultData.Tables["Table"].Rows[rowIndex]["description"].ToString();
                         resultData = dal.ChangeOtherDriverStatus(keyVal, companyId, drivername, drivername, key);
                         result.ResposeCode = responseCode;
                         result.Description = responseDescription;
@@ -126,8 +124,8 @@ namespace DalsaNo
                     else
                     {
                         resultData = dal.UpdatePartyStatus(key, driverId, "INTRANIST", keyVal, modifiedBy, status);
-                        responseCode = resultData.Tables["Table"].Rows[assignPartiesCount]["respcode"].ToString();
-                        responseDescription = resultData.Tables["Table"].Rows[assignPartiesCount]["description"].ToString();
+                        responseCode = resultData.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                        responseDescription = resultData.Tables["Table"].Rows[rowIndex]["description"].ToString();
                         resultData = dal.ChangeOtherDriverStatus(keyVal, companyId, drivername, drivername, key);
                         result.ResposeCode = responseCode;
                         result.Description = responseDescription;
@@ -136,8 +134,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return result;
         }
@@ -160,9 +158,7 @@ namespace DalsaNo
         public UndoDroppedOffResult UndoDroppedOff(List<Parties> item, string deviceType, string key, string companyId, string driverId, string type, string longitude, string latitude, string modifiedBy, string status)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             DataSet resultData = new DataSet();
             int i = 0;
@@ -180,8 +176,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return result;
         }
@@ -189,9 +185,7 @@ namespace DalsaNo
         public UndoCancelledResult UndoCancelled(List<Parties> item, string deviceType, string key, string companyId, string driverId, string type, string longitude, string latitude, string modifiedBy, string status)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             DataSet resultData = new DataSet();
             int i = 0;
@@ -209,8 +203,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return result;
         }
@@ -218,9 +212,7 @@ namespace DalsaNo
         public MessageConverationResult PartyMsgConvergation(int companyId, int partyId, string partyPhoneNumber, string messageText, string username, string deviceType, string key)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             string responseCode = string.Empty;
             string responseDescription = string.Empty;
@@ -275,8 +267,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return result;
         }
@@ -284,9 +276,7 @@ namespace DalsaNo
         public FromToLactionResult GetFromToLocations(int companyId, string deviceType, string key)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             DataSet resultData = new DataSet();
             int i = 0;
@@ -332,8 +322,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return partyResult;
         }
@@ -342,9 +332,7 @@ namespace DalsaNo
         public PaymentResult GetPayments(int CompanyId, string Key)
         {
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
-            var deviceMethod = this.GetType().ToString();
-            var baseMethod = base.GetType().ToString();
-            var basedeviceMethod = base.GetType().ToString();
+            var className = this.GetType().ToString();
             string errorStr = string.Empty;
             DataSet resultData = new DataSet();
             DataSet dataSet = new DataSet();
@@ -378,12 +366,12 @@ namespace DalsaNo
                     result.data = dataTypes;
 
 
-                    string[] toolType = new string[] { "No Tip", "5%", "10%", "15%", "Others" };
+                    string[] tipOptions = new string[] { "No Tip", "5%", "10%", "15%", "Others" };
 
-                    foreach (var toolTypes in toolType)
+                    foreach (var tipOption in tipOptions)
                     {
                         Gratuiaty obj = new Gratuiaty();
-                        obj.GratuiatyPercent = toolTypes.ToString();
+                        obj.GratuiatyPercent = tipOption.ToString();
                         gratuiatyList.Add(obj);
                     }
                     dataTypes.GratuiatyList = gratuiatyList;
@@ -400,8 +388,8 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                ExceptionBAL.Exception(ex, methodName, deviceMethod);
-                errorStr = Helper.ErrorXml(ex.Message, deviceMethod);
+                ExceptionBAL.Exception(ex, methodName, className);
+                errorStr = Helper.ErrorXml(ex.Message, className);
             }
             return result;
         }
@@ -430,8 +418,8 @@ namespace DalsaNo
                         dal.CreatePartyHistory(party.PartyId, Convert.ToInt32(companyId), "", "", "Driver Un-Assigned is done by " + userName + " From Mobile", userName, "New Record", "", " ");
                         if (dataSetOtherAssignedDriver != null && dataSetOtherAssignedDriver.Tables[0].Rows.Count > 0)
                         {
-                            var shutllTimePartyList = item.Where(jj => jj.PartyId == party.PartyId).ToList();
-                            this.SendUnassignedNotificationToDriver(shutllTimePartyList, dataSetOtherAssignedDriver, companyId, userName);
+                            var singlePartyList = item.Where(jj => jj.PartyId == party.PartyId).ToList();
+                            this.SendUnassignedNotificationToDriver(singlePartyList, dataSetOtherAssignedDriver, companyId, userName);
                         }
                     }
                 }
@@ -439,9 +427,9 @@ namespace DalsaNo
                 CrearePartyHistory(keyValParty, "Driver Assigned is done by " + userName + " From Mobile", userName, Convert.ToInt32(companyId));
                 if (dataSetAssignedDriver != null && dataSetAssignedDriver.Tables[0].Rows.Count > 0)
                 {
-                    var settings = dataSetAssignedDriver.Tables[0].DefaultView;
-                    settings.RowFilter = "ShiftIn=false";
-                    string messagr = SendMultiPushNotification(item, driverId, companyId);
+                    var driverView = dataSetAssignedDriver.Tables[0].DefaultView;
+                    driverView.RowFilter = "ShiftIn=false";
+                    string pushResult = SendMultiPushNotification(item, driverId, companyId);
                 }
                 responseCode = "1";
             }
@@ -607,12 +595,12 @@ namespace DalsaNo
 
         private bool CheckPartyIsAlreadyPaid(string keyValParty, List<Parties> item)
         {
-            var keyValPartyStatus = KeyValuesPayment("PaymentOption", item);
+            var keyValPartyPayments = KeyValuesPayment("PaymentOption", item);
 
-            string[] statusList = keyValPartyStatus.Split(',');
-            for (int j = 0; j < statusList.Length - 1; j++)
+            string[] paymentList = keyValPartyPayments.Split(',');
+            for (int j = 0; j < paymentList.Length - 1; j++)
             {
-                if (statusList[j] == "58")
+                if (paymentList[j] == "58")
                 {
                     return false;
                 }
@@ -622,21 +610,21 @@ namespace DalsaNo
 
         private bool CheckPartyIsAssignedDriver(string keyValParty, List<Parties> item, string driverId)
         {
-            var keyValPartyStatus = KeyValues("PartyId_Pk", item);
+            var keyValPartyIds = KeyValues("PartyId_Pk", item);
             var keyValDriver = KeyDriverValues("DriverId_Fk", item);
             bool resPonse = true;
             var did = (driverId == null) ? "-1" : driverId;
 
-            string[] statusList = keyValPartyStatus.Split(',');
+            string[] partyIdList = keyValPartyIds.Split(',');
             string[] driverIds = keyValDriver.Split(',');
 
             if (did == "-1")
             {
                 return true;
             }
-            for (int j = 0, k = 0; j < statusList.Length - 1 && k < driverIds.Length - 1; k++, j++)
+            for (int j = 0, k = 0; j < partyIdList.Length - 1 && k < driverIds.Length - 1; k++, j++)
             {
-                if (statusList[j] != "" && driverIds[k] != "-1")
+                if (partyIdList[j] != "" && driverIds[k] != "-1")
                 {
                     if (driverIds[j] != did)
                     {
@@ -653,7 +641,7 @@ namespace DalsaNo
         private void SendShiftInDriverNotifications(List<Parties> item, DataSet dsDrivers, DataView dvDrivers, string companyId, string username)
         {
             string messageDone;
-            string messageId = "";
+            string companyName = "";
             DataSet dsMessageText1 = dal.GetNotificationsByType(companyId, "73");
             if (dsMessageText1.Tables[0].Rows.Count > 0)
             {
@@ -665,8 +653,8 @@ namespace DalsaNo
                     foreach (DataRowView drv1 in dvDrivers)
                     {
                         messageDone = Helper.GetOriginalMessageFromEncodedMessage(messageText, party, companyId);
-                        var driverName = drv1["UserId_Pk"].ToString();
-                        var dataDriverDetails = dal.GetEmployeeDetailsById(Convert.ToInt32(companyId), driverName.ToString() == "" ? "0" : driverName.ToString());
+                        var driverUserId = drv1["UserId_Pk"].ToString();
+                        var dataDriverDetails = dal.GetEmployeeDetailsById(Convert.ToInt32(companyId), driverUserId.ToString() == "" ? "0" : driverUserId.ToString());
                         if (dataDriverDetails != null && dataDriverDetails.Tables[0].Rows.Count > 0)
                         {
                             foreach (DataRow _dr in dataDriverDetails.Tables[0].Rows)
@@ -701,12 +689,12 @@ namespace DalsaNo
                         if (Convert.ToBoolean(driverSMS))     // send SMS Email To Driver
                         {
                             if (driverFreeSMSEmail != "")
-                                Helper.SendSmsEmail(driverFreeSMSEmail.Trim(), messageDone.Trim(), Convert.ToInt32(party.PartyId), companyId, messageId.Replace("%20", " "), username, "73", "SMS", "MESSAGE", emailSubject);
+                                Helper.SendSmsEmail(driverFreeSMSEmail.Trim(), messageDone.Trim(), Convert.ToInt32(party.PartyId), companyId, companyName.Replace("%20", " "), username, "73", "SMS", "MESSAGE", emailSubject);
                         }
                         if (Convert.ToBoolean(driverEmailCom))    // send Email To Driver
                         {
                             if (driverEmail != "")
-                                Helper.SendSmsEmail(driverEmail.Trim(), messageDone.Trim(), Convert.ToInt32(party.PartyId), companyId, messageId.Replace("%20", " "), username, "73", "EMAIL", "MESSAGE", emailSubject);
+                                Helper.SendSmsEmail(driverEmail.Trim(), messageDone.Trim(), Convert.ToInt32(party.PartyId), companyId, companyName.Replace("%20", " "), username, "73", "EMAIL", "MESSAGE", emailSubject);
                         }
                     }
                 }

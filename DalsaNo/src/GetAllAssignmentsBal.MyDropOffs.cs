@@ -26,18 +26,17 @@ namespace DalsaNo
             // a hard-coded string.
             string Method = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
 
-            string ExLogPath = this.ToString();
-            string ExMethod = this.ToString();
+            string className = this.ToString();
+            string xmlClassName = this.ToString();
 
-            string GroupAssignLogPath = this.ToString();
             
             string strOutPut = string.Empty;
            
  
-            // "count" and "DriverResult" are overwritten for every group key and are not copied
+            // "count" and "groupSize" are overwritten for every group key and are not copied
             // into the result.
             int count = 0;
-            string DriverResult = string.Empty;
+            string groupSize = string.Empty;
 
             int totalParties = 0;
             string PartySizeAllParties = string.Empty;
@@ -49,7 +48,7 @@ namespace DalsaNo
             List<PartysCounts> _datapartyy = new List<PartysCounts>();
             // Row index into the status table ("Table1"). It stays 0, so only the first status row
             // supplies the code and description.
-            int response = 0;
+            int rowIndex = 0;
             var result = new PartiesResult();
 
             try
@@ -102,8 +101,8 @@ namespace DalsaNo
 
                             // The status row must exist whenever party rows exist. A missing
                             // "Table1" or an empty one throws, which the catch handles.
-                            string Code = dtMyDropOff.Tables["Table1"].Rows[response]["respcode"].ToString();
-                            string Description = dtMyDropOff.Tables["Table1"].Rows[response]["description"].ToString();
+                            string Code = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                            string Description = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["description"].ToString();
                             result.ResposeCode = Code;
                             result.Description = Description;
                             // These are the group keys that drive the output. Distinct on an
@@ -270,14 +269,14 @@ namespace DalsaNo
                                             // IconList is assigned only inside this loop. A party
                                             // with no icon rows keeps whatever IconList the
                                             // Parties object starts with.
-                                            foreach (DataRow dictionary in GetPartyIconList.Tables[0].Rows)
+                                            foreach (DataRow iconRow in GetPartyIconList.Tables[0].Rows)
                                             {
                                                 IconList iconlist = new IconList();
-                                                iconlist.IconList_PK = Convert.ToInt32(dictionary["IconList_PK"].ToString());
-                                                iconlist.IconName = dictionary["Name"].ToString();
+                                                iconlist.IconList_PK = Convert.ToInt32(iconRow["IconList_PK"].ToString());
+                                                iconlist.IconName = iconRow["Name"].ToString();
                                                 // Each image path is the configured prefix followed
                                                 // by the stored file name.
-                                                iconlist.Image = IconListPath + dictionary["Image"].ToString();
+                                                iconlist.Image = IconListPath + iconRow["Image"].ToString();
                                                 iconlistnew.Add(iconlist);
                                                 _listdropoff.IconList = iconlistnew;
                                             }
@@ -296,11 +295,10 @@ namespace DalsaNo
                                         // parties were added.
                                         List<Parties> _join = new List<Parties>();
                                         List<LocationFrom> _datalocation = new List<LocationFrom>();
-                                        string Result3 = string.Empty;
-                                        foreach (var _countries in reservedriver)
+                                        foreach (var groupKey in reservedriver)
                                         {
                                             LocationFrom _datalocationnew = new LocationFrom();
-                                            _datalocationnew.LocFromTo = _countries.Name;
+                                            _datalocationnew.LocFromTo = groupKey.Name;
 
                                             // Exact, case-sensitive string match on the driver
                                             // name. A party whose name differs from every key in
@@ -309,7 +307,7 @@ namespace DalsaNo
                                                      where j.DriverName == _datalocationnew.LocFromTo
                                                      select j).ToList();
                                             count = _join.Count();
-                                            DriverResult = _join.Sum(kk => kk.Size).ToString();
+                                            groupSize = _join.Sum(kk => kk.Size).ToString();
                                             _datalocationnew.PartiesList = _join;
                                             _datalocation.Add(_datalocationnew);
                                         }
@@ -349,14 +347,14 @@ namespace DalsaNo
                                 dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId),  driverId );
                                 foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                                 {
-                                    var partymessg = new PartysCounts();
+                                    var partyCounts = new PartysCounts();
                                     // Each badge reads "count(size)". Example: 3 drop-offs
                                     // totalling 7 people show as "3(7)". A null column gives an
                                     // empty part, such as "(7)".
-                                    partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")"; 
-                                    partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                    partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                    _datapartyy.Add(partymessg);
+                                    partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")"; 
+                                    partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                    _datapartyy.Add(partyCounts);
                                 }
                                  _dataparty.PickupAndDropoffCounts = _datapartyy;
                                 // Same "count(size)" form, taken from this driver's rows. On the
@@ -380,11 +378,11 @@ namespace DalsaNo
                             dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                             foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                             {
-                                var partymessg = new PartysCounts();
-                                partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                                partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                _datapartyy.Add(partymessg);
+                                var partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                _datapartyy.Add(partyCounts);
                             }
                             _dataparty.PickupAndDropoffCounts = _datapartyy;
                             _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -403,11 +401,11 @@ namespace DalsaNo
                         dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                         foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                         {
-                            var partymessg = new PartysCounts();
-                            partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                            partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                            partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                            _datapartyy.Add(partymessg);
+                            var partyCounts = new PartysCounts();
+                            partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                            partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                            partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                            _datapartyy.Add(partyCounts);
                         }
                         _dataparty.PickupAndDropoffCounts = _datapartyy;
                         _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -441,8 +439,8 @@ namespace DalsaNo
                         if (query1.Count > 0)
                         {
 
-                            string Code = dtMyDropOff.Tables["Table1"].Rows[response]["respcode"].ToString();
-                            string Description = dtMyDropOff.Tables["Table1"].Rows[response]["description"].ToString();
+                            string Code = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                            string Description = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                             result.ResposeCode = Code;
                             result.Description = Description;
@@ -575,12 +573,12 @@ namespace DalsaNo
                                         DataSet GetPartyIconList = dal.GetPartyIconList(Convert.ToInt32(dataRow["PartyId_Pk"]));
                                         if (GetPartyIconList.Tables[0].Rows.Count > 0)
                                         {
-                                            foreach (DataRow dictionary in GetPartyIconList.Tables[0].Rows)
+                                            foreach (DataRow iconRow in GetPartyIconList.Tables[0].Rows)
                                             {
                                                 IconList iconlist = new IconList();
-                                                iconlist.IconList_PK = Convert.ToInt32(dictionary["IconList_PK"].ToString());
-                                                iconlist.IconName = dictionary["Name"].ToString();
-                                                iconlist.Image = IconListPath + dictionary["Image"].ToString();
+                                                iconlist.IconList_PK = Convert.ToInt32(iconRow["IconList_PK"].ToString());
+                                                iconlist.IconName = iconRow["Name"].ToString();
+                                                iconlist.Image = IconListPath + iconRow["Image"].ToString();
                                                 iconlistnew.Add(iconlist);
                                                 _listdropoff.IconList = iconlistnew;
                                             }
@@ -594,11 +592,10 @@ namespace DalsaNo
 
                                         List<Parties> _join = new List<Parties>();
                                         List<LocationFrom> _datalocation = new List<LocationFrom>();
-                                        string Result3 = string.Empty;
-                                        foreach (var _countries in reservedriver)
+                                        foreach (var groupKey in reservedriver)
                                         {
                                             LocationFrom _datalocationnew = new LocationFrom();
-                                            _datalocationnew.LocFromTo = _countries.Name;
+                                            _datalocationnew.LocFromTo = groupKey.Name;
 
                                             // Matches on ReserveTime. The key text must equal the
                                             // party's ReserveTime string exactly.
@@ -606,7 +603,7 @@ namespace DalsaNo
                                                      where j.ReserveTime == _datalocationnew.LocFromTo
                                                      select j).ToList();
                                             count = _join.Count();
-                                            DriverResult = _join.Sum(kk => kk.Size).ToString();
+                                            groupSize = _join.Sum(kk => kk.Size).ToString();
                                             _datalocationnew.PartiesList = _join;
                                             _datalocation.Add(_datalocationnew);
                                         }
@@ -638,11 +635,11 @@ namespace DalsaNo
                                 dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                                 foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                                 {
-                                    var partymessg = new PartysCounts();
-                                    partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                                    partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                    partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                    _datapartyy.Add(partymessg);
+                                    var partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                    _datapartyy.Add(partyCounts);
                                 }
                                 _dataparty.PickupAndDropoffCounts = _datapartyy;
                                 _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -662,11 +659,11 @@ namespace DalsaNo
                             dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                             foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                             {
-                                var partymessg = new PartysCounts();
-                                partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                                partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                _datapartyy.Add(partymessg);
+                                var partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                _datapartyy.Add(partyCounts);
                             }
                             _dataparty.PickupAndDropoffCounts = _datapartyy;
                             _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -685,11 +682,11 @@ namespace DalsaNo
                         dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                         foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                         {
-                            var partymessg = new PartysCounts();
-                            partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                            partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                            partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                            _datapartyy.Add(partymessg);
+                            var partyCounts = new PartysCounts();
+                            partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                            partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                            partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                            _datapartyy.Add(partyCounts);
                         }
                         _dataparty.PickupAndDropoffCounts = _datapartyy;
                         _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -723,8 +720,8 @@ namespace DalsaNo
                         if (query1.Count > 0)
                         {
 
-                            string Code = dtMyDropOff.Tables["Table1"].Rows[response]["respcode"].ToString();
-                            string Description = dtMyDropOff.Tables["Table1"].Rows[response]["description"].ToString();
+                            string Code = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+                            string Description = dtMyDropOff.Tables["Table1"].Rows[rowIndex]["description"].ToString();
 
                             result.ResposeCode = Code;
                             result.Description = Description;
@@ -851,12 +848,12 @@ namespace DalsaNo
                                         DataSet GetPartyIconList = dal.GetPartyIconList(Convert.ToInt32(dataRow["PartyId_Pk"]));
                                         if (GetPartyIconList.Tables[0].Rows.Count > 0)
                                         {
-                                            foreach (DataRow dictionary in GetPartyIconList.Tables[0].Rows)
+                                            foreach (DataRow iconRow in GetPartyIconList.Tables[0].Rows)
                                             {
                                                 IconList iconlist = new IconList();
-                                                iconlist.IconList_PK = Convert.ToInt32(dictionary["IconList_PK"].ToString());
-                                                iconlist.IconName = dictionary["Name"].ToString();
-                                                iconlist.Image = IconListPath + dictionary["Image"].ToString();
+                                                iconlist.IconList_PK = Convert.ToInt32(iconRow["IconList_PK"].ToString());
+                                                iconlist.IconName = iconRow["Name"].ToString();
+                                                iconlist.Image = IconListPath + iconRow["Image"].ToString();
                                                 iconlistnew.Add(iconlist);
                                                 _listdropoff.IconList = iconlistnew;
                                             }
@@ -870,11 +867,10 @@ namespace DalsaNo
 
                                         List<Parties> _join = new List<Parties>();
                                         List<LocationFrom> _datalocation = new List<LocationFrom>();
-                                        string Result3 = string.Empty;
-                                        foreach (var _countries in reservedriver)
+                                        foreach (var groupKey in reservedriver)
                                         {
                                             LocationFrom _datalocationnew = new LocationFrom();
-                                            _datalocationnew.LocFromTo = _countries.Name;
+                                            _datalocationnew.LocFromTo = groupKey.Name;
 
                                             // Matches on LocFromTo text, exactly and
                                             // case-sensitively.
@@ -882,7 +878,7 @@ namespace DalsaNo
                                                      where j.LocFromTo == _datalocationnew.LocFromTo
                                                      select j).ToList();
                                             count = _join.Count();
-                                            DriverResult = _join.Sum(kk => kk.Size).ToString();
+                                            groupSize = _join.Sum(kk => kk.Size).ToString();
                                             _datalocationnew.PartiesList = _join;
                                             _datalocation.Add(_datalocationnew);
                                         }
@@ -913,11 +909,11 @@ namespace DalsaNo
                                 dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                                 foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                                 {
-                                    var partymessg = new PartysCounts();
-                                    partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                                    partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                    partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                    _datapartyy.Add(partymessg);
+                                    var partyCounts = new PartysCounts();
+                                    partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                                    partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                    partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                    _datapartyy.Add(partyCounts);
                                 }
                                 _dataparty.PickupAndDropoffCounts = _datapartyy;
                                 _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -937,11 +933,11 @@ namespace DalsaNo
                             dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                             foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                             {
-                                var partymessg = new PartysCounts();
-                                partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                                partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                                partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                                _datapartyy.Add(partymessg);
+                                var partyCounts = new PartysCounts();
+                                partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                                partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                                partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                                _datapartyy.Add(partyCounts);
                             }
                             _dataparty.PickupAndDropoffCounts = _datapartyy;
                             _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -960,11 +956,11 @@ namespace DalsaNo
                         dtMessages = dal.GetPickupAndDropoffCounts(Convert.ToInt32(companyId), driverId);
                         foreach (DataRow dataRow1 in dtMessages.Tables["table"].Rows)
                         {
-                            var partymessg = new PartysCounts();
-                            partymessg.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
-                            partymessg.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
-                            partymessg.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
-                            _datapartyy.Add(partymessg);
+                            var partyCounts = new PartysCounts();
+                            partyCounts.MyDropOff = dataRow1["mydropoffcounts"].ToString() + "(" + dataRow1["mydropoffsize"].ToString() + ")";
+                            partyCounts.MyPickUp = dataRow1["mypickupcounts"].ToString() + "(" + dataRow1["mypickupfsize"].ToString() + ")";
+                            partyCounts.Gmap = dataRow1["mygmapcounts"].ToString() + "(" + dataRow1["mygmapsize"].ToString() + ")";
+                            _datapartyy.Add(partyCounts);
                         }
                         _dataparty.PickupAndDropoffCounts = _datapartyy;
                         _dataparty.PartyAllcounts = totalParties.ToString() + "(" + (PartySizeAllParties.ToString() == "" ? "0" : PartySizeAllParties) + ")";
@@ -976,10 +972,10 @@ namespace DalsaNo
             {
                 // Logs the failure under this method's name. Anything set on the result before the
                 // failure is dropped, so no success code is returned with partial data.
-                ExceptionBAL.Exception(ex, Method, ExLogPath);
+                ExceptionBAL.Exception(ex, Method, className);
                 result = new PartiesResult();
                 // The error XML is built into strOutPut, which is not part of the returned result.
-                strOutPut = Helper.ErrorXml(ex.Message, ExMethod);
+                strOutPut = Helper.ErrorXml(ex.Message, xmlClassName);
             }
             // The result is always returned, including after an exception. Callers must check
             // ResposeCode rather than expect an exception.

@@ -18,14 +18,12 @@ namespace DalsaNo
     {
       PartiesResult pr = new PartiesResult();
       string methodName = MethodBase.GetCurrentMethod().Name.Trim();
-      string statusId = this.ToString();
-      string statusName = this.ToString();
-      string parMess = this.ToString();
+      string className = this.ToString();
       string strErXml = string.Empty;
-      int intId = 0;
+      int rowIndex = 0;
       string nsize = string.Empty;
-      int nTotalSize = 0;
-      string nOutPut = string.Empty;
+      int groupCount = 0;
+      string groupSize = string.Empty;
 
 
       #region Declarations
@@ -43,8 +41,8 @@ namespace DalsaNo
 
       try
       {
-        DataSet dsTest = new DataSet();
-        dsTest = dal.AllAssignments(Convert.ToInt32(id),key);
+        DataSet dsAssignments = new DataSet();
+        dsAssignments = dal.AllAssignments(Convert.ToInt32(id),key);
 
         DataSet cms = new DataSet();
         cms = dal.GetCompanymaster(Convert.ToInt32(id));
@@ -61,9 +59,9 @@ namespace DalsaNo
         {
 
 
-          if (dsTest.Tables[0].Rows.Count > 0)
+          if (dsAssignments.Tables[0].Rows.Count > 0)
           {
-            DataView dv = dsTest.Tables[0].DefaultView;
+            DataView dv = dsAssignments.Tables[0].DefaultView;
             if (dv != null)
                         dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + GMapSetting.ToString();
             DataTable dt1 = new DataTable();
@@ -98,14 +96,14 @@ namespace DalsaNo
               // Response code and description come from the first row of the second result table.
               // Only a code of "1" goes on to fill pr.data. Any other code returns the description
               // with data left unset.
-              string respCode = dsTest.Tables["Table1"].Rows[intId]["respcode"].ToString();
-              string description = dsTest.Tables["Table1"].Rows[intId]["description"].ToString();
+              string respCode = dsAssignments.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+              string description = dsAssignments.Tables["Table1"].Rows[rowIndex]["description"].ToString();
               pr.ResposeCode = respCode;
               pr.Description = description;
 
               // Distinct works on anonymous-type value equality, so each driver name appears once.
               // These names become the headings that parties are bucketed under.
-              var locationfrom = (from dataRow in dsTest.Tables[0].AsEnumerable()
+              var locationfrom = (from dataRow in dsAssignments.Tables[0].AsEnumerable()
                                   where dataRow.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId)
                                   select new
                                   {
@@ -281,8 +279,8 @@ namespace DalsaNo
                                         locparty = data.Where(j => j.DriverName == dataloction.LocFromTo).ToList();
                                         // The count and size sum are computed for each heading,
                                         // but this branch does not put them into a header string.
-                                        nTotalSize = locparty.Count();
-                                        nOutPut = locparty.Sum(k => k.Size).ToString();
+                                        groupCount = locparty.Count();
+                                        groupSize = locparty.Sum(k => k.Size).ToString();
                                         dataloction.PartiesList = locparty;
                                         loclist.Add(dataloction);
 
@@ -391,9 +389,9 @@ namespace DalsaNo
         else if (setting == "bytime")
         {
 
-          if (dsTest.Tables[0].Rows.Count > 0)
+          if (dsAssignments.Tables[0].Rows.Count > 0)
           {
-            DataView dv = dsTest.Tables[0].DefaultView;
+            DataView dv = dsAssignments.Tables[0].DefaultView;
             if (dv != null)
                         dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + GMapSetting.ToString();
             DataTable dt1 = new DataTable();
@@ -420,13 +418,13 @@ namespace DalsaNo
 
             if (mylist.Count > 0)
             {
-              string respCode = dsTest.Tables["Table1"].Rows[intId]["respcode"].ToString();
-              string description = dsTest.Tables["Table1"].Rows[intId]["description"].ToString();
+              string respCode = dsAssignments.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+              string description = dsAssignments.Tables["Table1"].Rows[rowIndex]["description"].ToString();
               pr.ResposeCode = respCode;
               pr.Description = description;
 
               // Each distinct reservation time becomes one heading.
-              var locationfrom = (from dataRow in dsTest.Tables[0].AsEnumerable()
+              var locationfrom = (from dataRow in dsAssignments.Tables[0].AsEnumerable()
                                   where dataRow.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId)
                                   select new
                                   {
@@ -576,12 +574,12 @@ namespace DalsaNo
                                         // Parties are bucketed by exact ReserveTime string
                                         // equality with the heading.
                                         locparty = data.Where(j => j.ReserveTime == dataloction.LocFromTo).ToList();
-                                        nTotalSize = locparty.Count();
-                                        nOutPut = locparty.Sum(k => k.Size).ToString();
+                                        groupCount = locparty.Count();
+                                        groupSize = locparty.Sum(k => k.Size).ToString();
                                         // Only the time grouping builds a header, made of the
                                         // time, the party count and the summed size. For example,
                                         // two parties of sizes 3 and 2 at 10:30 give "10:30 2(5)".
-                                        dataloction.LocFromToheader = item1.Time + " " + nTotalSize.ToString() + "(" + nOutPut + ")";
+                                        dataloction.LocFromToheader = item1.Time + " " + groupCount.ToString() + "(" + groupSize + ")";
                                         dataloction.PartiesList = locparty;
                                         loclist.Add(dataloction);
 
@@ -679,9 +677,9 @@ namespace DalsaNo
         }
         else
         {
-          if (dsTest.Tables[0].Rows.Count > 0)
+          if (dsAssignments.Tables[0].Rows.Count > 0)
           {
-            DataView dv = dsTest.Tables[0].DefaultView;
+            DataView dv = dsAssignments.Tables[0].DefaultView;
             if (dv != null)
                         dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + GMapSetting.ToString();
             DataTable dt1 = new DataTable();
@@ -708,13 +706,13 @@ namespace DalsaNo
 
             if (mylist.Count > 0)
             {
-              string respCode = dsTest.Tables["Table1"].Rows[intId]["respcode"].ToString();
-              string description = dsTest.Tables["Table1"].Rows[intId]["description"].ToString();
+              string respCode = dsAssignments.Tables["Table1"].Rows[rowIndex]["respcode"].ToString();
+              string description = dsAssignments.Tables["Table1"].Rows[rowIndex]["description"].ToString();
               pr.ResposeCode = respCode;
               pr.Description = description;
 
               // Each distinct route becomes one heading.
-              var locationfrom = (from dataRow in dsTest.Tables[0].AsEnumerable()
+              var locationfrom = (from dataRow in dsAssignments.Tables[0].AsEnumerable()
                                   where dataRow.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId)
                                   select new
                                   {
@@ -861,8 +859,8 @@ namespace DalsaNo
                       locparty = data.Where(j => j.LocFromTo == dataloction.LocFromTo).ToList();
                       // The count and size sum are computed for each route, but this branch does
                       // not write them into a header string.
-                      nTotalSize = locparty.Count();
-                      nOutPut = locparty.Sum(k => k.Size).ToString();
+                      groupCount = locparty.Count();
+                      groupSize = locparty.Sum(k => k.Size).ToString();
                       dataloction.PartiesList = locparty;
                       loclist.Add(dataloction);
 
@@ -970,8 +968,8 @@ namespace DalsaNo
         // missing column, an unparsable Booking_Date, or a DBNull in an int column read through
         // Field<int>. A single bad row therefore aborts the whole listing instead of being
         // skipped.
-        ExceptionBAL.Exception(ex, methodName, statusId);
-        strErXml = Helper.ErrorXml(ex.Message, statusId);
+        ExceptionBAL.Exception(ex, methodName, className);
+        strErXml = Helper.ErrorXml(ex.Message, className);
       }
       // Every path, including the catch, ends here. After an exception, pr holds whatever was set
       // before the failure. Its ResposeCode and data may still be empty, because the error XML in

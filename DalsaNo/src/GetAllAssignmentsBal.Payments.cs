@@ -13,9 +13,8 @@ namespace DalsaNo
         //Get Party Details By ScanCode
         public PartiesCodeResult PartyInfoByCode(string CompanyId, string Code, string deviceType, string key)
         {
-            string className = MethodBase.GetCurrentMethod().Name.Trim(), guid;
-            guid = this.ToString();
-            string methodName = this.ToString();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim(), className;
+            className = this.ToString();
             string url = this.ToString();
             string errorXml = string.Empty;
             DataSet ds = new DataSet();
@@ -63,8 +62,8 @@ namespace DalsaNo
             }
             catch (Exception e)
             {
-                ExceptionBAL.Exception(e, className, guid);
-                errorXml = Helper.ErrorXml(e.Message, guid);
+                ExceptionBAL.Exception(e, methodName, className);
+                errorXml = Helper.ErrorXml(e.Message, className);
             }
             return response;
         }
@@ -72,9 +71,8 @@ namespace DalsaNo
         //Get Party Counts
         public PartiesCountResult GetPartiesCountResult(string companyId, string userId, string type, string key)
         {
-            string className = MethodBase.GetCurrentMethod().Name.Trim(), guid;
-            guid = this.ToString();
-            string methodName = this.ToString();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim(), className;
+            className = this.ToString();
             string url = this.ToString();
             string errorXml = string.Empty;
             DataSet ds = new DataSet();
@@ -141,8 +139,8 @@ namespace DalsaNo
             }
             catch (Exception e)
             {
-                ExceptionBAL.Exception(e, className, guid);
-                errorXml = Helper.ErrorXml(e.Message, guid);
+                ExceptionBAL.Exception(e, methodName, className);
+                errorXml = Helper.ErrorXml(e.Message, className);
                 return response;
             }
         }
@@ -150,9 +148,8 @@ namespace DalsaNo
         //Update Trip Status
     public PartiesCodeResult UpdateParty(BarCode data,string companyId,string type,string key,string driverID,string longitude,string latitude)
         {
-            string className = MethodBase.GetCurrentMethod().Name.Trim(), guid;
-            guid = this.ToString();
-            string methodName = this.ToString();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim(), className;
+            className = this.ToString();
             string url = this.ToString();
             string errorXml = string.Empty;
             DataSet ds = new DataSet();
@@ -214,8 +211,8 @@ namespace DalsaNo
             }
             catch (Exception e)
             {
-                ExceptionBAL.Exception(e, className, guid);
-                errorXml = Helper.ErrorXml(e.Message, guid);
+                ExceptionBAL.Exception(e, methodName, className);
+                errorXml = Helper.ErrorXml(e.Message, className);
             }
             return response;
         }
@@ -223,9 +220,8 @@ namespace DalsaNo
         //Update Payment Status
         public PaymentStatusResult UpdatePartyPaymentStatus(string paymentOption, string uniqueCode, string companyId, string AccountNumber, string type, string UserName,string key)
         {
-            string className = MethodBase.GetCurrentMethod().Name.Trim(), guid;
-            guid = this.ToString();
-            string methodName = this.ToString();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim(), className;
+            className = this.ToString();
             string url = this.ToString();
             string errorXml = string.Empty;
             DataSet ds = new DataSet();
@@ -258,8 +254,8 @@ namespace DalsaNo
             }
             catch (Exception e)
             {
-                ExceptionBAL.Exception(e, className, guid);
-                errorXml = Helper.ErrorXml(e.Message, guid);
+                ExceptionBAL.Exception(e, methodName, className);
+                errorXml = Helper.ErrorXml(e.Message, className);
             }
             return response;
         }
@@ -276,9 +272,8 @@ namespace DalsaNo
         /// <returns></returns>
         public CreditCardPaymentResult CreditCardPayment(string PaymentOption, StripePaymentDetails StripePayodj, string UniqueCode, string CompanyId, string DeviceType, string UserName,string Key)
         {
-            string className = MethodBase.GetCurrentMethod().Name.Trim(), guid;
-            guid = this.ToString();
-            string methodName = this.ToString();
+            string methodName = MethodBase.GetCurrentMethod().Name.Trim(), className;
+            className = this.ToString();
             string url = this.ToString();
             string errorXml = string.Empty;
             DataSet ds = new DataSet();
@@ -331,8 +326,8 @@ namespace DalsaNo
                             dal.InsertPaymentTransactionHistory(Convert.ToInt32(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString()), UserName, PartyType, PaymentType, Convert.ToInt32(CompanyId), Charge.PaymentMethodDetails.Card.Last4
                             , "0", Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Charge"].ToString()), Convert.ToInt32(PaymentOption), 0, Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["taxAmount"].ToString())
                             , Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()), Convert.ToDecimal(dsPaymentInfo.Tables[0].Rows[0]["Gratuiaty"].ToString()), 0, Convert.ToDecimal(StripePayodj.AddlGratuiaty == "" ? "0.00" : StripePayodj.AddlGratuiaty),0);
-                            decimal addlprice= Convert.ToDecimal(chargeAmount.ToString("0.00"));
-                            string Description = "Credit Payment for the amount of $" + addlprice.ToString() + " is done by " + UserName + " From " + DeviceType + " Mobile ";
+                            decimal roundedChargeAmount= Convert.ToDecimal(chargeAmount.ToString("0.00"));
+                            string Description = "Credit Payment for the amount of $" + roundedChargeAmount.ToString() + " is done by " + UserName + " From " + DeviceType + " Mobile ";
                             dal.InsertPartyHistory(dsPaymentInfo.Tables[0].Rows[0]["PartyId_Pk"].ToString() + ",", "AddToParty", "", Charge.ReceiptUrl, Description, UserName, "New Record", Convert.ToInt32(CompanyId), "", "");
                             response.ResposeCode = resposecode;
                             response.Description = description;
@@ -347,8 +342,8 @@ namespace DalsaNo
             }
             catch (Exception e)
             {
-                ExceptionBAL.Exception(e, className, guid);
-                errorXml = Helper.ErrorXml(e.Message, guid);
+                ExceptionBAL.Exception(e, methodName, className);
+                errorXml = Helper.ErrorXml(e.Message, className);
                 response.ResposeCode = "101";
                 response.Description = e.Message;
             }

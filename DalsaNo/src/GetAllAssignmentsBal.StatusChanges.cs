@@ -22,13 +22,11 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
             DataSet dt = new DataSet();
             List<PartysCounts> counts = new List<PartysCounts>();
-            int resultReturn = 0;
+            int rowIndex = 0;
             PartyStatusResult Response = new PartyStatusResult();
             try
             {
@@ -61,8 +59,8 @@ namespace DalsaNo
                                     result = dal.UpdatePartyStatus(key, driverId, type, partyIds, modifiedBy, status);
                                     // Only the first row of the result is read, so one code and
                                     // description stand for the whole batch.
-                                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                                    string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                                    string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                                     Response.ResposeCode = rspcode;
                                     Response.Description = desc;
                                     // Counts are read after the status update so they already
@@ -109,8 +107,8 @@ namespace DalsaNo
                 if (type == "PICKUP")
                 {
                     result = dal.UpdatePartyStatus(key, driverId, type, partyIds, modifiedBy, status);
-                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                    string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     Response.ResposeCode = rspcode;
                     Response.Description = desc;
                     dt = dal.GetPickupAndDropoffCounts(Convert.ToInt32(CompanyId), driverId);
@@ -148,8 +146,6 @@ namespace DalsaNo
     
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             string orgMessage = "";
             DataSet result = new DataSet();
@@ -327,11 +323,9 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             AssignDriverResult Response = new AssignDriverResult();
             try
             {
@@ -388,8 +382,8 @@ namespace DalsaNo
                         // The database is written only for parties that are not picked up.
                         // Notifications and history follow only when respcode is "1".
                         result = dal.AssignDriverToParty(partyIds, driverId, userName);
-                        string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                        string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                        string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                        string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                         Response.ResposeCode = rspcode;
                         if (rspcode == "1")
                         {
@@ -400,7 +394,7 @@ namespace DalsaNo
                                 // to be a single numeric id or the call throws.
                                 partyIds = KeyValue("PartyId_Pk", item);
                                 result = dal.GetPartyInfoByPartyID(Convert.ToInt32(partyIds));
-                                var drid = Convert.ToInt32(result.Tables["table"].Rows[resultReturn]["DriverId_Fk"]);
+                                var drid = Convert.ToInt32(result.Tables["table"].Rows[rowIndex]["DriverId_Fk"]);
                                 var dtTemplate = dal.GetNotificationsByType(companyId, "15");
                                 var data = user.GetDriversList(companyId, "1", key);
                                 if (data != null && data.Tables[0].Rows.Count > 0)
@@ -488,18 +482,16 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             PartyCancelResult Response = new PartyCancelResult();
             try
             {
                 string partyIds = KeyValues("PartyId_Pk", item);
                 result = dal.PartyCancel(partyIds, companyId, deviceType, key, userName);
-                string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                 // Guests are notified only when the cancel is accepted.
                 if (rspcode == "1")
                     SendCancelNotificationForGuest(partyIds, "");
@@ -524,12 +516,10 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
             DataSet result1 = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             ChangeDriverResult Response = new ChangeDriverResult();
             try
             {
@@ -547,8 +537,8 @@ namespace DalsaNo
                     // assignment fails.
                     string rd = AssignDriver(item, partyIds, driverId, companyId, key, userName, devicetocken);
                     result = dal.UpdatePartyStatus(key, driverId, type, partyIds, userName, "5");
-                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                    string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     CrearePartyHistory(partyIds, "Party pickup is done by " + userName + " From " + deviceType + "Mobile", userName, Convert.ToInt32(companyId));
                     CreateDriverHistory(Convert.ToInt32(driverId), "Picked up", userName, Convert.ToInt32(companyId), key, partyIds, longitude, latitude, devicetocken);
 
@@ -565,12 +555,12 @@ namespace DalsaNo
                     result1 = dal.UpdatePartyStatus(key, driverId, type, partyIds, userName, "6");
                     CreateDriverHistory(Convert.ToInt32(driverId), "Dropped Off", userName, Convert.ToInt32(companyId), key, partyIds, longitude, latitude, devicetocken);
 
-                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                    string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     if (rspcode == "1")
                     {
-                        rspcode = result1.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                        desc = result1.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                        rspcode = result1.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                        desc = result1.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     }
                     Response.ResposeCode = rspcode;
                     Response.Description = desc;
@@ -592,13 +582,11 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
             DataSet result1 = new DataSet();
             DataSet result2 = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             string rd = "";
             ChangeDriverResult Response = new ChangeDriverResult();
             try
@@ -685,11 +673,9 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             PartyUndoPickupResult Response = new PartyUndoPickupResult();
             try
             {
@@ -697,8 +683,8 @@ namespace DalsaNo
                 if (CheckPartyIsPickedUp(partyIds, item))
                 {
                     result = dal.PartyUndopickup(partyIds, companyId, key, userName);
-                    string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                    string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                    string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                    string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                     Response.ResposeCode = rspcode;
                     Response.Description = desc;
                     CrearePartyHistory(partyIds, "Party Undo-Pickup is done by " + userName + " From " + deviceType + "Mobile", userName, Convert.ToInt32(companyId));
@@ -728,11 +714,9 @@ namespace DalsaNo
         {
             var functionName = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string className = base.ToString();
-            string zoneDetails = base.ToString();
-            string EmployeeName = base.ToString();
             string returnResult = string.Empty;
             DataSet result = new DataSet();
-            int resultReturn = 0;
+            int rowIndex = 0;
             PendingToActiveResult Response = new PendingToActiveResult();
             DataSet Partycounts = new DataSet();
             List<ShuttleQEntities.PartysCounts> pcounts = new List<ShuttleQEntities.PartysCounts>();
@@ -749,8 +733,8 @@ namespace DalsaNo
                 var dtTemplate = dal.GetNotificationsByType(companyId, "15");
                 DataSet drEmployee = dal.GetEmployeeDetailsById(Convert.ToInt32(companyId), drId.ToString() == "" ? "0" : drId.ToString());
                 result = dal.ConvertPendingToActive(partyIds, companyId, Wait, username, key);
-                string rspcode = result.Tables["Table"].Rows[resultReturn]["respcode"].ToString();
-                string desc = result.Tables["Table"].Rows[resultReturn]["description"].ToString();
+                string rspcode = result.Tables["Table"].Rows[rowIndex]["respcode"].ToString();
+                string desc = result.Tables["Table"].Rows[rowIndex]["description"].ToString();
                 Response.ResposeCode = rspcode;
                 Response.Description = desc;
                 // Counts are returned whatever rspcode is, so a refused activation still gets
@@ -825,7 +809,7 @@ namespace DalsaNo
                         // Reads the driver back from the database after the reassign. This
                         // replaces the employee loaded at the start.
                         result = dal.GetPartyInfoByPartyID(Convert.ToInt32(partyIds));
-                        var drid = Convert.ToInt32(result.Tables["table"].Rows[resultReturn]["DriverId_Fk"]);
+                        var drid = Convert.ToInt32(result.Tables["table"].Rows[rowIndex]["DriverId_Fk"]);
                         drEmployee = dal.GetEmployeeDetailsById(Convert.ToInt32(companyId), drid.ToString() == "" ? "0" : drid.ToString());
                         if (driverId != "-1" && drEmployee.Tables[0].Rows.Count > 0)
                         {
