@@ -177,9 +177,9 @@ namespace DalsaNo
                                 PartyAllSize = dt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
                                 string responcecode = ds.Tables["Table1"].Rows[0]["respcode"].ToString();
-                                string camessage = ds.Tables["Table1"].Rows[0]["description"].ToString();
+                                string description = ds.Tables["Table1"].Rows[0]["description"].ToString();
                                 _partiesResults.ResposeCode = responcecode;
-                                _partiesResults.Description = camessage;
+                                _partiesResults.Description = description;
                                 // One entry per distinct (ReserveTime, LocFromTo) pair across all
                                 // filtered rows. It drives the location grouping rebuilt for each
                                 // party below.

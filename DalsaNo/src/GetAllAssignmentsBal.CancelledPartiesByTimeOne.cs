@@ -102,7 +102,7 @@ namespace DalsaNo
                     DataSet getcompanymaster = dal.GetCompanymaster(id);
                     DataTable getpc = new DataTable();
                     getpc = getcompanymaster.Tables[0];
-                    object google = getpc.Rows[0]["GMapSetting"];
+                    object gmapSetting = getpc.Rows[0]["GMapSetting"];
 
                     if (ds.Tables[0].Rows.Count > 0)
                     {

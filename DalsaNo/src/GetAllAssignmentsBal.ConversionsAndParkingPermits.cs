@@ -318,8 +318,8 @@ namespace DalsaNo
             string InQueryAfterParsing = this.ToString();
             string OutQueryAfterExecution = this.ToString();
             string XML = string.Empty;
-            int Old = 0;
-            int New = 0;
+            int permitCount = 0;
+            int totalSize = 0;
             string checkedInCount = string.Empty;
             string totalVechilesOnlot = string.Empty;
             DataSet dsCompanyResult = new DataSet();
@@ -384,12 +384,12 @@ namespace DalsaNo
                         DataTable dt = new DataTable();
                         dt = ds.Tables[0];
                         List<DataRow> rows = dt.AsEnumerable().ToList();
-                        Old = ds.Tables[0].Rows.Count;
-                        // Old counts permit rows and New sums their Size column. For example,
-                        // sizes 2, 1 and 4 give Old = 3 and New = 7. Field<int> throws if Size is
+                        permitCount = ds.Tables[0].Rows.Count;
+                        // permitCount counts permit rows and totalSize sums their Size column. For example,
+                        // sizes 2, 1 and 4 give permitCount = 3 and totalSize = 7. Field<int> throws if Size is
                         // null or not an int.
-                        New = dt.AsEnumerable().Sum(k => k.Field<int>("Size"));
-                        checkedInCount = New.ToString();
+                        totalSize = dt.AsEnumerable().Sum(k => k.Field<int>("Size"));
+                        checkedInCount = totalSize.ToString();
                         if (respCode == "1")
                         {
                             List<ParkingEntity> assignees = new List<ParkingEntity>();
@@ -470,7 +470,7 @@ namespace DalsaNo
                             };
                             result.ResposeCode = respCode;
                             result.Description = respdescription;
-                            result.data = new ParkingPackageEntity { ParkingType = new List<ParkingType> { new ParkingType { ParkingList = assignees } }, PartyAllcounts = Old + "(" + checkedInCount + ")" };
+                            result.data = new ParkingPackageEntity { ParkingType = new List<ParkingType> { new ParkingType { ParkingList = assignees } }, PartyAllcounts = permitCount + "(" + checkedInCount + ")" };
                         }
                     }
                 }

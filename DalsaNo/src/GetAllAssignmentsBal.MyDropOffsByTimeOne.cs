@@ -20,14 +20,13 @@ namespace DalsaNo
 
             string procedurename = System.Reflection.MethodBase.GetCurrentMethod().Name.Trim();
             string pagename = this.ToString();
-            string aftitle = this.ToString();
             string strresult = this.ToString();
             string xmlString = string.Empty;
             int partiescounts = 0, totalcounts = 0;
             string Allsizecounts = string.Empty;
             int cnt = 0;
             string resourcelocalName = string.Empty;
-            DataSet sourceairport = new DataSet();
+            DataSet dsPickups = new DataSet();
             DataSet counds = new DataSet();
             List<PartysCounts> _pc = new List<PartysCounts>();
             PartiesResults pr = new PartiesResults();
@@ -36,12 +35,12 @@ namespace DalsaNo
                 // Table 0 holds every pickup row for the company. The driver filter is applied
                 // here in memory, so each later query repeats the DriverId_Fk comparison. driverId
                 // must parse as an int, or Convert.ToInt32 throws and control goes to the catch.
-                sourceairport = dal.GetAllPickups(companyId,key);
-                if (sourceairport.Tables[0].Rows.Count > 0)
+                dsPickups = dal.GetAllPickups(companyId,key);
+                if (dsPickups.Tables[0].Rows.Count > 0)
                 {
                     DataTable dt = new DataTable();
                     DataSet ds = new DataSet();
-                    dt = sourceairport.Tables[0];
+                    dt = dsPickups.Tables[0];
                     // Groups the driver's rows by ReserveTime and orders each group by PartyId_Pk.
                     // Each group is one time slot, and its row count and Size sum feed the Counts
                     // label.
@@ -60,15 +59,15 @@ namespace DalsaNo
                         // cnt is never changed, so the status always comes from the first row of
                         // the table named "Table1". A missing "Table1" throws and goes to the
                         // catch.
-                        string resposecode = sourceairport.Tables["Table1"].Rows[cnt]["respcode"].ToString();
-                        string description = sourceairport.Tables["Table1"].Rows[cnt]["description"].ToString();
+                        string resposecode = dsPickups.Tables["Table1"].Rows[cnt]["respcode"].ToString();
+                        string description = dsPickups.Tables["Table1"].Rows[cnt]["description"].ToString();
 
                         #region Response Success
                         pr.ResposeCode = resposecode;
                         pr.Description = description;
                         // These are the distinct (ReserveTime, LocFromTo) pairs for this driver.
                         // Each pair becomes one LocationsFroms section in the output.
-                        var databaselocations = (from dataRow in sourceairport.Tables[0].AsEnumerable().Where(j => j.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId))
+                        var databaselocations = (from dataRow in dsPickups.Tables[0].AsEnumerable().Where(j => j.Field<int>("DriverId_Fk") == Convert.ToInt32(driverId))
                                                  select new { Time = dataRow.Field<string>("ReserveTime"), Name = dataRow.Field<string>("LocFromTo") }).Distinct().ToList();
 
 

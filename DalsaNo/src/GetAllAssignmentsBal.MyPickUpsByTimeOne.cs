@@ -104,10 +104,10 @@ namespace DalsaNo
 
                             foreach (var count1 in pickupDataList)
                             {
-                                // matchCount sums the Size values in one time group, and casual
+                                // matchCount sums the Size values in one time group, and groupCount
                                 // counts that group's rows.
                                 var matchCount = count1.AsEnumerable().Sum(r => r.Field<int>("Size"));
-                                var casual = count1.AsEnumerable().Count();
+                                var groupCount = count1.AsEnumerable().Count();
                                 foreach (var dataRow in count1.AsEnumerable())
                                 {
                                     var tripsList = new Parties();
@@ -131,7 +131,7 @@ namespace DalsaNo
                                     // Example: three rows at "10:30 AM" with sizes 2, 3 and 2 give
                                     // "10:30 AM 3(7)". Every row in a time group carries the same
                                     // string.
-                                    tripsList.Counts = dataRow["ReserveTime"].ToString() + " " + casual.ToString() + "(" + matchCount.ToString() + ")";
+                                    tripsList.Counts = dataRow["ReserveTime"].ToString() + " " + groupCount.ToString() + "(" + matchCount.ToString() + ")";
                                     tripsList.CommonKeyDriver = dataRow["LocFromTo"].ToString();
                                     tripsList.CommonKeyTime = dataRow["DriverName"].ToString();
                                     tripsList.TripCharge = Convert.ToDouble(dataRow["TripCharge"]);

@@ -32,7 +32,6 @@ namespace DalsaNo
             DataSet dsPartyList = new DataSet();
             DataSet dsPartyDetails = new DataSet();
             DataSet UserRuleAccess = new DataSet();
-            DataSet udch = new DataSet();
             List<PartysCounts> lstpartys = new List<PartysCounts>();           
             int index = 0;
             ParkingEntityResult _ParkingObj = new ParkingEntityResult();
@@ -222,7 +221,6 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                var jk = ex.Message.ToString();
                 ExceptionBAL.Exception(ex, _funName, _cntrlrName);
 
                 _message = Helper.ErrorXml(ex.Message, _cntrlrName);
@@ -244,7 +242,6 @@ namespace DalsaNo
             DataSet dsPartyList = new DataSet();
             DataSet dsPartyDetails = new DataSet();
             DataSet UserRuleAccess = new DataSet();
-            DataSet udch = new DataSet();
             List<PartysCounts> lstpartys = new List<PartysCounts>();
             int index = 0;
             ParkingLocationResult _ParkingObj = new ParkingLocationResult();
@@ -431,7 +428,6 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                var jk = ex.Message.ToString();
                 ExceptionBAL.Exception(ex, _funName, _cntrlrName);
 
                 _message = Helper.ErrorXml(ex.Message, _cntrlrName);

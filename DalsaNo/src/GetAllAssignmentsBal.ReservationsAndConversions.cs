@@ -17,8 +17,8 @@ namespace DalsaNo
                 DataSet ds2 = dal.GetPartyInfoByPartyID(Convert.ToInt32(partyids[i]));
 
 
-                bool phone = Convert.ToBoolean(ds2.Tables[0].Rows[0]["NoPhone"]);
-                if (!phone)
+                bool noPhone = Convert.ToBoolean(ds2.Tables[0].Rows[0]["NoPhone"]);
+                if (!noPhone)
                 {
 
                     DataSet ds3 = dal.GetNotificationsByType(ds2.Tables[0].Rows[0]["CompanyId_Fk"].ToString(), "82");
@@ -116,8 +116,8 @@ namespace DalsaNo
 
                                 if (Convert.ToBoolean(dslast.Tables[0].Rows[0]["SMS"].ToString()))
                                 {
-                                    string textgun = dslast.Tables[0].Rows[0]["FreeSMSEmail"].ToString();
-                                    Helper.SendSmsEmail(textgun, messageBodyGuest1, Convert.ToInt32(partyids[i]), ds2.Tables[0].Rows[0]["CompanyId_Fk"].ToString(), "", ds2.Tables[0].Rows[0]["CreatedBy"].ToString(), "17", "SMS", "MESSAGE", Subject);
+                                    string freeSmsEmail = dslast.Tables[0].Rows[0]["FreeSMSEmail"].ToString();
+                                    Helper.SendSmsEmail(freeSmsEmail, messageBodyGuest1, Convert.ToInt32(partyids[i]), ds2.Tables[0].Rows[0]["CompanyId_Fk"].ToString(), "", ds2.Tables[0].Rows[0]["CreatedBy"].ToString(), "17", "SMS", "MESSAGE", Subject);
                                 }
                                 if (Convert.ToBoolean(dslast.Tables[0].Rows[0]["Text"].ToString()))
                                 {
@@ -144,7 +144,7 @@ namespace DalsaNo
             string refreshToken = GetType().ToString();
             string errorMessage = string.Empty;
             DataSet ds4 = new DataSet();
-            ReservationBulkUpdateResult breakfast = new ReservationBulkUpdateResult();
+            ReservationBulkUpdateResult result = new ReservationBulkUpdateResult();
             string ids = "";
             try
             {
@@ -153,7 +153,7 @@ namespace DalsaNo
                     ids = "";
                     string[] partyids = partyInput.partyIds.Split(',');
                     DataSet ds14 = null;
-                    bool validationFailed = false;
+                    bool validationPassed = false;
 
 
                     foreach (string id in partyids)
@@ -166,10 +166,10 @@ namespace DalsaNo
                             if (ds4.Tables[0].Rows[0]["Status"].ToString() == "5" || ds4.Tables[0].Rows[0]["Status"].ToString() == "6" || ds4.Tables[0].Rows[0]["Status"].ToString() == "8") // completed
                             {
 
-                                breakfast.ResposeCode = "101";
-                                breakfast.Description = "Completed/Cancelled/Pick-Up Parties can't be Updated";
+                                result.ResposeCode = "101";
+                                result.Description = "Completed/Cancelled/Pick-Up Parties can't be Updated";
 
-                                return breakfast;
+                                return result;
 
 
                             }
@@ -185,8 +185,8 @@ namespace DalsaNo
                         {
                             ids = ids + Convert.ToInt32(id) + ",";
 
-                            breakfast.ResposeCode = "1";
-                            breakfast.Description = "Success";
+                            result.ResposeCode = "1";
+                            result.Description = "Success";
 
                         }
                     }
@@ -196,7 +196,7 @@ namespace DalsaNo
 
 
 
-                    if (breakfast.ResposeCode == "1" && breakfast.Description == "Success")
+                    if (result.ResposeCode == "1" && result.Description == "Success")
                     {
                         string resDate = (partyInput.chkDate ? (partyInput.ReservationDate == "" ? "1/1/0001" : partyInput.ReservationDate) : "1/1/0001");
                         string resTime = (partyInput.chkTime ? partyInput.ReservationTime : "");
@@ -211,26 +211,26 @@ namespace DalsaNo
                         if (toLoc == "" || fromLoc == "")
                         {
 
-                            validationFailed = true;
-                            breakfast.ResposeCode = "1";
-                            breakfast.Description = "Success";
+                            validationPassed = true;
+                            result.ResposeCode = "1";
+                            result.Description = "Success";
 
                         }
                         else
                         {
                             if (toLoc == fromLoc)
                             {
-                                breakfast.ResposeCode = "101";
-                                breakfast.Description = "Please check PickUp and DropOff locations can not be same!!";
+                                result.ResposeCode = "101";
+                                result.Description = "Please check PickUp and DropOff locations can not be same!!";
 
-                                return breakfast;
+                                return result;
 
                             }
-                            validationFailed = true;
-                            breakfast.ResposeCode = "1";
-                            breakfast.Description = "Success";
+                            validationPassed = true;
+                            result.ResposeCode = "1";
+                            result.Description = "Success";
                         }
-                        if (validationFailed && breakfast.ResposeCode == "1" && breakfast.Description == "Success")
+                        if (validationPassed && result.ResposeCode == "1" && result.Description == "Success")
                         {
                             DataSet checkemail = dal.ReservationBulkUpdate(partyInput.companyId.ToString(), ids, resDate, resTime, fromLoc, toLoc, driver, guestPhone, quotedWait, rNum, internalNotes, externalNotes, partyInput.ModifiedBy);
 
@@ -244,21 +244,21 @@ namespace DalsaNo
                         }
                     }
                 }
-                breakfast.ResposeCode = "1";
-                breakfast.Description = "Success ";
+                result.ResposeCode = "1";
+                result.Description = "Success ";
 
             }
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, methodName, filePath);
                 errorMessage = Helper.ErrorXml(ex.Message, filePath);
-                breakfast.ResposeCode = "101";
-                breakfast.Description = "Authorization failed ";
+                result.ResposeCode = "101";
+                result.Description = "Authorization failed ";
 
             }
 
 
-            return breakfast;
+            return result;
         }
 
         private void SendBulkMessage(string keyVal, bool sendText, bool sendEmail, string messageType)
@@ -311,7 +311,7 @@ namespace DalsaNo
             string errorMessage = string.Empty;
             DataSet ds4 = new DataSet();
             int intStatus = 0;
-            Notes breakfast = new Notes();
+            Notes result = new Notes();
             List<InternalNotes> list1 = new List<InternalNotes>();
             List<ExternalNotes> list2 = new List<ExternalNotes>();
             DataSet ds9 = new DataSet();
@@ -324,19 +324,19 @@ namespace DalsaNo
                     {
                         foreach (DataRow dr1 in ds9.Tables["table"].Rows)
                         {
-                            InternalNotes wp = new InternalNotes();
-                            wp.NoteId_Pk = Convert.ToInt32(dr1["NoteId_Pk"].ToString());
-                            wp.NotesName = dr1["NotesName"].ToString();
-                            wp.NotesDescription = dr1["NotesDescription"].ToString();
-                            wp.IntNotes = dr1["InternalNotes"].ToString();
-                            wp.ExtNotes = dr1["ExternalNotes"].ToString();
-                            wp.status = Convert.ToBoolean(dr1["status"].ToString());
-                            wp.CompanyId_Fk = Convert.ToInt32(dr1["CompanyId"].ToString());
-                            wp.CreatedDate = dr1["CreatedDate"].ToString();
-                            wp.CreatedBy = dr1["CreatedBy"].ToString();
-                            wp.ModifiedBy = dr1["ModifiedBy"].ToString();
-                            wp.ModifiedDate = dr1["ModifiedDate"].ToString();
-                            list1.Add(wp);
+                            InternalNotes internalNote = new InternalNotes();
+                            internalNote.NoteId_Pk = Convert.ToInt32(dr1["NoteId_Pk"].ToString());
+                            internalNote.NotesName = dr1["NotesName"].ToString();
+                            internalNote.NotesDescription = dr1["NotesDescription"].ToString();
+                            internalNote.IntNotes = dr1["InternalNotes"].ToString();
+                            internalNote.ExtNotes = dr1["ExternalNotes"].ToString();
+                            internalNote.status = Convert.ToBoolean(dr1["status"].ToString());
+                            internalNote.CompanyId_Fk = Convert.ToInt32(dr1["CompanyId"].ToString());
+                            internalNote.CreatedDate = dr1["CreatedDate"].ToString();
+                            internalNote.CreatedBy = dr1["CreatedBy"].ToString();
+                            internalNote.ModifiedBy = dr1["ModifiedBy"].ToString();
+                            internalNote.ModifiedDate = dr1["ModifiedDate"].ToString();
+                            list1.Add(internalNote);
                         }
                     }
                 }
@@ -344,29 +344,29 @@ namespace DalsaNo
                 {
                     foreach (DataRow dr1 in ds9.Tables["table1"].Rows)
                     {
-                        ExternalNotes wp = new ExternalNotes();
-                        wp.NoteId_Pk = Convert.ToInt32(dr1["NoteId_Pk"].ToString());
-                        wp.NotesName = dr1["NotesName"].ToString();
-                        wp.NotesDescription = dr1["NotesDescription"].ToString();
-                        wp.IntNotes = dr1["InternalNotes"].ToString();
-                        wp.ExtNotes = dr1["ExternalNotes"].ToString();
-                        wp.status = Convert.ToBoolean(dr1["status"].ToString());
-                        wp.CompanyId_Fk = Convert.ToInt32(dr1["CompanyId"].ToString());
-                        wp.CreatedDate = dr1["CreatedDate"].ToString();
-                        wp.CreatedBy = dr1["CreatedBy"].ToString();
-                        wp.ModifiedBy = dr1["ModifiedBy"].ToString();
-                        wp.ModifiedDate = dr1["ModifiedDate"].ToString();
-                        list2.Add(wp);
+                        ExternalNotes externalNote = new ExternalNotes();
+                        externalNote.NoteId_Pk = Convert.ToInt32(dr1["NoteId_Pk"].ToString());
+                        externalNote.NotesName = dr1["NotesName"].ToString();
+                        externalNote.NotesDescription = dr1["NotesDescription"].ToString();
+                        externalNote.IntNotes = dr1["InternalNotes"].ToString();
+                        externalNote.ExtNotes = dr1["ExternalNotes"].ToString();
+                        externalNote.status = Convert.ToBoolean(dr1["status"].ToString());
+                        externalNote.CompanyId_Fk = Convert.ToInt32(dr1["CompanyId"].ToString());
+                        externalNote.CreatedDate = dr1["CreatedDate"].ToString();
+                        externalNote.CreatedBy = dr1["CreatedBy"].ToString();
+                        externalNote.ModifiedBy = dr1["ModifiedBy"].ToString();
+                        externalNote.ModifiedDate = dr1["ModifiedDate"].ToString();
+                        list2.Add(externalNote);
                     }
-                    breakfast.ResposeCode = "1";
-                    breakfast.Description = "Success";
-                    breakfast.InternalNotes = list1;
-                    breakfast.ExternalNotes = list2;
+                    result.ResposeCode = "1";
+                    result.Description = "Success";
+                    result.InternalNotes = list1;
+                    result.ExternalNotes = list2;
                 }
                 else
                 {
-                    breakfast.ResposeCode = "101";
-                    breakfast.Description = "NodataFound";
+                    result.ResposeCode = "101";
+                    result.Description = "NodataFound";
                 }
             }
             catch (Exception ex)
@@ -375,7 +375,7 @@ namespace DalsaNo
                 errorMessage = Helper.ErrorXml(ex.Message, filePath);
             }
 
-            return breakfast;
+            return result;
         }
 
         public ShuttleQEntities.ChangestatusToGmapResult ConverttoGmapPending(string PartyIds, int status, string ModifiedBy,
@@ -387,7 +387,6 @@ namespace DalsaNo
             string refreshToken = GetType().ToString();
             string errorMessage = string.Empty;
             DataSet ds4 = new DataSet();
-            GmaptoChange breakfast = new GmaptoChange();
             ChangestatusToGmapResult list1 = new ChangestatusToGmapResult();
             DataSet ds = new DataSet();
             string[] str = PartyIds.Split(',');
@@ -490,7 +489,7 @@ namespace DalsaNo
             string refreshToken = GetType().ToString();
             string errorMessage = string.Empty;
             DataSet ds = new DataSet();
-            Convertions breakfast = new Convertions();
+            Convertions result = new Convertions();
             try
             {
                 string DriverId = "-1";
@@ -523,21 +522,21 @@ namespace DalsaNo
                         dal.InsertPartyHistory(partyInput.PartyIds, "AddToParty", "", "", " Party converted into Reservation is done by " + partyInput.ModifiedBy + " Form " + deviceType + " Mobile ", partyInput.ModifiedBy, "New Record", Convert.ToInt32(partyInput.CompanyId), "", "");
                     }
 
-                    breakfast.ResposeCode = "1";
-                    breakfast.Description = "Success";
+                    result.ResposeCode = "1";
+                    result.Description = "Success";
                 }
             }
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, methodName, filePath);
                 errorMessage = Helper.ErrorXml(ex.Message, filePath);
-                breakfast.ResposeCode = "101";
-                breakfast.Description = "Authorization failed ";
+                result.ResposeCode = "101";
+                result.Description = "Authorization failed ";
 
             }
 
 
-            return breakfast;
+            return result;
         }
     }
 }
