@@ -18,8 +18,8 @@ namespace DalsaNo
             string hostname = ConfigurationManager.AppSettings["AndroidPushHost"].ToString();
             string serverKey = ConfigurationManager.AppSettings["AndroidPushServerKey"].ToString();
 
-            var t1 = new { to = DeviceToken, notification = new { body = Description, sound = "default" }, data = new { galileoId = PartyId, message = Description } };
-            var json = new JavaScriptSerializer().Serialize(t1);
+            var payload = new { to = DeviceToken, notification = new { body = Description, sound = "default" }, data = new { galileoId = PartyId, message = Description } };
+            var json = new JavaScriptSerializer().Serialize(payload);
             byte[] body = Encoding.UTF8.GetBytes(json);
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(hostname + "/fcm/send");

@@ -448,8 +448,8 @@ string confirmationCardPhone, string confirmationCardName, string locationAddres
         {
 
             AllParities objParties = new AllParities();
-            DataSet pids = objParties.PartyInfoByCode(companyId, code, "123456");
-            driverId = Convert.ToInt32(pids.Tables["Table"].Rows[0]["DriverId_Fk"].ToString());
+            DataSet partyInfo = objParties.PartyInfoByCode(companyId, code, "123456");
+            driverId = Convert.ToInt32(partyInfo.Tables["Table"].Rows[0]["DriverId_Fk"].ToString());
             var vsession = Encoding.ASCII.GetBytes(pid + "|" + driverId + "|" + companyId);
             var buttonLink = " http://" + path + "/IntrnsistGPS.aspx?qs=" + Base64UrlEncoder.Encode(vsession);
             return buttonLink;
@@ -482,10 +482,10 @@ string confirmationCardPhone, string confirmationCardName, string locationAddres
             DataSet pkusages = obj.GetCurrentPackageUsage(Convert.ToInt32(companyId));
             if (pkusages != null)
             {
-                var fea = pkusages.Tables[0].Select("FeatureName = 'Texting'").SingleOrDefault();
-                if (fea != null)
+                var textingFeature = pkusages.Tables[0].Select("FeatureName = 'Texting'").SingleOrDefault();
+                if (textingFeature != null)
                 {
-                    if (fea.ItemArray.GetValue(6).ToString() != "0")
+                    if (textingFeature.ItemArray.GetValue(6).ToString() != "0")
                     {
                         string[] phones = phoneNumbers.Split(',');
                         Twilio.TwilioClient.Init(AccountSid, AuthToken);
@@ -521,10 +521,10 @@ string confirmationCardPhone, string confirmationCardName, string locationAddres
             DataSet pkusages = obj.GetCurrentPackageUsage(Convert.ToInt32(companyId));
             if (pkusages != null)
             {
-                var fea = pkusages.Tables[0].Select("FeatureName = 'Texting'").SingleOrDefault();
-                if (fea != null)
+                var textingFeature = pkusages.Tables[0].Select("FeatureName = 'Texting'").SingleOrDefault();
+                if (textingFeature != null)
                 {
-                    if (fea.ItemArray.GetValue(6).ToString() != "0")
+                    if (textingFeature.ItemArray.GetValue(6).ToString() != "0")
                     {
                         string[] phones = phoneNumbers.Split(',');
 

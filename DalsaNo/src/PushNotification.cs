@@ -45,22 +45,19 @@ namespace DalsaNo
             var memoryStream = new MemoryStream();
             var writer = new BinaryWriter(memoryStream);
 
-            string thName = string.Empty;
             int BadgeNo = 0;
 
-            thName = "";
-            string thName1 = string.Empty;
             System.Diagnostics.Debug.WriteLine("during testing via device!");
-            var t1 = new { aps = new { alert = Description.ToString(), sound = "default", badge = BadgeNo.ToString() }, galileoId = PartyId, message = Description.ToString() };
+            var payload = new { aps = new { alert = Description.ToString(), sound = "default", badge = BadgeNo.ToString() }, galileoId = PartyId, message = Description.ToString() };
 
             var js = new JavaScriptSerializer();
-            var json = js.Serialize(t1);
-            var tamSize = json.Length;
+            var json = js.Serialize(payload);
+            var jsonLength = json.Length;
 
-            if (tamSize > 256)
+            if (jsonLength > 256)
             {
-                var t1a = new { aps = new { alert = Description.ToString(), sound = "default", badge = BadgeNo.ToString() }, galileoId = PartyId, message = Description.ToString() };
-                json = js.Serialize(t1a);
+                var fallbackPayload = new { aps = new { alert = Description.ToString(), sound = "default", badge = BadgeNo.ToString() }, galileoId = PartyId, message = Description.ToString() };
+                json = js.Serialize(fallbackPayload);
             }
             // Command byte 2 starts the frame format: a 4-byte big-endian frame length, then
             // items.

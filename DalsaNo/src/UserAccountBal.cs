@@ -484,8 +484,8 @@ namespace DalsaNo
         {
             if (partyIds != "")
             {
-                IEnumerable<int> SMIDs = partyIds.TrimEnd(',').Split(',').Select(val => int.Parse(val));
-                foreach (var PartyId in SMIDs)
+                IEnumerable<int> partyIdList = partyIds.TrimEnd(',').Split(',').Select(val => int.Parse(val));
+                foreach (var PartyId in partyIdList)
                 {
                     gps.GetDriverLatLog(companyId.ToString(), key, UserId.ToString(), longitude, latitude, PartyId.ToString(), message, "New Record", DeviceToken);
                 }
@@ -533,13 +533,13 @@ namespace DalsaNo
                 {
                     foreach (DataRow dr in dt.Tables["table"].Rows)
                     {
-                        LocationCategory Cate = new LocationCategory();
-                        Cate.Code = dr["Code"].ToString();
-                        Cate.CompanyId_Fk = Convert.ToInt32((dr["CompanyId_Fk"].ToString()));
-                        Cate.CreatedBy = dr["CreatedBy"].ToString();
-                        Cate.Name = dr["Name"].ToString();
-                        Cate.LocationId_Pk = Convert.ToInt32((dr["LocationId_Pk"].ToString()));
-                        locatiionCategory.Add(Cate);
+                        LocationCategory category = new LocationCategory();
+                        category.Code = dr["Code"].ToString();
+                        category.CompanyId_Fk = Convert.ToInt32((dr["CompanyId_Fk"].ToString()));
+                        category.CreatedBy = dr["CreatedBy"].ToString();
+                        category.Name = dr["Name"].ToString();
+                        category.LocationId_Pk = Convert.ToInt32((dr["LocationId_Pk"].ToString()));
+                        locatiionCategory.Add(category);
                     }
                     response.ResposeCode = "1";
                     response.Description = "Sucess";

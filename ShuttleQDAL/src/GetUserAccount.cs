@@ -41,11 +41,11 @@ namespace ShuttleQDAL
     }
     public DataSet GetUserRuleAccess(int userId)
     {
-      Hashtable htVehicle = new Hashtable
+      Hashtable htRuleAccess = new Hashtable
       {
         { "@UserId", userId }
       };
-      return ExecuteDataSet("Usp_GetUserRuleAccess", htVehicle);
+      return ExecuteDataSet("Usp_GetUserRuleAccess", htRuleAccess);
     }
     /// <summary>
     /// The procedure name is bracketed here, and ExecuteDataSet passes the text unchanged as the
@@ -77,46 +77,46 @@ namespace ShuttleQDAL
 
     public DataSet GetNotificationHistory(string CompanyId, string FromDate, string ToDate)
     {
-      Hashtable driverlist = new Hashtable
+      Hashtable htNotificationHistory = new Hashtable
       {
         { "@companyId", CompanyId },
         { "@fromDate", FromDate },
         {"@toDate", ToDate }
       };
-      return ExecuteDataSet("[Usp_Mobile_Get_NotificationCountHistory_Between_Dates]", driverlist);
+      return ExecuteDataSet("[Usp_Mobile_Get_NotificationCountHistory_Between_Dates]", htNotificationHistory);
     }
     public DataSet GetNotificationMessage(string CompanyId, int UserId, string Key)
     {
-      Hashtable driverlist = new Hashtable
+      Hashtable htNotificationMessage = new Hashtable
       {
         { "@CompanyId", CompanyId },
         { "@UserId", UserId },
         {"@CompanyKey", Key }
       };
-      return ExecuteDataSet("[Usp_Mobile_Get_MessageHistory_Between_Dates]", driverlist);
+      return ExecuteDataSet("[Usp_Mobile_Get_MessageHistory_Between_Dates]", htNotificationMessage);
     }
 
     public DataSet GetDriverDataById(string companyId, string status, string userId, string key)
     {
-      Hashtable driverlist = new Hashtable
+      Hashtable htDriverData = new Hashtable
       {
         { "@CompanyID", companyId },
         { "@Status", status },
         { "@UserId", userId },
         { "@CompanyKey", key }
       };
-      return ExecuteDataSet("[USP_Mobile_GetDriverDataById]", driverlist);
+      return ExecuteDataSet("[USP_Mobile_GetDriverDataById]", htDriverData);
     }
     public DataSet GetPartyMessages(string companyId, string key, string status, string messagetype)
     {
-      Hashtable driverlist = new Hashtable
+      Hashtable htPartyMessages = new Hashtable
       {
         { "@CompanyID", companyId },
         { "@CompanyKey", key },
         { "@Status", status },
         { "@MessageType", messagetype }
       };
-      return ExecuteDataSet("[USP_Mobile_Get_Messages_ByType]", driverlist);
+      return ExecuteDataSet("[USP_Mobile_Get_Messages_ByType]", htPartyMessages);
     }
 
     /// <summary>
@@ -141,14 +141,14 @@ namespace ShuttleQDAL
     /// </summary>
     public DataSet UpdateDriverVehicleById(string userId, string companyId, string vehicleId, string deviceType, string key)
     {
-      Hashtable driverlist = new Hashtable
+      Hashtable htDriverVehicle = new Hashtable
       {
         { "@CompanyID", companyId },
         { "@CompanyKey", key },
         { "@Vehicleid", vehicleId },
         {"@UserId", userId }
       };
-      return ExecuteDataSet("[USP_Mobile_UpdateDriverVehicleData]", driverlist);
+      return ExecuteDataSet("[USP_Mobile_UpdateDriverVehicleData]", htDriverVehicle);
     }
 
     public DataSet OtherDriversList(string companyId, string status, string key)
