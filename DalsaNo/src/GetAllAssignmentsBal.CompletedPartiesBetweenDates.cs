@@ -176,38 +176,38 @@ namespace DalsaNo
                                                 list_add.ReserveTime = dataRow["ReserveTime"].ToString();
                                                 // FromId and ToId must be numeric text. An empty
                                                 // value makes Convert.ToInt32 throw.
-                                                list_add.FromId = new int?(Convert.ToInt32(dataRow["FromId"].ToString()));
-                                                list_add.ToId = new int?(Convert.ToInt32(dataRow["ToId"].ToString()));
+                                                list_add.FromId = Convert.ToInt32(dataRow["FromId"].ToString());
+                                                list_add.ToId = Convert.ToInt32(dataRow["ToId"].ToString());
                                                 // In the driver grouping, CommonKeyDriver holds the
                                                 // route and CommonKeyTime holds the reservation
                                                 // time. The other groupings fill these keys
                                                 // differently.
                                                 list_add.CommonKeyDriver = dataRow["LocFromTo"].ToString();
                                                 list_add.CommonKeyTime = dataRow["ReserveTime"].ToString();
-                                                list_add.TripCharge = new double?(Convert.ToDouble(dataRow["TripCharge"]));
-                                                list_add.Tax = new double?(Convert.ToDouble(dataRow["Tax"]));
-                                                list_add.ServiceFee = new double?(Convert.ToDouble(dataRow["ServiceFee"]));
-                                                list_add.Gratuiaty = new double?(Convert.ToDouble(dataRow["Gratuiaty"]));
-                                                list_add.AddlGratuiaty = new double?(Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                                list_add.TotalCharge = new double?(Convert.ToDouble(dataRow["TotalCharge"]));
+                                                list_add.TripCharge = Convert.ToDouble(dataRow["TripCharge"]);
+                                                list_add.Tax = Convert.ToDouble(dataRow["Tax"]);
+                                                list_add.ServiceFee = Convert.ToDouble(dataRow["ServiceFee"]);
+                                                list_add.Gratuiaty = Convert.ToDouble(dataRow["Gratuiaty"]);
+                                                list_add.AddlGratuiaty = Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                                list_add.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
                                                 // For example, TotalCharge 55.00 with AddlGratuiaty
                                                 // 5.00 gives 50.00.
-                                                list_add.TotalChargeWithOutAddlGratuity = new double?(Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                                list_add.Status = new int?(Convert.ToInt32(dataRow["Status"].ToString()));
-                                                list_add.Wait = new int?(Convert.ToInt32(dataRow["Wait"]));
+                                                list_add.TotalChargeWithOutAddlGratuity = Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                                list_add.Status = Convert.ToInt32(dataRow["Status"].ToString());
+                                                list_add.Wait = Convert.ToInt32(dataRow["Wait"]);
                                                 // An empty QuotedWait or DriverStatus is read as 0.
                                                 // Wait, PartyTypeId_Fk and TimeWarn get no such
                                                 // fallback and must hold numbers.
                                                 list_add.WaitingColor = Getwaitingcolor(Convert.ToInt32(dataRow["Wait"]), Convert.ToInt32(dataRow["PartyTypeId_Fk"]), Convert.ToInt32(dataRow["QuotedWait"].ToString() == "" ? "0" : dataRow["QuotedWait"].ToString()), Convert.ToInt32(dataRow["TimeWarn"]));
                                                 list_add.WaitHours = GetMintsToHours(dataRow["Wait"].ToString());
                                                 list_add.Direction = dataRow["Direction"].ToString();
-                                                list_add.DriverId = new int?(Convert.ToInt32(dataRow["DriverId_Fk"]));
-                                                list_add.DriverStatus = new int?(Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString()));
+                                                list_add.DriverId = Convert.ToInt32(dataRow["DriverId_Fk"]);
+                                                list_add.DriverStatus = Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString());
                                                 list_add.PartyId = Convert.ToInt32(dataRow["PartyId_Pk"]);
-                                                list_add.PaymentOption = new int?(Convert.ToInt32(dataRow["PaymentOption"]));
-                                                list_add.Size = new int?(Convert.ToInt32(dataRow["Size"]));
-                                                list_add.ChildCount = new int?(Convert.ToInt32(dataRow["ChildCount"]));
-                                                list_add.AdultCount = new int?(Convert.ToInt32(dataRow["AdultCount"]));
+                                                list_add.PaymentOption = Convert.ToInt32(dataRow["PaymentOption"]);
+                                                list_add.Size = Convert.ToInt32(dataRow["Size"]);
+                                                list_add.ChildCount = Convert.ToInt32(dataRow["ChildCount"]);
+                                                list_add.AdultCount = Convert.ToInt32(dataRow["AdultCount"]);
                                                 list_add.DriverPhone = dataRow["DriverPhone"].ToString();
                                                 list_add.Res_Hours = dataRow["Res_Hours"].ToString();
                                                 list_add.Res_Minutes = dataRow["Res_Minutes"].ToString();
@@ -216,7 +216,7 @@ namespace DalsaNo
                                                 list_add.RoomNumber = dataRow["RoomNumber"].ToString();
                                                 list_add.Notes = dataRow["Notes"].ToString();
                                                 list_add.ExternalNotes = dataRow["ExternalNotes"].ToString();
-                                                list_add.PartyTypeId = new int?(Convert.ToInt32(dataRow["PartyTypeId_Fk"]));
+                                                list_add.PartyTypeId = Convert.ToInt32(dataRow["PartyTypeId_Fk"]);
                                                 list_add.AlternatePhone = dataRow["AlternatePhone"].ToString();
                                                 list_add.PickedupTime = dataRow["PickedupTime"].ToString();
                                                 list_add.Reserve_day_format = dataRow["Reserve_day_format"].ToString();
@@ -251,7 +251,7 @@ namespace DalsaNo
                                                 // ParkingType is true whenever the column text is
                                                 // non-empty, whatever that text says. The raw text
                                                 // is kept separately in ParkingTypeName.
-                                                list_add.ParkingType = new bool?(Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0));
+                                                list_add.ParkingType = Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0);
                                                 list_add.FromLocLat = dataRow["FromLocLat"].ToString();
                                                 list_add.FromLocLong = dataRow["FromLocLong"].ToString();
                                                 list_add.ToLocLat = dataRow["ToLocLat"].ToString();
@@ -287,7 +287,7 @@ namespace DalsaNo
                                                         list_add.IconList = lsticonlist;
                                                     }
                                                 }
-                                                list_add.PartySMS = new bool?(Convert.ToBoolean(dataRow["PartySMS"]));
+                                                list_add.PartySMS = Convert.ToBoolean(dataRow["PartySMS"]);
                                                 lstparties.Add(list_add);
                                                 // The buckets are rebuilt from all rides added so
                                                 // far after every row. Only the state after the last
@@ -527,33 +527,33 @@ namespace DalsaNo
                                                 list_add.FromLocationAddress = dataRow["FromLocationAddress"].ToString();
                                                 list_add.ToLocationAddress = dataRow["ToLocationAddress"].ToString();
                                                 list_add.ReserveTime = dataRow["ReserveTime"].ToString();
-                                                list_add.FromId = new int?(Convert.ToInt32(dataRow["FromId"].ToString()));
-                                                list_add.ToId = new int?(Convert.ToInt32(dataRow["ToId"].ToString()));
+                                                list_add.FromId = Convert.ToInt32(dataRow["FromId"].ToString());
+                                                list_add.ToId = Convert.ToInt32(dataRow["ToId"].ToString());
                                                 // In the time grouping, CommonKeyDriver holds the
                                                 // driver name and CommonKeyTime holds the route.
                                                 // This is the reverse of the driver grouping's use
                                                 // of the time field.
                                                 list_add.CommonKeyDriver = dataRow["DriverName"].ToString();
                                                 list_add.CommonKeyTime = dataRow["LocFromTo"].ToString();
-                                                list_add.TripCharge = new double?(Convert.ToDouble(dataRow["TripCharge"]));
-                                                list_add.Tax = new double?(Convert.ToDouble(dataRow["Tax"]));
-                                                list_add.ServiceFee = new double?(Convert.ToDouble(dataRow["ServiceFee"]));
-                                                list_add.Gratuiaty = new double?(Convert.ToDouble(dataRow["Gratuiaty"]));
-                                                list_add.AddlGratuiaty = new double?(Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                                list_add.TotalCharge = new double?(Convert.ToDouble(dataRow["TotalCharge"]));
-                                                list_add.TotalChargeWithOutAddlGratuity = new double?(Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                                list_add.Status = new int?(Convert.ToInt32(dataRow["Status"].ToString()));
-                                                list_add.Wait = new int?(Convert.ToInt32(dataRow["Wait"]));
+                                                list_add.TripCharge = Convert.ToDouble(dataRow["TripCharge"]);
+                                                list_add.Tax = Convert.ToDouble(dataRow["Tax"]);
+                                                list_add.ServiceFee = Convert.ToDouble(dataRow["ServiceFee"]);
+                                                list_add.Gratuiaty = Convert.ToDouble(dataRow["Gratuiaty"]);
+                                                list_add.AddlGratuiaty = Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                                list_add.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
+                                                list_add.TotalChargeWithOutAddlGratuity = Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                                list_add.Status = Convert.ToInt32(dataRow["Status"].ToString());
+                                                list_add.Wait = Convert.ToInt32(dataRow["Wait"]);
                                                 list_add.WaitingColor = Getwaitingcolor(Convert.ToInt32(dataRow["Wait"]), Convert.ToInt32(dataRow["PartyTypeId_Fk"]), Convert.ToInt32(dataRow["QuotedWait"].ToString() == "" ? "0" : dataRow["QuotedWait"].ToString()), Convert.ToInt32(dataRow["TimeWarn"]));
                                                 list_add.WaitHours = GetMintsToHours(dataRow["Wait"].ToString());
                                                 list_add.Direction = dataRow["Direction"].ToString();
-                                                list_add.DriverId = new int?(Convert.ToInt32(dataRow["DriverId_Fk"]));
-                                                list_add.DriverStatus = new int?(Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString()));
+                                                list_add.DriverId = Convert.ToInt32(dataRow["DriverId_Fk"]);
+                                                list_add.DriverStatus = Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString());
                                                 list_add.PartyId = Convert.ToInt32(dataRow["PartyId_Pk"]);
-                                                list_add.PaymentOption = new int?(Convert.ToInt32(dataRow["PaymentOption"]));
-                                                list_add.Size = new int?(Convert.ToInt32(dataRow["Size"]));
-                                                list_add.ChildCount = new int?(Convert.ToInt32(dataRow["ChildCount"]));
-                                                list_add.AdultCount = new int?(Convert.ToInt32(dataRow["AdultCount"]));
+                                                list_add.PaymentOption = Convert.ToInt32(dataRow["PaymentOption"]);
+                                                list_add.Size = Convert.ToInt32(dataRow["Size"]);
+                                                list_add.ChildCount = Convert.ToInt32(dataRow["ChildCount"]);
+                                                list_add.AdultCount = Convert.ToInt32(dataRow["AdultCount"]);
                                                 list_add.DriverPhone = dataRow["DriverPhone"].ToString();
                                                 list_add.Res_Hours = dataRow["Res_Hours"].ToString();
                                                 list_add.Res_Minutes = dataRow["Res_Minutes"].ToString();
@@ -562,7 +562,7 @@ namespace DalsaNo
                                                 list_add.RoomNumber = dataRow["RoomNumber"].ToString();
                                                 list_add.Notes = dataRow["Notes"].ToString();
                                                 list_add.ExternalNotes = dataRow["ExternalNotes"].ToString();
-                                                list_add.PartyTypeId = new int?(Convert.ToInt32(dataRow["PartyTypeId_Fk"]));
+                                                list_add.PartyTypeId = Convert.ToInt32(dataRow["PartyTypeId_Fk"]);
                                                 list_add.AlternatePhone = dataRow["AlternatePhone"].ToString();
                                                 list_add.PickedupTime = dataRow["PickedupTime"].ToString();
                                                 list_add.Reserve_day_format = dataRow["Reserve_day_format"].ToString();
@@ -584,7 +584,7 @@ namespace DalsaNo
                                                 list_add.WheelChair = dataRow["WheelChair"].ToString();
                                                 list_add.BabySeat = dataRow["BabySeat"].ToString();
                                                 list_add.Pet = dataRow["Pet"].ToString();
-                                                list_add.ParkingType = new bool?(Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0));
+                                                list_add.ParkingType = Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0);
                                                 list_add.FromLocLat = dataRow["FromLocLat"].ToString();
                                                 list_add.FromLocLong = dataRow["FromLocLong"].ToString();
                                                 list_add.ToLocLat = dataRow["ToLocLat"].ToString();
@@ -614,7 +614,7 @@ namespace DalsaNo
                                                         list_add.IconList = lsticonlist;
                                                     }
                                                 }
-                                                list_add.PartySMS = new bool?(Convert.ToBoolean(dataRow["PartySMS"]));
+                                                list_add.PartySMS = Convert.ToBoolean(dataRow["PartySMS"]);
                                                 lstparties.Add(list_add);
                                                 List<Parties> source = new List<Parties>();
                                                 List<LocationFrom> locationFromList = new List<LocationFrom>();
@@ -834,31 +834,31 @@ namespace DalsaNo
                                             list_add.FromLocationAddress = dataRow["FromLocationAddress"].ToString();
                                             list_add.ToLocationAddress = dataRow["ToLocationAddress"].ToString();
                                             list_add.ReserveTime = dataRow["ReserveTime"].ToString();
-                                            list_add.FromId = new int?(Convert.ToInt32(dataRow["FromId"].ToString()));
-                                            list_add.ToId = new int?(Convert.ToInt32(dataRow["ToId"].ToString()));
+                                            list_add.FromId = Convert.ToInt32(dataRow["FromId"].ToString());
+                                            list_add.ToId = Convert.ToInt32(dataRow["ToId"].ToString());
                                             // In the route grouping, CommonKeyDriver is the driver
                                             // name and CommonKeyTime is the reservation time.
                                             list_add.CommonKeyDriver = dataRow["DriverName"].ToString();
                                             list_add.CommonKeyTime = dataRow["ReserveTime"].ToString();
-                                            list_add.TripCharge = new double?(Convert.ToDouble(dataRow["TripCharge"]));
-                                            list_add.Tax = new double?(Convert.ToDouble(dataRow["Tax"]));
-                                            list_add.ServiceFee = new double?(Convert.ToDouble(dataRow["ServiceFee"]));
-                                            list_add.Gratuiaty = new double?(Convert.ToDouble(dataRow["Gratuiaty"]));
-                                            list_add.AddlGratuiaty = new double?(Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                            list_add.TotalCharge = new double?(Convert.ToDouble(dataRow["TotalCharge"]));
-                                            list_add.TotalChargeWithOutAddlGratuity = new double?(Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]));
-                                            list_add.Status = new int?(Convert.ToInt32(dataRow["Status"].ToString()));
-                                            list_add.Wait = new int?(Convert.ToInt32(dataRow["Wait"]));
+                                            list_add.TripCharge = Convert.ToDouble(dataRow["TripCharge"]);
+                                            list_add.Tax = Convert.ToDouble(dataRow["Tax"]);
+                                            list_add.ServiceFee = Convert.ToDouble(dataRow["ServiceFee"]);
+                                            list_add.Gratuiaty = Convert.ToDouble(dataRow["Gratuiaty"]);
+                                            list_add.AddlGratuiaty = Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                            list_add.TotalCharge = Convert.ToDouble(dataRow["TotalCharge"]);
+                                            list_add.TotalChargeWithOutAddlGratuity = Convert.ToDouble(dataRow["TotalCharge"]) - Convert.ToDouble(dataRow["AddlGratuiaty"]);
+                                            list_add.Status = Convert.ToInt32(dataRow["Status"].ToString());
+                                            list_add.Wait = Convert.ToInt32(dataRow["Wait"]);
                                             list_add.WaitingColor = Getwaitingcolor(Convert.ToInt32(dataRow["Wait"]), Convert.ToInt32(dataRow["PartyTypeId_Fk"]), Convert.ToInt32(dataRow["QuotedWait"].ToString() == "" ? "0" : dataRow["QuotedWait"].ToString()), Convert.ToInt32(dataRow["TimeWarn"]));
                                             list_add.WaitHours = GetMintsToHours(dataRow["Wait"].ToString());
                                             list_add.Direction = dataRow["Direction"].ToString();
-                                            list_add.DriverId = new int?(Convert.ToInt32(dataRow["DriverId_Fk"]));
-                                            list_add.DriverStatus = new int?(Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString()));
+                                            list_add.DriverId = Convert.ToInt32(dataRow["DriverId_Fk"]);
+                                            list_add.DriverStatus = Convert.ToInt32(dataRow["DriverStatus"].ToString() == "" ? "0" : dataRow["DriverStatus"].ToString());
                                             list_add.PartyId = Convert.ToInt32(dataRow["PartyId_Pk"]);
-                                            list_add.PaymentOption = new int?(Convert.ToInt32(dataRow["PaymentOption"]));
-                                            list_add.Size = new int?(Convert.ToInt32(dataRow["Size"]));
-                                            list_add.ChildCount = new int?(Convert.ToInt32(dataRow["ChildCount"]));
-                                            list_add.AdultCount = new int?(Convert.ToInt32(dataRow["AdultCount"]));
+                                            list_add.PaymentOption = Convert.ToInt32(dataRow["PaymentOption"]);
+                                            list_add.Size = Convert.ToInt32(dataRow["Size"]);
+                                            list_add.ChildCount = Convert.ToInt32(dataRow["ChildCount"]);
+                                            list_add.AdultCount = Convert.ToInt32(dataRow["AdultCount"]);
                                             list_add.DriverPhone = dataRow["DriverPhone"].ToString();
                                             list_add.Res_Hours = dataRow["Res_Hours"].ToString();
                                             list_add.Res_Minutes = dataRow["Res_Minutes"].ToString();
@@ -867,7 +867,7 @@ namespace DalsaNo
                                             list_add.RoomNumber = dataRow["RoomNumber"].ToString();
                                             list_add.Notes = dataRow["Notes"].ToString();
                                             list_add.ExternalNotes = dataRow["ExternalNotes"].ToString();
-                                            list_add.PartyTypeId = new int?(Convert.ToInt32(dataRow["PartyTypeId_Fk"]));
+                                            list_add.PartyTypeId = Convert.ToInt32(dataRow["PartyTypeId_Fk"]);
                                             list_add.AlternatePhone = dataRow["AlternatePhone"].ToString();
                                             list_add.PickedupTime = dataRow["PickedupTime"].ToString();
                                             list_add.Reserve_day_format = dataRow["Reserve_day_format"].ToString();
@@ -889,7 +889,7 @@ namespace DalsaNo
                                             list_add.WheelChair = dataRow["WheelChair"].ToString();
                                             list_add.BabySeat = dataRow["BabySeat"].ToString();
                                             list_add.Pet = dataRow["Pet"].ToString();
-                                            list_add.ParkingType = new bool?(Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0));
+                                            list_add.ParkingType = Convert.ToBoolean(((dataRow["ParkingType"].ToString() == "" ? 0 : 1) != 0 ? 1 : 0) != 0);
                                             list_add.FromLocLat = dataRow["FromLocLat"].ToString();
                                             list_add.FromLocLong = dataRow["FromLocLong"].ToString();
                                             list_add.ToLocLat = dataRow["ToLocLat"].ToString();
@@ -919,7 +919,7 @@ namespace DalsaNo
                                                     list_add.IconList = lsticonlist;
                                                 }
                                             }
-                                            list_add.PartySMS = new bool?(Convert.ToBoolean(dataRow["PartySMS"]));
+                                            list_add.PartySMS = Convert.ToBoolean(dataRow["PartySMS"]);
                                             lstparties.Add(list_add);
                                             List<Parties> source = new List<Parties>();
                                             List<LocationFrom> locationFromList = new List<LocationFrom>();
