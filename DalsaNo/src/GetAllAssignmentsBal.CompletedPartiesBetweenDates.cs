@@ -78,7 +78,7 @@ namespace DalsaNo
                             DataSet dscompanymaster = dal.GetCompanymaster(id);
                             DataTable dt_Companymaster = new DataTable();
                             dt_Companymaster = dscompanymaster.Tables[0];
-                            var gmapsetting = (object)dt_Companymaster.Rows[0]["GMapSetting"];
+                            var gmapsetting = dt_Companymaster.Rows[0]["GMapSetting"];
                             DataView dataView = dsallparties.Tables[0].DefaultView;
                             // Each later RowFilter assignment replaces this one instead of adding
                             // to it, so the Status=6 condition is joined back on after them.
@@ -236,11 +236,11 @@ namespace DalsaNo
                                                 // so a day/month mix-up or text that is not a date
                                                 // throws.
                                                 if (list_add.FlightNUmber != "")
-                                                    list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                    list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                                 else
                                                     list_add.PickupAirlineUrl = "";
                                                 if (list_add.FlightNumberDeparture != "")
-                                                    list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                    list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                                 else
                                                     list_add.DropoffAirlineUrl = "";
                                                 list_add.CreatedBy = dataRow["CreatedBy"].ToString();
@@ -458,7 +458,7 @@ namespace DalsaNo
                             DataSet dscompanymaster = dal.GetCompanymaster(id);
                             DataTable dt_Companymaster = new DataTable();
                             dt_Companymaster = dscompanymaster.Tables[0];
-                            var gmapsetting = (object)dt_Companymaster.Rows[0]["GMapSetting"];
+                            var gmapsetting = dt_Companymaster.Rows[0]["GMapSetting"];
                             DataView dataView = dsallparties.Tables[0].DefaultView;
                             dataView.RowFilter = "Status=6";
                             if (!_seeAssigned && !_seeUnassigned && !_seeOthers)
@@ -572,11 +572,11 @@ namespace DalsaNo
                                                 list_add.navurl2 = dataRow["navurl2"].ToString();
                                                 list_add.FlightNumberDeparture = dataRow["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : dataRow["FlightNumberDeparture"].ToString();
                                                 if (list_add.FlightNUmber != "")
-                                                    list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                    list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                                 else
                                                     list_add.PickupAirlineUrl = "";
                                                 if (list_add.FlightNumberDeparture != "")
-                                                    list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                    list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                                 else
                                                     list_add.DropoffAirlineUrl = "";
                                                 list_add.CreatedBy = dataRow["CreatedBy"].ToString();
@@ -767,7 +767,7 @@ namespace DalsaNo
                         DataSet dscompanymaster = dal.GetCompanymaster(id);
                         DataTable dt_Companymaster = new DataTable();
                         dt_Companymaster = dscompanymaster.Tables[0];
-                        var gmapsetting = (object)dt_Companymaster.Rows[0]["GMapSetting"];
+                        var gmapsetting = dt_Companymaster.Rows[0]["GMapSetting"];
                         DataView dataView = dsallparties.Tables[0].DefaultView;
                         dataView.RowFilter = "Status=6";
                         if (!_seeAssigned && !_seeUnassigned && !_seeOthers)
@@ -877,11 +877,11 @@ namespace DalsaNo
                                             list_add.navurl2 = dataRow["navurl2"].ToString();
                                             list_add.FlightNumberDeparture = dataRow["FlightNumberDeparture"].ToString() == "No FlightNumber" ? "" : dataRow["FlightNumberDeparture"].ToString();
                                             if (list_add.FlightNUmber != "")
-                                                list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                list_add.PickupAirlineUrl = FlightTrackingUrl + list_add.navurl + "/" + list_add.FlightNUmber + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                             else
                                                 list_add.PickupAirlineUrl = "";
                                             if (list_add.FlightNumberDeparture != "")
-                                                list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime((object)list_add.Booking_Date).ToString("dd");
+                                                list_add.DropoffAirlineUrl = FlightTrackingUrl + list_add.navurl2 + "/" + list_add.FlightNumberDeparture + "?year=" + Convert.ToDateTime(list_add.Booking_Date).ToString("yyyy") + "&month=" + Convert.ToDateTime(list_add.Booking_Date).ToString("MM") + "&date=" + Convert.ToDateTime(list_add.Booking_Date).ToString("dd");
                                             else
                                                 list_add.DropoffAirlineUrl = "";
                                             list_add.CreatedBy = dataRow["CreatedBy"].ToString();
