@@ -105,7 +105,7 @@ namespace DalsaNo
                             // The setting is pasted into the expression as text, so it must format
                             // as a number the DataView expression parser accepts.
                             if (dv != null)
-                                dv.RowFilter = "(Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString() + ")";
+                                dv.RowFilter = "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString();
                             // When all three rights are set, none of these branches matches and
                             // the view keeps only the status and map-time filter set just above.
                             // When none is set, the view is dropped and the result falls to code
@@ -116,28 +116,29 @@ namespace DalsaNo
                             }
                             else if (!_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk<>" + Userid + " and DriverId_Fk<>-1)";
+                                dv.RowFilter = "DriverId_Fk<>" + Userid + " and DriverId_Fk<>-1";
                             }
                             else if (!_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk=-1)";
+                                dv.RowFilter = "DriverId_Fk=-1";
                             }
                             else if (!_seeAssigned && _seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk<>" + Userid + ")";
+                                dv.RowFilter = "DriverId_Fk<>" + Userid;
                             }
                             else if (_seeAssigned && !_seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk=" + Userid + ")";
+                                dv.RowFilter = "DriverId_Fk=" + Userid;
                             }
                             else if (_seeAssigned && !_seeUnassigned && _seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk<>-1)";
+                                dv.RowFilter = "DriverId_Fk<>-1";
                             }
                             else if (_seeAssigned && _seeUnassigned && !_seeOthers)
                             {
-                                dv.RowFilter += " and (DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1 + ")";
+                                dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
                             }
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Status<>24 or timeDisappearfromGmap is null or timeDisappearfromGmap < " + _time.ToString());
                             if (dv != null) _dss2.Tables.Add(dv.ToTable());
                             if (dv != null && _dss2.Tables[0].Rows.Count > 0)
                             {

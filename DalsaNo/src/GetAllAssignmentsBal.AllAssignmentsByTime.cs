@@ -117,7 +117,7 @@ namespace DalsaNo
                             view.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1;
                         }
                         if (view != null && view.RowFilter != gmapFilter)
-                            view.RowFilter = "(" + gmapFilter + ") and (" + view.RowFilter + ")";
+                            view.RowFilter = AppendRowFilter(view.RowFilter, gmapFilter);
                         if (view != null)
                         {
                             ds.Tables.Add(view.ToTable());

@@ -151,7 +151,7 @@ namespace DalsaNo
                         {
                             dv.RowFilter = "DriverId_Fk=" + Userid + " or DriverId_Fk=" + -1 + "";
                         }
-                        if (dv!=null && dv.RowFilter != gmapFilter) dv.RowFilter = "(" + gmapFilter + ") and (" + dv.RowFilter + ")";
+                        if (dv!=null && dv.RowFilter != gmapFilter) dv.RowFilter = AppendRowFilter(dv.RowFilter, gmapFilter);
                         // The view is sorted before ToTable so ds1's rows, and the totals taken
                         // from them, come from the filtered set only.
                         if (dv!=null) dv.Sort = "Booking_Date ASC";

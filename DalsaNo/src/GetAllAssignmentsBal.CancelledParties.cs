@@ -140,7 +140,7 @@ namespace DalsaNo
                             }
                             // When all three rights are true, no branch above matches, so the view
                             // keeps only the Activity filter.
-                            if (dv != null && (_seeAssigned == false || _seeUnassigned == false || _seeOthers == false)) dv.RowFilter = "Activity='CANCELLED' and (" + dv.RowFilter + ")";
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Activity='CANCELLED'");
                             if (dv != null)
                             {
                                 // GetCounts starts empty, so the copied view becomes its
@@ -593,7 +593,7 @@ namespace DalsaNo
                             {
                                 dv.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                             }
-                            if (dv != null && (_seeAssigned == false || _seeUnassigned == false || _seeOthers == false)) dv.RowFilter = "Activity='CANCELLED' and (" + dv.RowFilter + ")";
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Activity='CANCELLED'");
                             if (dv != null)
                             {
                                 // As in the driver path, the copied view becomes
@@ -969,7 +969,7 @@ namespace DalsaNo
                             {
                                 dv.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                             }
-                            if (dv != null && (_seeAssigned == false || _seeUnassigned == false || _seeOthers == false)) dv.RowFilter = "Activity='CANCELLED' and (" + dv.RowFilter + ")";
+                            if (dv != null) dv.RowFilter = AppendRowFilter(dv.RowFilter, "Activity='CANCELLED'");
                             if (dv != null)
                             {
                                 GetCounts.Tables.Add(dv.ToTable());

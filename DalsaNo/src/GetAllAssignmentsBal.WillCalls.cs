@@ -151,7 +151,7 @@ namespace DalsaNo
                                 // DriverId_Fk=-1".
                                 view.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                             }
-                            if (view != null && view.RowFilter != "Status=4") view.RowFilter = "Status=4 and (" + view.RowFilter + ")";
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=4");
                             if (view != null)
                             {
                                 // ToTable copies the filtered rows into a new table, so the
@@ -538,7 +538,7 @@ namespace DalsaNo
                             {
                                 view.RowFilter = "DriverId_Fk=" + userId + " or DriverId_Fk=" + -1;
                             }
-                            if (view != null && view.RowFilter != "Status=4") view.RowFilter = "Status=4 and (" + view.RowFilter + ")";
+                            if (view != null) view.RowFilter = AppendRowFilter(view.RowFilter, "Status=4");
                             if (view != null)
                             {
                                 datasdSet.Tables.Add(view.ToTable());
