@@ -144,8 +144,10 @@ namespace Tests
 
             var result = service.PartyHistory(company.ToString(), party.ToString(), "Guest called", "meg", "Android", key);
             service.PartyHistory(company.ToString(), foreign.ToString(), "Not ours", "meg", "Android", key);
+            var failed = service.PartyHistory(company.ToString(), "not-a-number", "Guest called", "meg", "Android", key);
 
             Assert.Equal("1", result.ResposeCode);
+            Assert.Equal("101", failed.ResposeCode);
             Assert.Equal("meg", Db.Scalar("SELECT UserName FROM PartyHistory WHERE PartyId_Fk = @p0 AND Message = 'Guest called' AND FieldName = 'New Record'", party));
             Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM PartyHistory WHERE PartyId_Fk = @p0", foreign)));
         }
@@ -170,6 +172,11 @@ namespace Tests
             Assert.Equal(new[] { "Curbside" }, dispatch.ExternalNotes.Select(n => n.NotesName));
             Assert.False(retired.InternalNotes.Single().status);
             Assert.Equal("101", service.GetnternalAndExtrenalNotes(Db.NewCompany(out _), 1, 0, "Android", key).ResposeCode);
+            int inside = Db.NewCompany(out _);
+            Db.Insert("INSERT INTO Notes (CompanyId_Fk, NotesName, InternalNotes, ExternalNotes, NoteType, Status) VALUES (@p0, 'Keys', 1, 0, 0, 1)", inside);
+            var internalOnly = service.GetnternalAndExtrenalNotes(inside, 1, 0, "Android", key);
+            Assert.Equal("1", internalOnly.ResposeCode);
+            Assert.Equal(new[] { "Keys" }, internalOnly.InternalNotes.Select(n => n.NotesName));
         }
 
         [Fact]

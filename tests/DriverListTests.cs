@@ -41,9 +41,11 @@ namespace Tests
             int other = Db.NewParty(f.Company, "O1", inn, inn, 74, -3);
 
             var result = service.GetAllPickups(f.Company.ToString(), f.Dispatcher.ToString(), "Android", "bytime", f.Key);
+            var failed = service.GetAllPickups(f.Company.ToString(), "not-a-number", "Android", "bytime", f.Key);
 
             Assert.Equal("1", result.ResposeCode);
             Assert.Equal(Fleet.Ids(f.AnnPicked, f.BobPicked, other), Fleet.Ids(result.data));
+            Assert.Null(failed.ResposeCode);
         }
 
         [Fact]

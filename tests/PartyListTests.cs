@@ -102,7 +102,8 @@ namespace Tests
             var result = service.AllAssignmentsByTime(f.Company, f.Dispatcher.ToString(), "Android", f.Key);
 
             Assert.Equal("1", result.ResposeCode);
-            Assert.Equal(new[] { "10:00 AM", "11:00 AM", "2:00 PM", "7:00 AM", "9:00 AM" }, result.data.DataByTIme.Select(t => t.ReservedTime).ToArray());
+            Assert.Equal(new[] { "10:00 AM 1(4)", "11:00 AM 1(1)", "2:00 PM 1(4)", "7:00 AM 1(2)", "9:00 AM 1(2)" }, result.data.DataByTIme.Select(t => t.ReservedTime).ToArray());
+            Assert.Equal(Fleet.Ids(f.GmapNew, f.Unassigned, f.AnnOpen, f.BobOpen, f.Tomorrow), Fleet.Ids(result.data.DataByTIme.SelectMany(t => t.Parties).SelectMany(l => l.PartiesList)));
             Assert.Equal("5(13)", result.data.PartyAllcounts);
         }
 

@@ -139,6 +139,10 @@ namespace Tests
             Assert.Equal(new[] { 7, -2, 15 }, new[] { "Status", "DriverId_Fk", "QuotedWait" }.Select(c => Convert.ToInt32(Field(c, pending))));
             Assert.Equal(3L, Count("PartyHistory WHERE PartyId_Fk = @p0", pending));
             Assert.Equal(7, Convert.ToInt32(Field("Status", active)));
+            int named = Party(59, driver);
+            var noTemplate = service.PendingToActive(Items(named, 59, driver), company.ToString(), other.ToString(), "15", "mia", "Dispatch", "Android", key);
+            Assert.Equal("101", noTemplate.ResposeCode);
+            Assert.Equal(other, Convert.ToInt32(Field("DriverId_Fk", named)));
         }
 
         [Fact]
@@ -209,7 +213,9 @@ namespace Tests
             int a = Party(7, driver), b = Party(5, driver);
             Db.Execute("INSERT INTO Notification (CompanyId_Fk, TypeId, Message) VALUES (@p0, 82, 'Hi ::p::, ride ::cfm:: is cancelled.')", company);
 
-            var result = service.PartyCancel(Items(a, 7, driver, b, 5, driver), company.ToString(), "Android", key, "mia");
+            // The guest's dial code is read from App_Data of the hosted services, so this goes
+            // through the host.
+            var result = Http.Post<PartyCancelResult>("/AllAssignments/AllAssignments.svc/PartyCancel?CompanyId=" + company + "&DeviceType=Android&Key=" + key + "&UserName=mia", Items(a, 7, driver, b, 5, driver));
 
             Assert.Equal("1", result.ResposeCode);
             Assert.Equal(new[] { 8, 8 }, new[] { a, b }.Select(p => Convert.ToInt32(Field("Status", p))));

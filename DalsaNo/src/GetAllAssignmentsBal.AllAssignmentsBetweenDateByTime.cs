@@ -445,6 +445,7 @@ namespace DalsaNo
             catch (Exception ex)
             {
                 ExceptionBAL.Exception(ex, method, getPartiesFilterPath);
+                Result = new PartyResult();
                 serviceString = Helper.ErrorXml(ex.Message, getPartiesFilterPath);
             }
             return Result;

@@ -32,6 +32,8 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(e, methodName, serviceName);
                 responsexml = Helper.ErrorXml(e.Message, serviceName);
+                party.ResposeCode = "101";
+                party.Description = e.Message;
             }
             return party;
         }

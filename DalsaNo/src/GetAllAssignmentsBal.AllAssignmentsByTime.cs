@@ -270,6 +270,8 @@ namespace DalsaNo
                                                 parties1 = p.Where(j1 => j1.ReserveTime == _datalocation.ReservedTime).ToList();
                                                 count = parties1.Count();
                                                 sizes = parties1.Sum(kk => kk.Size).ToString();
+                                                _datalocation.ReservedTime = j.Time + " " + count + "(" + sizes + ")";
+                                                _datalocation.Parties = parties1.GroupBy(k => k.LocFromTo).Select(k => new LocationsFrom { LocationFromTo = k.Key, PartiesList = k.ToList() }).ToList();
                                                 _data.Add(_datalocation);
                                             }
                                             partydata.DataByTIme = _data;

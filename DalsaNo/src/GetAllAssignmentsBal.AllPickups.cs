@@ -14,8 +14,7 @@ namespace DalsaNo
         /// <summary>
         /// Builds the pickup list for one company. Setting "bydriver" groups trips by DriverName,
         /// "bytime" by ReserveTime, and any other value (null included) by LocFromTo. Any exception
-        /// is logged and swallowed, so the caller gets back whatever result held when the failure
-        /// happened, possibly with no data.
+        /// is logged and swallowed, and the caller gets back an empty result.
         /// </summary>
         public ShuttleQEntities.PartiesResult GetAllPickups(string companyId, string UserId, string deviceType, string setting ,string key)
         {
@@ -917,9 +916,10 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                // The error is logged under the method name. The caller still gets back result,
-                // whatever it held when the exception was thrown.
+                // The error is logged under the method name. The caller gets back an empty
+                // result, so no success code goes out with partial data.
                 ExceptionBAL.Exception(ex, OpName, className);
+                result = new ShuttleQEntities.PartiesResult();
                 strResult = Helper.ErrorXml(ex.Message, className);
             }
 

@@ -169,7 +169,7 @@ namespace DalsaNo
                                 // Totals for the whole filtered day, shown later as "count(size)".
                                 AllCounts = dsC1.Tables[0].Rows.Count;
                                 // Field<int> throws on a DBNull Size. The catch below then returns
-                                // the response as far as it was built.
+                                // an empty response.
                                 Allsize = dtt.AsEnumerable().Sum(k => k.Field<int>("Size")).ToString();
 
                                 var resposecode = ds.Tables["Table1"].Rows[index]["respcode"].ToString();
@@ -572,9 +572,10 @@ namespace DalsaNo
             }
             catch (Exception ex)
             {
-                // After logging, the method returns whatever response has been built so far. That
-                // may have no code and no data if the failure came early.
+                // After logging, the method returns an empty response, with no code and no data,
+                // so no success code goes out with partial data.
                 ExceptionBAL.Exception(ex, methodName, className);
+                response = new PartiesResults();
                 strData = Helper.ErrorXml(ex.Message, className);
             }
             return response;

@@ -13,7 +13,7 @@ namespace DalsaNo
         /// <summary>
         /// Builds one driver's drop-off list. Every exit path returns a PartiesResults. When no
         /// rows match, ResposeCode is "117" and only the counts are filled. An exception is logged
-        /// and the result is returned as filled so far, with no error code set.
+        /// and an empty result is returned.
         /// </summary>
         public PartiesResults GetMyDropOffsByTimeOne(string companyId, string driverId, string deviceType,string setting, string key)
         {
@@ -399,8 +399,9 @@ namespace DalsaNo
             {
 
                 ExceptionBAL.Exception(err, procedurename, pagename);
-                // xmlString is built but never returned. The caller sees a pr that may be partly
-                // filled, or that has no ResposeCode.
+                pr = new PartiesResults();
+                // xmlString is built but never returned. The caller sees an empty pr, with no
+                // ResposeCode.
                 xmlString = Helper.ErrorXml(err.Message, pagename);
             }
             return pr;

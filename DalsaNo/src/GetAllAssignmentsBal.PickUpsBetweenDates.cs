@@ -9,8 +9,8 @@ namespace DalsaNo
         /// Returns the pickups between FromDate and ToDate that this user may see, grouped by
         /// driver ("bydriver"), by reserved time ("bytime") or by route (any other setting,
         /// LocFromTo). Button messages and the user's pickup and drop-off counts are attached both
-        /// when rows are found and when none are. Any exception is logged and the method still
-        /// returns exres with whatever fields were set before the failure, possibly none.
+        /// when rows are found and when none are. Any exception is logged and the method returns
+        /// an empty exres, so no success code goes out with partial data.
         /// </summary>
         public ShuttleQEntities.PartiesResult GetAllPickUpsBetweenDates(int id, string userId, string FromDate, string ToDate, string DeviceType, string setting, string Key)
         {
@@ -1397,8 +1397,9 @@ namespace DalsaNo
             catch (System.Exception e)
             {
                 // The exception is logged with the method name. result is built but not returned,
-                // so the caller sees only exres.
+                // so the caller sees only exres, emptied here.
                 ExceptionBAL.Exception(e, methodname, request);
+                exres = new ShuttleQEntities.PartiesResult();
                 result = Helper.ErrorXml(e.Message, request);
             }
             return exres;

@@ -36,7 +36,7 @@ namespace DalsaNo
                              cardHeaddataset.Tables[0].Rows.Count == 0 ? "" : cardHeaddataset.Tables[0].Rows[0]["ContactPhone"].ToString(), cardHeaddataset.Tables[0].Rows.Count == 0 ? "" : cardHeaddataset.Tables[0].Rows[0]["CompanyName"].ToString(),
                                 ds2.Tables[0].Rows[0]["ToLocationAddress"].ToString(), ds2.Tables[0].Rows[0]["ToLocationPhone"].ToString(), false);
 
-                            string pho = "+1" + ds2.Tables[0].Rows[0]["PhoneNumber"]?.ToString() + ",";
+                            string pho = GetCountryDailCode(ds2.Tables[0].Rows[0]["DailCode"].ToString()) + ds2.Tables[0].Rows[0]["PhoneNumber"]?.ToString() + ",";
 
 
                             Helper.SendMessageBandWidth(pho, messageBodyGuest3, Convert.ToInt32(partyids[i]), "81", ds2.Tables[0].Rows[0]["CompanyId_Fk"].ToString(), ds2.Tables[0].Rows[0]["Name"].ToString(), "TEXT", "MESSAGE");
@@ -89,7 +89,7 @@ namespace DalsaNo
                                          ds2.Tables[0].Rows[0]["PhoneNumber"].ToString(), ds2.Tables[0].Rows[0]["Res_Hours"].ToString(), ds2.Tables[0].Rows[0]["Res_Minutes"].ToString(), ds2.Tables[0].Rows[0]["Reserve_day_format"].ToString(), ds2.Tables[0].Rows[0]["Booking_Date"].ToString(),
                                          ds2.Tables[0].Rows[0]["AdultCount"].ToString(), ds2.Tables[0].Rows[0]["ChildCount"].ToString(), ds2.Tables[0].Rows[0]["LocFrom"].ToString(), ds2.Tables[0].Rows[0]["LocTo"].ToString(),
                                          ds2.Tables[0].Rows[0]["PartyDirection"].ToString(), ds2.Tables[0].Rows[0]["QuotedWait"].ToString(), "", dslast.Tables[0].Rows[0]["Phone"].ToString(), ds2.Tables[0].Rows[0]["Code"].ToString(),
-                                         (Convert.ToDecimal(ds2.Tables[0].Rows[0]["TotalCharge"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["Gratuiaty"].ToString())).ToString(),
+                                         (Convert.ToDecimal(ds2.Tables[0].Rows[0]["TotalCharge"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["TotalCharge"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["taxAmount"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["Gratuiaty"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["Gratuiaty"].ToString())).ToString(),
                                          ds2.Tables[0].Rows[0]["PaymentOption"].ToString(), partyids[i], "", cardHeadDataset.Tables[0].Rows.Count == 0 ? "" : cardHeadDataset.Tables[0].Rows[0]["ContactPhone"].ToString(),
                                          cardHeadDataset.Tables[0].Rows.Count == 0 ? "" : cardHeadDataset.Tables[0].Rows[0]["CompanyName"].ToString(),
                                          ds2.Tables[0].Rows[0]["ToLocationAddress"].ToString(), ds2.Tables[0].Rows[0]["ToLocationPhone"].ToString(), false);
@@ -107,7 +107,7 @@ namespace DalsaNo
                                          ds2.Tables[0].Rows[0]["PhoneNumber"].ToString(), ds2.Tables[0].Rows[0]["Res_Hours"].ToString(), ds2.Tables[0].Rows[0]["Res_Minutes"].ToString(), ds2.Tables[0].Rows[0]["Reserve_day_format"].ToString(), ds2.Tables[0].Rows[0]["Booking_Date"].ToString(),
                                          ds2.Tables[0].Rows[0]["AdultCount"].ToString(), ds2.Tables[0].Rows[0]["ChildCount"].ToString(), ds2.Tables[0].Rows[0]["LocFrom"].ToString(), ds2.Tables[0].Rows[0]["LocTo"].ToString(),
                                          ds2.Tables[0].Rows[0]["PartyDirection"].ToString(), ds2.Tables[0].Rows[0]["QuotedWait"].ToString(), "", dslast.Tables[0].Rows[0]["Phone"].ToString(), ds2.Tables[0].Rows[0]["Code"].ToString(),
-                                               (Convert.ToDecimal(ds2.Tables[0].Rows[0]["TotalCharge"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["Gratuiaty"].ToString())).ToString(),
+                                               (Convert.ToDecimal(ds2.Tables[0].Rows[0]["TotalCharge"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["TotalCharge"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["taxAmount"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["taxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["ServiceTaxAmount"].ToString()) + Convert.ToDecimal(ds2.Tables[0].Rows[0]["Gratuiaty"].ToString() == "" ? "0" : ds2.Tables[0].Rows[0]["Gratuiaty"].ToString())).ToString(),
                                          ds2.Tables[0].Rows[0]["PaymentOption"].ToString(), partyids[i], "", cardHeadDataset.Tables[0].Rows.Count == 0 ? "" : cardHeadDataset.Tables[0].Rows[0]["ContactPhone"].ToString(),
                                          cardHeadDataset.Tables[0].Rows.Count == 0 ? "" : cardHeadDataset.Tables[0].Rows[0]["CompanyName"].ToString(),
                                          ds2.Tables[0].Rows[0]["ToLocationAddress"].ToString(), ds2.Tables[0].Rows[0]["ToLocationPhone"].ToString(), false);
@@ -340,7 +340,7 @@ namespace DalsaNo
                         }
                     }
                 }
-                if (ds9 != null && ds9.Tables[1].Rows.Count > 0)
+                if (ds9 != null && (ds9.Tables[0].Rows.Count > 0 || ds9.Tables[1].Rows.Count > 0))
                 {
                     foreach (DataRow dr1 in ds9.Tables["table1"].Rows)
                     {

@@ -729,7 +729,7 @@ namespace DalsaNo
                 var drId = Convert.ToInt32(driverIdnew);
                 // Template 15 is read here, but Rows[0] is indexed only in the assign branch
                 // further down. An empty template table throws there, after the activation and
-                // driver changes are already saved.
+                // driver changes are already saved, and the reply answers 101.
                 var dtTemplate = dal.GetNotificationsByType(companyId, "15");
                 DataSet drEmployee = dal.GetEmployeeDetailsById(Convert.ToInt32(companyId), drId.ToString() == "" ? "0" : drId.ToString());
                 result = dal.ConvertPendingToActive(partyIds, companyId, Wait, username, key);
@@ -846,6 +846,8 @@ namespace DalsaNo
             {
                 ExceptionBAL.Exception(e, functionName, className);
                 returnResult = Helper.ErrorXml(e.Message, className);
+                Response.ResposeCode = "101";
+                Response.Description = e.Message;
             }
             return Response;
         }
